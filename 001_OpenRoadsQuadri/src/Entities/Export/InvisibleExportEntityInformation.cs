@@ -1,0 +1,7 @@
+namespace OpenRoadsQuadri.Entities.Export
+{
+    class InvisibleExportEntityInformation : ExportEntityInformation
+    {
+        public override string EntityType => "Invisible";
+    }
+}

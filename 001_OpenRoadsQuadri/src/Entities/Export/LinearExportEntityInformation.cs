@@ -1,0 +1,7 @@
+namespace OpenRoadsQuadri.Entities.Export
+{
+    class LinearExportEntityInformation : ExportEntityInformation
+    {
+        public override string EntityType => "Linears";
+    }
+}

@@ -1,0 +1,13 @@
+namespace OpenRoadsQuadri.OpenRoads
+{
+    /// <summary>
+    /// Tracks a lazily computed property; DoNotCalculate means it is never attempted.
+    /// </summary>
+    internal enum CalculatedPropertyState
+    {
+        NotCalculatedYet,
+        Calculated,
+        FailedToCalculate,
+        DoNotCalculate
+    }
+}

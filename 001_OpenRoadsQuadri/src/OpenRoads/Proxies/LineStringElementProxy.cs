@@ -1,0 +1,21 @@
+namespace OpenRoadsQuadri.OpenRoads.Proxies
+{
+    using System.Diagnostics.CodeAnalysis;
+    using Bentley.DgnPlatformNET.Elements;
+    using Bentley.GeometryNET;
+    using OpenRoadsQuadri.OpenRoads.Interfaces;
+
+    /// <summary>
+    /// Wraps a DGN line-string element through the shared line-string base.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    public class LineStringElementProxy : LineStringBaseElementProxy, ILineStringElementProxy
+    {
+        public LineStringElement BackingLineStringElement { get; }
+
+        public LineStringElementProxy(LineStringElement element) : base(element)
+        {
+            this.BackingLineStringElement = element;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace OpenRoadsQuadri.OpenRoads.Proxies
+{
+    using Bentley.DgnPlatformNET.Elements;
+    using OpenRoadsQuadri.OpenRoads.Interfaces;
+
+    /// <summary>
+    /// Wraps a text node element through the shared text-handler wrapper.
+    /// </summary>
+    internal class TextNodeElementProxy : TextHandlerBaseProxy, ITextNodeElementProxy
+    {
+        public TextNodeElement BackingTextElement { get; }
+
+        public TextNodeElementProxy(TextNodeElement element) : base(element)
+        {
+            this.BackingTextElement = element;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace OpenRoadsQuadri.OpenRoads.Proxies
+{
+    using System.Diagnostics.CodeAnalysis;
+    using Bentley.DgnPlatformNET;
+    using OpenRoadsQuadri.OpenRoads.Interfaces;
+
+    /// <summary>
+    /// Holds a text part id so it can be passed back to GetTextPart.
+    /// </summary>
+    public class TextPartIdProxy : ITextPartIdProxy
+    {
+        public TextPartId BackingTextPartId { get; }
+
+        public TextPartIdProxy(TextPartId textPartIds)
+        {
+            this.BackingTextPartId = textPartIds;
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using Trimble.Vce.Interfaces.FeatureDefinitions;
+
+namespace TBCQuadri
+{
+  /// <summary>
+  /// Key for the set of feature codes seen during an import. Equality covers geometry type, layer
+  /// and the attribute name/type map; Name and FeatureCode are not compared.
+  /// </summary>
+  internal class FeatureCodeCacheItem
+  {
+    private Dictionary<string, AttributeTypes> AttributeNameTypeDictionary { get; set; }
+    private GeometryTypes GeometryType { get; set; }
+    public string Name { get; private set; }
+    public string FeatureCode { get; private set; }
+    private uint Layer { get; set; }
+
+    public FeatureCodeCacheItem(string featureCode, GeometryTypes geometryType, Dictionary<string, AttributeTypes> attributeTypeNameDictionary, uint layer)
+    {
+      FeatureCode = featureCode;
+      GeometryType = geometryType;
+      AttributeNameTypeDictionary = attributeTypeNameDictionary;
+      Layer = layer;
+    }
+
+    public override bool Equals(object obj)
+    {
+      var featureCodeSummary = obj as FeatureCodeCacheItem;
+      if (featureCodeSummary == null)
+      {
+        return false;
+      }
+
+      if (GeometryType != featureCodeSummary.GeometryType)
+      {
+        return false;
+      }
+
+      if (Layer != featureCodeSummary.Layer)
+      {
+        return false;
+      }
+
+      var theirDict = featureCodeSummary.AttributeNameTypeDictionary;
+
+      // Equal counts plus every key found with the same type means the two maps are identical.
+      if (AttributeNameTypeDictionary.Count != theirDict.Count)
+      {
+        return false;
+      }
+
+      foreach (var kvp in AttributeNameTypeDictionary)
+      {
+        if (!theirDict.TryGetValue(kvp.Key, out var theirType))
+        {
+          return false;
+        }
+
+        if (theirType != kvp.Value)
+        {
+          return false;
+        }
+      }
+
+      return true;
+    }
+
+    public override int GetHashCode()
+    {
+      // Layer is left out of the hash, which is allowed because equal items still hash equally.
+      int hash = GeometryType.ToString().GetHashCode();
+      var i = 0;
+      foreach (var kvp in AttributeNameTypeDictionary)
+      {
+        var a = kvp.Key.GetHashCode() ^ kvp.Value.GetHashCode();
+        // Each entry is rotated by i bits, with i going 0, 3, 6, and so on modulo 32; when i is 0
+        // the right shift by 32 is masked to 0, so a becomes a | a. The result depends on
+        // dictionary enumeration order, so two equal maps with a different insertion order can
+        // hash differently.
+        hash ^= (a << i) | (a >> (32 - i));
+        i = (i + 3) % 32;
+      }
+      return hash;
+    }
+  }
+}

@@ -1,0 +1,23 @@
+using Trimble.Vce.Exceptions;
+using Trimble.Vce.Gem;
+using Trimble.Vce.Types;
+
+using Trimble.Vce.Interfaces;
+using Trimble.Vce.Interfaces.SnapIn;
+
+using Trimble.Vce.Data.Shell;
+using Trimble.Vce.Interfaces.Convert3d;
+
+namespace TBCQuadri.Proxies
+{
+    /// <summary>
+    /// A 3D polyline read back as a polyseg.
+    /// </summary>
+    public interface ITbcPoly3dProxy
+    {
+        /// <summary>
+        /// Computes a IPolySegProxy from this poly3d
+        /// </summary>
+        IPolySegProxy ComputePolySeg();
+    }
+}

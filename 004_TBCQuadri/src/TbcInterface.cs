@@ -1,0 +1,427 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using Microsoft.Extensions.Logging;
+using Novapoint.Service.TaskConnector;
+using TBCQuadri.Utilities;
+using Trimble.Vce.Alignment;
+using Trimble.Vce.Alignment.Linestring;
+using Trimble.Vce.Alignment.Parameters;
+using Trimble.Vce.Core;
+using Trimble.Vce.Core.Components;
+using Trimble.Vce.Core.Server;
+using Trimble.Vce.Coordinates;
+using Trimble.Vce.Data.Construction;
+using Trimble.Vce.Geometry;
+using Trimble.Vce.Geometry.PolySeg;
+using Trimble.Vce.Geometry.RoadDesign;
+using Trimble.Vce.Interfaces.Client;
+using Trimble.Vce.Interfaces.Core;
+using Trimble.Vce.Interfaces.SnapIn;
+using Cyvovo.Novapoint.Service;
+using Cyvovo.Novapoint.Service.Geometry;
+using Point = Trimble.Vce.Coordinates.Point;
+
+namespace TBCQuadri
+{
+	internal partial class TbcInterface : ITbcInterface
+	{
+		private readonly IPolySegConverter _polySegConverter;
+
+		private readonly ITbcAlignmentProvider _tbcAlignmentProvider;
+
+		private readonly ITbcSurfaceProvider _tbcSurfaceProvider;
+
+		private readonly ITaskBimEntityProvider _taskBimEntityProvider;
+
+		public TbcInterface(IPolySegConverter polySegConverter, ITbcAlignmentProvider tbcAlignmentProvider, ITbcSurfaceProvider tbcSurfaceProvider, ITaskBimEntityProvider taskBimEntityProvider)
+		{
+			_polySegConverter = polySegConverter;
+			_tbcAlignmentProvider = tbcAlignmentProvider;
+			_tbcSurfaceProvider = tbcSurfaceProvider;
+			_taskBimEntityProvider = taskBimEntityProvider;
+		}
+
+		/// <summary>
+		/// Returns null when tessellation fails, after logging the solid's name; otherwise the
+		/// triangles go in as a single TIN shell.
+		/// </summary>
+		public ISnapIn CreateTbcSolidFromQuadriExtrusionSolid(IProject project, NDAPI_ExtrusionSolid extrusionSolid, Color color, string name, string classification, uint layerserial, string taskname, ILogger logger)
+		{
+			TriangleSet triangleSet = new TriangleSet();
+			try
+			{
+				// Tessellation tolerance is 0.001 in model units, in UTM coordinates.
+				triangleSet = Novapoint.Service.TaskConnector.GeometryHelper.Tesselate(extrusionSolid, inUTMCoords: true, 0.001);
+			}
+			catch (Exception ex)
+			{
+				logger.LogError(ex, "GeometryHelper.Tesselate failed for Quadri NDAPI_ExtrusionSolid " + name);
+				return null;
+			}
+			NDAPI_TinSurface item = new NDAPI_TinSurface
+			{
+				Vertexes = triangleSet.Vertices,
+				Indexes = triangleSet.Indexes
+			};
+			return _tbcSurfaceProvider.ImportNDAPI_TinSurfacesAsShell(project, new List<NDAPI_TinSurface> { item }, name, color, classification, layerserial, taskname);
+		}
+
+		/// <summary>
+		/// Returns null for an alignment without horizontal elements; the first element's
+		/// FromStation becomes the reference station.
+		/// </summary>
+		public ISnapIn ImportAlignment(IProject proj, Guid alignmentTaskGuid, Alignment al, uint layerserial, Color color, string tbctype, List<QuadriObjectUtilities.ReferentData> stationEq, ILogger logger)
+		{
+			double num = 0.0;
+			if (al.HorizontalAlignmentElementList.Count > 0)
+			{
+				num = al.HorizontalAlignmentElementList[0].FromStation;
+			}
+			else
+			{
+				return null;
+			}
+			_tbcAlignmentProvider.GetAlignmentGeometry(alignmentTaskGuid, al, out var hor, out var ver, out var verPI, out var name);
+			PolySeg polysegFromHorizontalAlignmentElementList = _polySegConverter.GetPolysegFromHorizontalAlignmentElementList(hor);
+			PolySeg polysegFromVerticalAlignmentElementList = _polySegConverter.GetPolysegFromVerticalAlignmentElementList(ver);
+			PolySeg polySeg = new PolySeg();
+			bool elementIsParabolic = false;
+			bool flag = false;
+			// A vertical polyseg of positive length takes priority; otherwise the vertical is
+			// built from PI positions and radii.
+			if (polysegFromVerticalAlignmentElementList.Length() > 0.0)
+			{
+				polySeg = polysegFromVerticalAlignmentElementList;
+				elementIsParabolic = PolysegHelpers.ContainsParabola(polysegFromVerticalAlignmentElementList);
+				flag = true;
+			}
+			_polySegConverter.GetVerticalAlignmentPIElementList(verPI, out var positions, out var radius);
+			// The Linestring path rebuilds the vertical from the PI elements and ignores the
+			// vertical polyseg chosen above.
+			if (tbctype == "Linestring")
+			{
+				polySeg = _polySegConverter.GetPolysegFromVerticalAlignmentPIElementList(verPI, false);
+				Linestring linestring = CreateLinestring(proj, polysegFromHorizontalAlignmentElementList, polySeg);
+				if (linestring != null)
+				{
+					((AlignmentBase)linestring).Name = al.Name;
+				}
+				if (linestring != null && layerserial != 0)
+				{
+					((AlignmentBase)linestring).Layer = layerserial;
+				}
+				if (linestring != null)
+				{
+					((AlignmentBase)linestring).Color = color;
+				}
+				return linestring;
+			}
+			// flag selects whether the profile comes from the vertical polyseg or from the PI
+			// positions and radii.
+			ProfileView profileView = (flag ? _tbcAlignmentProvider.CreateAlignment(proj, polysegFromHorizontalAlignmentElementList, polySeg) : _tbcAlignmentProvider.CreateAlignment(proj, polysegFromHorizontalAlignmentElementList, positions, radius, elementIsParabolic));
+			((AlignmentBase)profileView.HorizontalAlignment).Name = al.Name;
+			VerticalAlignment verticalAlignment = profileView.FindVertical();
+			if (verticalAlignment != null)
+			{
+				((AlignmentBase)verticalAlignment).Name = al.Name;
+			}
+			if (layerserial != 0)
+			{
+				profileView.Layer = layerserial;
+			}
+			profileView.Color = color;
+			profileView.HorizontalAlignment.ReferenceStation = num;
+			if (stationEq.Count > 0)
+			{
+				bool flag2 = false;
+				// Equations are processed in order of StartExtent; the caller's list is sorted in
+				// place.
+				stationEq.Sort((QuadriObjectUtilities.ReferentData a, QuadriObjectUtilities.ReferentData b) => a.StartExtent.CompareTo(b.StartExtent));
+				polysegFromHorizontalAlignmentElementList.ComputeStationing();
+				double num2 = polysegFromHorizontalAlignmentElementList.Length();
+				double num3 = 0.0;
+				double num4 = num;
+				bool flag3 = true;
+				StationEquationTable stationEquationTable = new StationEquationTable(num);
+				foreach (QuadriObjectUtilities.ReferentData item in stationEq)
+				{
+					double startExtent = item.StartExtent;
+					_ = item.StartStation;
+					// Extents outside 0 to the horizontal length are skipped, as are those not
+					// past the previous accepted extent.
+					if (startExtent < 0.0 || startExtent > num2)
+					{
+						continue;
+					}
+					double num5 = startExtent - num3;
+					if (num5 <= 0.0)
+					{
+						continue;
+					}
+					// Extent delta is scaled by the full length, so extents act as fractions:
+					// length 500, delta 0.2 gives 100, and from station 1000 the expected back
+					// station is 1100 (900 if decreasing).
+					double num6 = num2 * num5;
+					double num7 = num4 + num6;
+					if (!flag3)
+					{
+						num7 = num4 - num6;
+					}
+					// A back station more than 0.0001 away from the expected value is logged but
+					// still processed.
+					if (Math.Abs(num7 - item.StationBack) > 0.0001)
+					{
+						flag2 = true;
+						logger.LogWarning("Station equation parameters do not match. Referent Guid: " + item.FeatureGuid + " Data: " + item.ToString());
+					}
+					// An equation is appended only when it changes the station or the direction; a
+					// no-op equation leaves the running state untouched.
+					if (!(Math.Abs(item.StationAhead - num7) < 0.0001) || flag3 != item.Increasing)
+					{
+						stationEquationTable.AppendStationEquation(item.StationBack, item.StationAhead);
+						num3 = startExtent;
+						num4 = item.StationAhead;
+						flag3 = item.Increasing;
+					}
+				}
+				// On any mismatch the whole sorted list is logged to help trace it.
+				if (flag2)
+				{
+					foreach (QuadriObjectUtilities.ReferentData item2 in stationEq)
+					{
+						logger.LogWarning("--- Station Equation Data: " + item2.ToString());
+					}
+				}
+				profileView.HorizontalAlignment.StationTable = stationEquationTable;
+			}
+			return profileView;
+		}
+
+		public ISnapIn ImportNDAPI_Arc3P(IProject proj, NDAPI_Arc3P arcNP, string name, uint layerserial, Color color)
+		{
+			Point3D pt = new Point3D(arcNP.StartPoint.X, arcNP.StartPoint.Y, arcNP.StartPoint.Z);
+			Point3D pt2 = new Point3D(arcNP.MiddlePoint.X, arcNP.MiddlePoint.Y, arcNP.MiddlePoint.Z);
+			Point3D pt3 = new Point3D(arcNP.EndPoint.X, arcNP.EndPoint.Y, arcNP.EndPoint.Z);
+			// An undefined centre means the three points are collinear, and no arc is created.
+			Trimble.Vce.Geometry.Arc.GetThreePointArcProperties(ref pt, ref pt2, ref pt3, out var centerPt, out _, out var right, out _, out _);
+			if (centerPt.IsUndefined)
+			{
+				return null;
+			}
+			Point3D arcCenterPoint = centerPt;
+			// The arc's side follows the turning direction the three points give.
+			Side side = ((!right) ? Side.Left : Side.Right);
+			Trimble.Vce.Geometry.PolySeg.Segment.Arc arc = new Trimble.Vce.Geometry.PolySeg.Segment.Arc(pt, arcCenterPoint, pt3, side);
+			// name, layer and color are not applied to the arc.
+			return CreateCadArc(proj, arc);
+		}
+
+		public ISnapIn ImportNDAPI_Breakline(IProject proj, NDAPI_Polyline line, string name, uint layerserial, Color color)
+		{
+			_polySegConverter.NDAPI_Polyline2PolySeg(line, out var ps);
+			Breakline breakline = _tbcAlignmentProvider.CreateBreakline(proj, ps);
+			if (breakline != null)
+			{
+				breakline.Name = name;
+				breakline.Color = color;
+				if (layerserial != 0)
+				{
+					breakline.Layer = layerserial;
+				}
+			}
+			return breakline;
+		}
+
+		public ISnapIn ImportNDAPI_Circle(IProject proj, NDAPI_Circle circle, string name, uint layerserial, Color color)
+		{
+			Point3D cp = new Point3D(circle.Center.X, circle.Center.Y, circle.Center.Z);
+			double radius = circle.Radius;
+			Trimble.Vce.ForeignCad.Circle circle2 = CreateCadCircle(proj, cp, radius);
+			if (circle2 != null)
+			{
+				circle2.Name = name;
+				circle2.Color = color;
+				if (layerserial != 0)
+				{
+					circle2.Layer = layerserial;
+				}
+			}
+			return circle2;
+		}
+
+		/// <summary>
+		/// With breakline set the curve is cast straight to a polyline, which throws for any other
+		/// curve type.
+		/// </summary>
+		public ISnapIn ImportNDAPI_Curve(IProject proj, NDAPI_Curve line, string name, uint layerserial, Color color, bool breakline)
+		{
+			if (breakline)
+			{
+				return ImportNDAPI_Breakline(proj, (NDAPI_Polyline)line, name, layerserial, color);
+			}
+			if (line is NDAPI_DesignCurve line2)
+			{
+				return ImportNDAPI_DesignCurve(proj, line2, name, layerserial, color);
+			}
+			if (line is NDAPI_Polyline line3)
+			{
+				return ImportNDAPI_Polyline(proj, line3, name, layerserial, color);
+			}
+			if (line is NDAPI_LineString line4)
+			{
+				return ImportNDAPI_LineString(proj, line4, name, layerserial, color);
+			}
+			if (line is NDAPI_Circle circle)
+			{
+				return ImportNDAPI_Circle(proj, circle, name, layerserial, color);
+			}
+			// Curve types not listed yield null.
+			return null;
+		}
+
+		public Linestring ImportNDAPI_DesignCurve(IProject proj, NDAPI_DesignCurve line, string name, uint layerserial, Color color)
+		{
+			_polySegConverter.NDAPI_DesignCurve2PolySeg(line, out var ps, out var ps2);
+			Linestring linestring = CreateLinestring(proj, ps, ps2);
+			if (linestring != null)
+			{
+				((AlignmentBase)linestring).Name = name;
+				((AlignmentBase)linestring).Color = color;
+				if (layerserial != 0)
+				{
+					((AlignmentBase)linestring).Layer = layerserial;
+				}
+			}
+			return linestring;
+		}
+
+		public ISnapIn ImportNDAPI_LineString(IProject proj, NDAPI_LineString line, string name, uint layerserial, Color color)
+		{
+			Breakline breakline = null;
+			_polySegConverter.NDAPI_LineString2PolySeg(line, out var ps);
+			breakline = _tbcAlignmentProvider.CreateBreakline(proj, ps);
+			if (breakline != null)
+			{
+				breakline.Name = name;
+				breakline.Color = color;
+				if (layerserial != 0)
+				{
+					breakline.Layer = layerserial;
+				}
+			}
+			return breakline;
+		}
+
+		public Point ImportNDAPI_Point(IProject proj, NDAPI_Point point, string name, uint layerserial, Color color)
+		{
+			Point point2 = null;
+			// Creation runs inside one transaction so the point and its settings are committed
+			// together.
+			using (TransactMethodCall transactMethodCall = new TransactMethodCall(((IProjectInternals)proj).TransactionCollector))
+			{
+				point2 = Point.CreatePoint(proj, name);
+				if (point2 != null)
+				{
+					point2.AddPosition(new Point3D(point.X, point.Y, point.Z));
+					point2.PointID = name;
+					if (layerserial != 0)
+					{
+						point2.Layer = layerserial;
+					}
+				}
+				transactMethodCall.Commit();
+			}
+			return point2;
+		}
+
+		public Linestring ImportNDAPI_Polyline(IProject proj, NDAPI_Polyline line, string name, uint layerserial, Color color)
+		{
+			Linestring linestring = null;
+			PolySeg ps = new PolySeg();
+			_polySegConverter.NDAPI_Polyline2PolySeg(line, out ps);
+			if (ps != null)
+			{
+				linestring = CreateLinestring(proj, ps, null);
+			}
+			if (linestring != null)
+			{
+				((AlignmentBase)linestring).Name = name;
+				((AlignmentBase)linestring).Color = color;
+				if (layerserial != 0)
+				{
+					((AlignmentBase)linestring).Layer = layerserial;
+				}
+			}
+			return linestring;
+		}
+
+		/// <summary>
+		/// Any existing file and its ",lk" companion in the temp folder are deleted first so SaveAs
+		/// can write the path.
+		/// </summary>
+		internal static string SaveAsVce2(IProject proj, string name)
+		{
+			string environmentVariable = Path.GetTempPath();
+			if (environmentVariable == null)
+			{
+				throw new InvalidOperationException("The environment variable 'TEMP' is undefined!");
+			}
+			string path = Path.Combine(environmentVariable, name);
+			if (File.Exists(path))
+			{
+				File.Delete(path);
+			}
+			if (File.Exists(path + ",lk"))
+			{
+				File.Delete(path + ",lk");
+			}
+			TheServer.SaveAs(proj, path, false);
+			return path;
+		}
+
+		internal static Layer GetLayer(IProject proj, string name)
+		{
+			foreach (Layer item in (LayerCollection)proj.GetMemberContainer(MandatoryContainers.Layers))
+			{
+				// Names match case-insensitively; the first match wins.
+				if (string.Compare(item.Name, name, ignoreCase: true) == 0)
+				{
+					return item;
+				}
+			}
+			return null;
+		}
+
+		internal static Layer CreateLayer(IProject proj, string name)
+		{
+			Layer layer = (Layer)((LayerCollection)proj.GetMemberContainer(MandatoryContainers.Layers)).Add(typeof(Layer).GUID);
+			layer.Name = name;
+			return layer;
+		}
+
+		internal static Layer GetOrCreateLayer(IProject proj, string name)
+		{
+			return GetLayer(proj, name) ?? CreateLayer(proj, name);
+		}
+
+		/// <summary>
+		/// A pipe is one bounded surface whose outer and single inner ring are circles with the
+		/// outer radius larger. Outer 0.6 and inner 0.5 give thickness 0.1 and diameter 1.0, the
+		/// inner diameter.
+		/// </summary>
+		public bool ExtrusionSolidIsPipe(NDAPI_ExtrusionSolid es, out double diameter, out double thickness)
+		{
+			diameter = 0.0;
+			thickness = 0.0;
+			if (es.Shells.Count == 1 && es.Shells[0] is NDAPI_BoundedSurface nDAPI_BoundedSurface && nDAPI_BoundedSurface.OuterRing is NDAPI_Circle nDAPI_Circle && nDAPI_BoundedSurface.InnerRings.Count == 1 && nDAPI_BoundedSurface.InnerRings[0] is NDAPI_Circle nDAPI_Circle2 && nDAPI_Circle.Radius > nDAPI_Circle2.Radius)
+			{
+				thickness = nDAPI_Circle.Radius - nDAPI_Circle2.Radius;
+				diameter = 2.0 * nDAPI_Circle2.Radius;
+				return true;
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using System;
+using TBCQuadri.Proxies;
+
+using Novapoint.Service.TaskConnector;
+using Trimble.Vce.Sdk.Interfaces;
+using Trimble.VCE.SNAP_In.ProgressDialog;
+using Trimble.Sdk.FXL;
+using Cyvovo.Novapoint.Service.Feature;
+using Cyvovo.Novapoint.Service.Geometry;
+using Cyvovo.Novapoint.Service.Metadata;
+using Trimble.Vce.Interfaces.Feature;
+using Trimble.Vce.Interfaces.Client;
+
+namespace TBCQuadri.Utilities
+{
+    /// <summary>
+    /// Helpers for building corridors and linking features to their alignments.
+    /// </summary>
+    public interface ICorridorUtilities
+    {
+
+        ITbcCorridorProxy CreateCorridor(IProject project, string name);
+
+        /// <summary>
+        /// Null when the feature has no alignment id.
+        /// </summary>
+        Guid? GetAlignmentId(Novapoint.Service.TaskConnector.Feature feature);
+    }
+}
