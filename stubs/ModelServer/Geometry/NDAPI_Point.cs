@@ -1,0 +1,21 @@
+// Stand-in for the model server's client library: a point of the server's geometry.
+namespace Cyvovo.Novapoint.Service.Geometry
+{
+    public class NDAPI_Point : Geometry
+    {
+        public double X;
+        public double Y;
+        public double Z;
+
+        public NDAPI_Point()
+        {
+        }
+
+        public NDAPI_Point(double x, double y, double z)
+        {
+            X = x;
+            Y = y;
+            Z = z;
+        }
+    }
+}
