@@ -3,11 +3,18 @@ namespace Cyvovo.Novapoint.Service.Geometry
 {
     public class NDAPI_Point : Geometry
     {
+        // The server's marker for a point without elevation.
+        internal const double UndefinedZ = -999999;
+
         public double X;
         public double Y;
         public double Z;
 
         public NDAPI_Point()
+        {
+        }
+
+        public NDAPI_Point(double x, double y) : this(x, y, UndefinedZ)
         {
         }
 
@@ -17,5 +24,7 @@ namespace Cyvovo.Novapoint.Service.Geometry
             Y = y;
             Z = z;
         }
+
+        public bool HasUndifinedZ => Z <= UndefinedZ + 0.5;
     }
 }
