@@ -1,0 +1,4 @@
+namespace Trimble.Quadri.ConnectorCommon.Logging
+{
+    public delegate void LogEventDelegate(string message, LogEntryType level);
+}

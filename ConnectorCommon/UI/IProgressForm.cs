@@ -1,0 +1,8 @@
+namespace Trimble.Quadri.ConnectorCommon.UI
+{
+    public interface IProgressForm
+    {
+        void Show();
+        void Close();
+    }
+}
