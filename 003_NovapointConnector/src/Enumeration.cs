@@ -54,7 +54,8 @@ namespace NovapointConnector
         MULTIPOINT,
         SOLID,
         POINT,
-        EXTRUSION
+        EXTRUSION,
+        REGION
     }
 
     /// <summary>

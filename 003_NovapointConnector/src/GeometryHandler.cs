@@ -6,6 +6,7 @@ using Cyvovo.Novapoint.Service;
 using Cyvovo.Novapoint.Service.Geometry;
 using Teklsol = Tekla.Structures.Solid;
 using Tekla.Structures.Geometry3d;
+using Point = Tekla.Structures.Geometry3d.Point;
 using TeklaModel = Tekla.Structures.Model;
 using Novapoint.Service.TaskConnector;
 using NovapointConnector.StaticHandlers;

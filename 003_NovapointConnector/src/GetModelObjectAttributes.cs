@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Tekla.Structures.Catalogs;
-using Tekla.Structures.Filtering;
 using Tekla.Structures.Model;
 
 

@@ -1,12 +1,9 @@
 using Tekla.Structures.Model;
 using Tekla.Structures.Model.UI;
-using Novapoint.TaskConnector.Logging;
 using System.Xml.Serialization;
 
 using Cyvovo.Novapoint.Service.Geometry;
-using Cyvovo.Novapoint.Service.TaskConnector;
 
-using NovapointConnector.ViewModel;
 
 
 namespace NovapointConnector

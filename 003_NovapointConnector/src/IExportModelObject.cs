@@ -1,5 +1,3 @@
-using Cyvovo.Novapoint.Service.TaskConnector;
-using Novapoint.TaskConnector.Logging;
 
 using Cyvovo.Novapoint.Service.Geometry;
 using Tekla.Structures.Model;

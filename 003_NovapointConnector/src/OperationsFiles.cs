@@ -1,5 +1,6 @@
 using Novapoint.Service.TaskConnector;
 using System;
+using Exception = System.Exception;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;

@@ -1,4 +1,5 @@
 using System;
+using Exception = System.Exception;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -15,7 +16,7 @@ using Tekla.Structures.Datatype;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
 using Tekla.Structures.Model.UI;
-using Cyvovo.Novapoint.Service.TaskType;
+using static Cyvovo.Novapoint.Service.TaskType;
 using TeklaBeam = Tekla.Structures.Model.Beam;
 using TeklaModel = Tekla.Structures.Model.Model;
 using TeklaObject = Tekla.Structures.Model.ModelObject;

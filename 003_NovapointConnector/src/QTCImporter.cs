@@ -1,4 +1,5 @@
 using System;
+using Exception = System.Exception;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
@@ -6,13 +7,13 @@ using System.Linq;
 using System.Text;
 using Novapoint.Service.TaskConnector;
 using NovapointConnector.Class_Feature;
-using NovapointConnector.Misc;
 using Tekla.Structures;
 using Tekla.Structures.Catalogs;
 using Tekla.Structures.Geometry3d;
+using Point = Tekla.Structures.Geometry3d.Point;
 using Tekla.Structures.Model;
 using Tekla.Structures.Model.UI;
-using Cyvovo.Novapoint.NDAPI.DCM_NDAPI;
+using static Cyvovo.Novapoint.NDAPI.DCM_NDAPI;
 using Cyvovo.Novapoint.Service;
 using Cyvovo.Novapoint.Service.Geometry;
 using Color = Tekla.Structures.Model.UI.Color;
@@ -57,7 +58,7 @@ namespace NovapointConnector
         {
             try
             {
-                TaskConnectionManager.GetUnitSystem(ref UnitSystem);
+                TaskConnectionManager.GetUnitSystem(out UnitSystem);
             }
             catch
             {

@@ -1,11 +1,12 @@
 using System;
+using Exception = System.Exception;
 using System.Collections.Generic;
 using System.Linq;
 using Tekla.Structures.Geometry3d;
+using Point = Tekla.Structures.Geometry3d.Point;
 using Tekla.Structures.Model;
 using Cyvovo.Novapoint.Service;
 using Cyvovo.Novapoint.Service.Geometry;
-using Cyvovo.Novapoint.Service.TaskConnector;
 using Novapoint.Service.TaskConnector;
 
 namespace NovapointConnector.Class_Feature

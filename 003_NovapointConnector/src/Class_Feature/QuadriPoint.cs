@@ -1,4 +1,5 @@
 using Tekla.Structures.Geometry3d;
+using Point = Tekla.Structures.Geometry3d.Point;
 
 using Cyvovo.Novapoint.Service;
 using Cyvovo.Novapoint.Service.Geometry;

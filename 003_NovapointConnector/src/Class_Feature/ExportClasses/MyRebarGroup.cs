@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Tekla.Structures.Model;
-using Novapoint.TaskConnector.Logging;
-using Cyvovo.Novapoint.Service.TaskConnector;
 
 using Cyvovo.Novapoint.Service.Geometry;
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Tekla.Structures.Model;
 
-using Cyvovo.Novapoint.Service.TaskConnector;
-using Novapoint.TaskConnector.Logging;
 
 using Cyvovo.Novapoint.Service.Geometry;
 

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using Tekla.Structures.Model;
 
-using Cyvovo.Novapoint.Service.TaskConnector;
-using Novapoint.TaskConnector.Logging;
 
 using Cyvovo.Novapoint.Service.Geometry;
 using System.Xml.Serialization;
 
-using NovapointConnector.ViewModel;
 
 namespace NovapointConnector.Class_Feature.ExportClasses
 {

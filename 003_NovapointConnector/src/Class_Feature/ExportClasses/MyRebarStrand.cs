@@ -1,8 +1,6 @@
-using Novapoint.TaskConnector.Logging;
 using System.Collections.Generic;
 using Tekla.Structures.Model;
 
-using Cyvovo.Novapoint.Service.TaskConnector;
 using Cyvovo.Novapoint.Service.Geometry;
 
 
