@@ -1,15 +1,12 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Collections.Generic;
-using Trimble.Sdk.Interfaces.UI;
-using Trimble.Vce.Concordance;
 using Autofac;
 using Microsoft.Extensions.Logging;
 using Trimble.Sdk;
 using TBCQuadri.Logging;
 using TBCQuadri.Proxies;
 using TBCQuadri.Utilities;
-using Trimble.Vce.ATStringTable;
 using Trimble.Vce.Interfaces;
 using Trimble.Vce.Interfaces.ExternalObject;
 using Autofac.Features.AttributeFilters;

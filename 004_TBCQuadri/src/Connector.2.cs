@@ -12,7 +12,12 @@ public enum FeatureDefinitionMode
 {
     UseExisting = 1,
     UseQuadri = 2,
-    Ignore = 0
+    Ignore = 0,
+    /// <summary>
+    /// The same choice as Ignore: objects are imported without feature definitions and
+    /// attributes.
+    /// </summary>
+    NoAttributes = Ignore
 }
 
 /// <summary>

@@ -21,27 +21,21 @@ using Trimble.Quadri.ConnectorCommon.UI.Models;
 using Trimble.Quadri.ConnectorCommon.UI.Utilities;
 using Trimble.Sdk;
 using Trimble.Sdk.UI;
-using Trimble.Sdk.UI.WindowsUI;
-using Trimble.Sdk.UserInterfaces;
 using Trimble.Vce.Core.Components;
-using Trimble.Vce.Data.Interfaces;
 using Trimble.Vce.Data.VCL;
-using Trimble.Vce.Features.Components;
 using Trimble.Vce.Graphics;
 using Trimble.Vce.Interfaces.Client;
 using Trimble.Vce.Interfaces.Core;
 using Trimble.Vce.Interfaces.SnapIn;
 using Trimble.Vce.Interfaces.Transactions;
 using Trimble.Vce.Quadri;
-using Trimble.Vce.ViewModel;
-using Trimble.Vce.ViewModel.ClientSupport;
 using TBCQuadri.Proxies;
 using TBCQuadri.SelectQuadriFeaturesDialog;
-using TBCQuadri.SelectQuadriTasksDialog;
 using TBCQuadri.Utilities;
 using Cyvovo.Novapoint.NDAPI;
 using Cyvovo.Novapoint.Service;
 using Cyvovo.Novapoint.Service.Geometry;
+using Exception = System.Exception;
 
 namespace TBCQuadri
 {
@@ -235,7 +229,7 @@ namespace TBCQuadri
 
             // The feature definition mode is carried through the dialog so the user's choice
             // persists across pulls.
-            var dialog = new SelectQuadriTasksDialog(root) { FeatureDefinitionMode = _multiGeometryImporter.FeatureDefinitionMode };
+            var dialog = new SelectQuadriTasksDialog.SelectQuadriTasksDialog(root) { FeatureDefinitionMode = _multiGeometryImporter.FeatureDefinitionMode };
             if (dialog.ShowDialog() != true)
                 return false;
 

@@ -4,7 +4,6 @@ using Novapoint.Service.TaskConnector;
 using TBCQuadri.Proxies;
 using TBCQuadri.Utilities;
 using Trimble.Vce.Alignment;
-using Trimble.Vce.Data.FXL;
 using Trimble.Vce.Interfaces.Client;
 
 namespace TBCQuadri

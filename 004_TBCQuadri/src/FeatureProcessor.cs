@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using Trimble.Vce.Concordance;
 using Trimble.Vce.Interfaces;
 using Trimble.Vce.Interfaces.Client;
 using Trimble.Vce.Interfaces.Core;
 using Trimble.Vce.Interfaces.FeatureDefinitions;
 using TBCQuadri.Proxies;
-using Trimble.Sdk.Interfaces;
 using Trimble.Vce.Core.Features;
 
 namespace TBCQuadri

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TBCQuadri.Proxies;
-using Trimble.Sdk.Interfaces;
 using Trimble.Vce.Core.Components;
 using Trimble.Vce.Features.FeatureCoding;
 using Trimble.Vce.Interfaces.Client;
-using Trimble.Vce.Interfaces.Components;
 using Trimble.Vce.Interfaces.FeatureCoding;
 using Trimble.Vce.Interfaces.FeatureDefinitions;
 using Trimble.Vce.Interfaces.SnapIn;
@@ -163,7 +161,7 @@ namespace TBCQuadri
 		/// <param name="project">The project.</param>
 		/// <param name="featureDefinition">The feature definition.</param>
 		/// <param name="rawDataBlock">The raw data block.</param>
-		private static ILayer LinkLayer(IProject project, IFeatureDefinition featureDefinition, IRawDataBlockProxy rawDataBlock = null)
+		internal static ILayer LinkLayer(IProject project, IFeatureDefinition featureDefinition, IRawDataBlockProxy rawDataBlock = null)
 		{
 			var layerCollection = (LayerCollection)project.GetMemberContainer(MandatoryContainers.Layers);
 

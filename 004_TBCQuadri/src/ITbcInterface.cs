@@ -4,27 +4,16 @@ using System.Drawing;
 
 using System.Xml.Serialization;
 using Trimble.Vce.Coordinates;
-using Trimble.Vce.Exceptions;
 using Trimble.Vce.Gem;
-using Trimble.Vce.Types;
 using Trimble.Vce.Utility;
 using Trimble.Vce.Interfaces;
-using Trimble.Vce.Interfaces.Commands;
 using Trimble.Vce.Interfaces.Client;
-using Trimble.Vce.Interfaces.Feature;
 using Trimble.Vce.Interfaces.Point;
 using Trimble.Vce.Interfaces.SnapIn;
-using Trimble.Vce.FeatureDefinitions;
-using Trimble.Sdk.FXL;
-using Cyvovo.Novapoint.Service.Context;
-using Cyvovo.Novapoint.Service.Feature;
 using Cyvovo.Novapoint.Service.Geometry;
 using Trimble.Vce.Data;
-using Trimble.Vce.Data.Shell;
 using Trimble.Vce.Data.Construction.IFC;
-using Trimble.Vce.Data.FXL;
 using Trimble.Vce.Interfaces.BIMInterfaces;
-using Trimble.Vce.Interfaces.Convert3d;
 
 namespace TBCQuadri
 {
@@ -50,7 +39,7 @@ namespace TBCQuadri
         ISnapIn ImportAlignment(IProject proj, Guid alignmentTaskGuid, Novapoint.Service.TaskConnector.Alignment al, uint layerserial, Color color, string tbctype, List<TBCQuadri.Utilities.QuadriObjectUtilities.ReferentData> stationEq, Microsoft.Extensions.Logging.ILogger logger);
         ISnapIn ImportNDAPI_Arc3P(IProject proj, NDAPI_Arc3P arcNP, string name, uint layerserial, Color color);
         ISnapIn ImportNDAPI_Circle(IProject proj, NDAPI_Circle circle, string name, uint layerserial, Color color);
-        ISnapIn ImportNDAPI_Curve(IProject proj, NDAPI_Curve line, string name, uint layerserial, Color color, bool breakline);
+        ISnapIn ImportNDAPI_Curve(IProject proj, NDAPI_Curve line, string name, uint layerserial, Color color, bool breakline = false);
         /// <summary>
         /// Unlike the other imports, this returns the host linestring type itself rather than a
         /// snap-in wrapper.

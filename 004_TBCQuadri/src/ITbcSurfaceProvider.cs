@@ -2,24 +2,17 @@ using System.Collections.Generic;
 
 using System.Xml.Serialization;
 
-using Trimble.Vce.Exceptions;
 using Trimble.Vce.Gem;
-using Trimble.Vce.Types;
 
 using Trimble.Vce.Interfaces;
 using Trimble.Vce.Interfaces.SnapIn;
 
 using Trimble.Vce.Data;
-using Trimble.Vce.Data.Shell;
-using Trimble.Vce.Interfaces.Convert3d;
 using Cyvovo.Novapoint.Service.Geometry;
 using Trimble.Vce.Interfaces.Client;
-using Trimble.Vce.Gem.Representations;
-using Trimble.Vce.Gem.Triangles;
 using System.Drawing;
 using Trimble.Vce.Coordinates;
 using log4net.Filter;
-using Trimble.Vce.Debugging;
 
 namespace TBCQuadri
 {

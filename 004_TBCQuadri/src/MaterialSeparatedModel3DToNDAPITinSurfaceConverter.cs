@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Trimble.Quadri.ConnectorCommon;
-using Trimble.Quadri.ConnectorCommon.Model3D;
 using Trimble.Vce.Gem;
 using Trimble.Vce.Geometry;
 using Cyvovo.Novapoint.Service.Geometry;

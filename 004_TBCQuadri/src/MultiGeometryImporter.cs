@@ -8,13 +8,9 @@ using System.Linq;
 using System.Threading;
 using Trimble.Quadri.ConnectorCommon.Quadri;
 using Trimble.Quadri.ConnectorCommon.UI.Models;
-using Trimble.Sdk.Interfaces.FeatureDefinition;
-using Trimble.Quadri.ConnectorCommon.UI.Dialogs;
 using Cyvovo.Novapoint.Service.Geometry;
-using TBCQuadri.Configuration;
 using TBCQuadri.Proxies;
 using TBCQuadri.Utilities;
-using Trimble.Sdk.Coordinates;
 using Trimble.Vce.Alignment.Linestring;
 using Trimble.Vce.Alignment.RoadIntersection;
 using Trimble.Vce.Core;
@@ -29,8 +25,8 @@ using Trimble.Vce.Interfaces.Core;
 using Trimble.Vce.Interfaces.FeatureDefinitions;
 using Trimble.Vce.Interfaces.SnapIn;
 using Trimble.Vce.Quadri;
-using Trimble.Vce.ViewModel;
 using Attribute = Novapoint.Service.TaskConnector.Attribute;
+using Exception = System.Exception;
 
 namespace TBCQuadri
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Trimble.Sdk.UI;
-using Trimble.Vce.ATStringTable;
 using Trimble.Vce.Interfaces.ExternalObject;
-using Trimble.Vce.Interfaces.UI;
 
 namespace TBCQuadri
 {

@@ -14,12 +14,12 @@ using Trimble.Vce.Geometry.PolySeg;
 using Trimble.Vce.Interfaces;
 using Trimble.Vce.Interfaces.Client;
 using Trimble.Vce.Interfaces.SnapIn;
-using Trimble.Vce.Utilities.Extensions;
 using Cyvovo.Novapoint.Service.Geometry;
 using TaskType = Cyvovo.Novapoint.Service.TaskType;
 using VerticalAlignmentElement = Cyvovo.Novapoint.Service.VerticalAlignmentElement;
 using VerticalAlignmentPIElement = Cyvovo.Novapoint.Service.VerticalAlignmentPIElement;
 using TBCQuadri.Proxies;
+using Exception = System.Exception;
 
 namespace TBCQuadri
 {

@@ -1,9 +1,7 @@
 using System.Runtime.InteropServices;
 using Trimble.Sdk.UI;
 using Trimble.Vce.Interfaces;
-using TBCQuadri.Commands;
 using Trimble.Vce.License;
-using TBCQuadri.Data.Language;
 
 namespace TBCQuadri
 {

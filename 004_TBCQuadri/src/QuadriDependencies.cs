@@ -22,7 +22,7 @@ namespace TBCQuadri
                     {
                         var concreteDependencies = new ConcreteDependencies();
                         var builder = new ContainerBuilder();
-                        concreteDependencies.Inject(builder);
+                        concreteDependencies.Inject(builder, null);
 
                         foreach (var kv in additionalDependencies)
                         {

@@ -1,5 +1,4 @@
 using Autofac.Features.AttributeFilters;
-using DCM_NDAPI_C;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections;
@@ -9,34 +8,21 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using Trimble.Quadri.ConnectorCommon.Errors;
-using Trimble.Quadri.ConnectorCommon.Extensions;
 using Trimble.Quadri.ConnectorCommon.Quadri;
 using Trimble.Quadri.ConnectorCommon.UI.Models;
-using Trimble.Sdk.Geometry.IO;
 using Trimble.Vce.Core.Components;
-using Trimble.Vce.Data.FXL.Geometry;
 using Trimble.Vce.Data.VCL;
-using Trimble.Vce.Data.VCL.Serializer;
-using Trimble.Vce.FeatureDefinitions;
 using Trimble.Vce.ForeignCad;
 using Trimble.Vce.Geometry;
-using Trimble.Vce.Heightmaps;
 using Trimble.Vce.Interfaces;
 using Trimble.Vce.Interfaces.BIMInterfaces;
 using Trimble.Vce.Interfaces.Client;
-using Trimble.Vce.Interfaces.Model;
 using Trimble.Vce.Interfaces.Point;
 using Trimble.Vce.Interfaces.SnapIn;
-using Trimble.Vce.LandXML;
 using Trimble.Vce.Triangulation;
 using Trimble.Vce.Utility;
-using Trimble.Vce.ViewModel;
-using Cyvovo.Novapoint.NDAPI.DCM_NDAPI;
+using static Cyvovo.Novapoint.NDAPI.DCM_NDAPI;
 using Cyvovo.Novapoint.Service.Geometry;
-using Cyvovo.Novapoint.Service.Geometry.IO;
-using Cyvovo.Novapoint.Service.Styling;
-using Cyvovo.Novapoint.UI.Utilities.Utilities;
 
 namespace TBCQuadri
 {

@@ -3,9 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using Trimble.Vce.Core.Layers;
-
-using ColorUtilities = TBCQuadri.Utilities.ColorUtilities;
 
 namespace TBCQuadri
 {
@@ -193,6 +190,32 @@ namespace TBCQuadri
 
   internal class FxlAndFeatureDefinitionHelper
   {
+    /// <summary>
+    /// Brings the layers of the project's feature definition library in before the layer
+    /// mapping: every definition without a layer gets the layer of its own name, found or
+    /// created. A project without a library is left as it is.
+    /// </summary>
+    public static void Fxl(ILogger logger, Trimble.Vce.Interfaces.Client.IProject project)
+    {
+      var featureSettings = (Trimble.Vce.Core.Features.FeatureSettings)((Trimble.Vce.Interfaces.Core.IProjectInternals)project).Concordance[18u];
+      if (featureSettings.FeatureDefinitionBlock == null)
+      {
+        return;
+      }
+
+      var linked = 0;
+      foreach (var featureDefinition in featureSettings.FeatureDefinitionBlock.FeatureDefinitions)
+      {
+        if (featureDefinition.Layer == 0 && !string.IsNullOrEmpty(featureDefinition.Name))
+        {
+          FeatureProcessorUtilities.LinkLayer(project, featureDefinition);
+          linked++;
+        }
+      }
+
+      logger.LogInformation($"Feature definition library: {linked} definitions linked to layers");
+    }
+
     /// <summary>
     /// Returns null when the code is empty, the snap-in type is unsupported, or creation throws.
     /// Exceptions are logged and swallowed, never rethrown.

@@ -27,9 +27,9 @@ namespace TBCQuadri
 				Trimble.Vce.Interfaces.Client.IProject assumedProject = _clientSupport.InputSettings.AssumedProject;
 				// The version number check is switched off before contacting the server.
 				QuadriVersion.DisableVersionNumberCheck();
-				// Received alignments are created as linestrings rather than alignments with
-				// profiles.
-				_connector.PullFromQuadri(assumedProject, createAlignmentsAsLinestrings: true);
+				// PullFromQuadri does not read this flag: the kind of object made for an alignment
+				// follows the feature's "TBC Type".
+				_connector.PullFromQuadri(assumedProject, getIllustrationObjects: true);
 			}
 			catch (Exception e)
 			{

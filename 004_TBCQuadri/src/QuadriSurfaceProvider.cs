@@ -6,20 +6,14 @@ using Novapoint.Service.TaskConnector;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using Trimble.Quadri.ConnectorCommon.Model3D;
 using Trimble.Quadri.ConnectorCommon.Quadri;
 using Trimble.Quadri.ConnectorCommon.UI;
 using Trimble.Quadri.ConnectorCommon.UI.Models;
 using Trimble.Vce.Corridor;
-using Trimble.Vce.CorridorBasic.Model;
 using Trimble.Vce.Gem;
 using Trimble.Vce.Geometry;
-using Trimble.Vce.Interfaces.Alignment;
 using Trimble.Vce.Interfaces.Client;
-using Trimble.Vce.Interfaces.Corridor;
-using Trimble.Vce.Interfaces.Feature;
 using Trimble.Vce.Interfaces.SnapIn;
-using Trimble.Vce.Surfaces;
 using Cyvovo.Novapoint.Service.Geometry;
 
 namespace TBCQuadri

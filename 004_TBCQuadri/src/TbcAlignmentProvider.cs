@@ -4,6 +4,13 @@ using Autofac.Features.AttributeFilters;
 using Microsoft.Extensions.Logging;
 using Novapoint.Service.TaskConnector;
 using Cyvovo.Novapoint.Service;
+using Trimble.Vce.Alignment;
+using Trimble.Vce.Core.Components;
+using Trimble.Vce.Data.Construction;
+using Trimble.Vce.Geometry;
+using Trimble.Vce.Geometry.PolySeg;
+using Trimble.Vce.Interfaces.Client;
+using Exception = System.Exception;
 
 namespace TBCQuadri
 {
@@ -20,6 +27,38 @@ namespace TBCQuadri
 		{
 			_logger = logger;
 			_quadriVersion = quadriVersion;
+		}
+
+		/// <summary>
+		/// Adds a breakline along the polyseg to the project; a null polyseg gives no breakline.
+		/// </summary>
+		public Breakline CreateBreakline(IProject proj, PolySeg hps)
+		{
+			if (hps == null)
+			{
+				return null;
+			}
+			return ((Project)proj).Add(new Breakline(hps));
+		}
+
+		/// <summary>
+		/// The profile runs through the PI points (station, elevation). With containsParabola its
+		/// vertical curves are parabolas, otherwise circular arcs, each with the radius given for
+		/// its PI.
+		/// </summary>
+		public ProfileView CreateAlignment(IProject proj, PolySeg hps, List<Point3D> PIlist, List<double> radiuslist, bool containsParabola)
+		{
+			PolySeg vps = containsParabola ? AlignmentPolysegHelpers.CreateVerticalParabolasPoly(PIlist, radiuslist) : AlignmentPolysegHelpers.CreateVerticalArcsPoly(PIlist, radiuslist);
+			return CreateAlignment(proj, hps, vps);
+		}
+
+		/// <summary>
+		/// Adds an alignment with the plan polyseg and the profile (station, elevation) to the
+		/// project.
+		/// </summary>
+		public ProfileView CreateAlignment(IProject proj, PolySeg hps, PolySeg vps)
+		{
+			return ((Project)proj).Add(new ProfileView(hps, vps));
 		}
 
 		public bool GetAlignmentGeometry(Guid alignmentTaskGuid, Alignment al, out List<HorizontalAlignmentElement> hor, out List<VerticalAlignmentElement> ver, out List<VerticalAlignmentPIElement> verPI, out string name)

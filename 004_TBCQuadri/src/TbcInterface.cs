@@ -15,13 +15,13 @@ using Trimble.Vce.Coordinates;
 using Trimble.Vce.Data.Construction;
 using Trimble.Vce.Geometry;
 using Trimble.Vce.Geometry.PolySeg;
-using Trimble.Vce.Geometry.RoadDesign;
 using Trimble.Vce.Interfaces.Client;
 using Trimble.Vce.Interfaces.Core;
 using Trimble.Vce.Interfaces.SnapIn;
 using Cyvovo.Novapoint.Service;
 using Cyvovo.Novapoint.Service.Geometry;
 using Point = Trimble.Vce.Coordinates.Point;
+using Exception = System.Exception;
 
 namespace TBCQuadri
 {

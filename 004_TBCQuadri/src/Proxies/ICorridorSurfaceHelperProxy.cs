@@ -1,5 +1,3 @@
-using Trimble.VCL;
-
 namespace TBCQuadri.Proxies
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Trimble.Sdk.Client;
 using Trimble.Vce.Interfaces.SnapIn;
 using Trimble.Vce.Interfaces.Point;
 using Trimble.Vce.Gem;
@@ -8,9 +7,7 @@ using Trimble.Vce;
 using Trimble.Vce.Utility;
 using Trimble.Vce.Data;
 using Trimble.Vce.Data.Construction.IFC;
-using Trimble.Vce.Data.Shell;
 using Trimble.Vce.Interfaces.BIMInterfaces;
-using Trimble.Vce.Interfaces.Mesh;
 
 namespace TBCQuadri.Proxies
 {

@@ -1,12 +1,8 @@
-using Trimble.Vce.Exceptions;
 using Trimble.Vce.Gem;
-using Trimble.Vce.Types;
 
 using Trimble.Vce.Interfaces;
 using Trimble.Vce.Interfaces.SnapIn;
 
-using Trimble.Vce.Data.Shell;
-using Trimble.Vce.Interfaces.Convert3d;
 
 namespace TBCQuadri.Proxies
 {

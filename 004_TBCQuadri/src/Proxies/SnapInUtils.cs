@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Trimble.Vce.Data;
 using Trimble.Vce.Data.Construction.IFC.DataRecords;
 using Trimble.Vce.Data.Construction.IFC;
 using Trimble.Vce.Data.Construction.Materials;
@@ -13,7 +14,6 @@ using Trimble.Vce.Interfaces.BIMInterfaces;
 using Trimble.Vce.Interfaces.Point;
 using Trimble.Vce.Interfaces.SnapIn;
 using Trimble.Vce.Utility;
-using Point = Trimble.Vce.Interfaces.Point.Point;
 
 namespace TBCQuadri.Proxies
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using Trimble.Quadri.ConnectorCommon.UI;
 
 namespace TBCQuadri.SelectQuadriTasksDialog
 {

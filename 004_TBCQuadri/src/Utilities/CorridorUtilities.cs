@@ -1,17 +1,13 @@
+using System;
 using TBCQuadri.Proxies;
-using Trimble.Vce.BimLib.TBC;
 using Trimble.Vce.Interfaces.Client;
-using Trimble.Vce.RoadLib;
 using Trimble.Vce.Geometry;
 using Trimble.Vce.Gem;
-using Trimble.Vce.RoadLib.UI;
 using Trimble.Vce.Data.Construction;
 using Trimble.Vce.Interfaces.SnapIn;
 using Cyvovo.Novapoint.Service.Geometry;
-using Trimble.Vce.BimLib.Constants;
-using Trimble.Vce.RoadLib.Dynamo;
-using Trimble.Vce.Data.FXL;
-using Trimble.Vce.BIMLib.Type;
+using Cyvovo.Novapoint.NDAPI;
+using Cyvovo.Novapoint.Service;
 
 namespace TBCQuadri.Utilities
 {
@@ -36,6 +32,24 @@ namespace TBCQuadri.Utilities
       tbcCorridorProxy.Name = name;
       _corridorSurfaceHelper.CreateCorridorSurface(project, tbcCorridorProxy);
       return tbcCorridorProxy;
+    }
+
+    /// <summary>
+    /// The alignment of a feature is the task that owns it, found the same way as for the
+    /// alignments on receive, since corridors are cached by that task's GUID.
+    /// </summary>
+    public Guid? GetAlignmentId(Novapoint.Service.TaskConnector.Feature feature)
+    {
+      // A feature without an id belongs to no task.
+      if (feature.Id == 0)
+      {
+        return null;
+      }
+
+      var task = new TaskType(TaskType.TaskType_Type.ED_TASK);
+      DCM_NDAPI.Instance.GetTaskWithObjectIdAsResult(feature.Id, ref task);
+      // An ID of 0 means that no task owns the feature.
+      return task.ID != 0 ? task.GUID : null;
     }
   }
 }

@@ -2,13 +2,7 @@ using System;
 using TBCQuadri.Proxies;
 
 using Novapoint.Service.TaskConnector;
-using Trimble.Vce.Sdk.Interfaces;
-using Trimble.VCE.SNAP_In.ProgressDialog;
-using Trimble.Sdk.FXL;
-using Cyvovo.Novapoint.Service.Feature;
 using Cyvovo.Novapoint.Service.Geometry;
-using Cyvovo.Novapoint.Service.Metadata;
-using Trimble.Vce.Interfaces.Feature;
 using Trimble.Vce.Interfaces.Client;
 
 namespace TBCQuadri.Utilities

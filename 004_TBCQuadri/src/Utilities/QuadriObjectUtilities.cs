@@ -4,17 +4,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
-using Trimble.Vce.BimLib.Constants;
-using Trimble.Vce.BimLib.TBC;
-using Trimble.Vce.BIMLib.Type;
-using Trimble.Vce.Client.BimLib;
-using Trimble.Vce.Client.BimLib.MemberManagement;
 using Trimble.Vce.Data;
 using Trimble.Vce.Data.Construction;
 using Trimble.Vce.Data.Construction.IFC;
 using Trimble.Vce.Data.Construction.IFC.DataRecords;
-using Trimble.Vce.Data.FXL;
-using Trimble.Vce.Geometry.NurbsAlignment;
 using Trimble.Vce.Geometry.PolySeg;
 using Trimble.Vce.ForeignCad;
 using Trimble.Vce.Gem;
@@ -115,12 +108,12 @@ namespace TBCQuadri.Utilities
     }
 
     /// <summary>
-    /// Reads the "StationBack" key. Only the exact texts False, FALSE and false give false; a
+    /// Reads the "Increasing" key. Only the exact texts False, FALSE and false give false; a
     /// missing or any other value gives true.
     /// </summary>
     public static bool GetReferentIncreasing(Feature feature)
     {
-      switch (feature.Attributes?.Find((Predicate<KeyValuePair<string, string>>) (x => x.Key == "StationBack")).Value)
+      switch (feature.Attributes?.Find((Predicate<KeyValuePair<string, string>>) (x => x.Key == "Increasing")).Value)
       {
         case "False":
         case "FALSE":
