@@ -7,7 +7,7 @@ namespace OpenRoadsQuadri
     using OpenRoads.Proxies;
     using Persistence;
     using Quadri;
-    using Brimeto.Quadri.ConnectorCommon.Logging;
+    using Trimble.Quadri.ConnectorCommon.Logging;
     using UI;
     using Utilities;
     using Utilities.Proxies;
@@ -26,25 +26,25 @@ namespace OpenRoadsQuadri
             // Shared connector UI registrations go in first. Autofac lets the last registration
             // for a service win, so a later line below that names the same service replaces the
             // shared one.
-            foreach (var list in new Brimeto.Quadri.ConnectorCommon.UI.Dependencies().List)
+            foreach (var list in new Trimble.Quadri.ConnectorCommon.UI.Dependencies().List)
             {
                 switch (list.Registration)
                 {
                     // "Singleton" is mapped to one instance per lifetime scope, not
                     // SingleInstance. Resolving from a child scope would give that scope its own
                     // copy.
-                    case Brimeto.Quadri.ConnectorCommon.UI.RegistrationType.Singleton:
+                    case Trimble.Quadri.ConnectorCommon.UI.RegistrationType.Singleton:
                         builder.RegisterType(list.Implementation).As(list.Service)
                             .InstancePerLifetimeScope();
                         break;
-                    case Brimeto.Quadri.ConnectorCommon.UI.RegistrationType.Transient:
+                    case Trimble.Quadri.ConnectorCommon.UI.RegistrationType.Transient:
                         builder.RegisterType(list.Implementation).As(list.Service)
                             .InstancePerDependency();
                         break;
                     // The instance is built here, once, while the container is being configured,
                     // so the implementation needs a public parameterless constructor and gets no
                     // injected dependencies.
-                    case Brimeto.Quadri.ConnectorCommon.UI.RegistrationType.Instance:
+                    case Trimble.Quadri.ConnectorCommon.UI.RegistrationType.Instance:
                         builder.RegisterInstance(System.Activator.CreateInstance(list.Implementation))
                             .As(list.Service).SingleInstance();
                         break;

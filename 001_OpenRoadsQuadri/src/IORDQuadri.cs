@@ -1,4 +1,4 @@
-using Bentley.MstnPlatformNET.AddIn;
+using static Bentley.MstnPlatformNET.AddIn;
 
 namespace OpenRoadsQuadri
 {

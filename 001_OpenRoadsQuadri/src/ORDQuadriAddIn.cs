@@ -5,13 +5,12 @@ namespace OpenRoadsQuadri
     using Autofac;
     using Bentley.MstnPlatformNET;
     using System.Diagnostics.CodeAnalysis;
-    using Brimeto.Quadri.ConnectorCommon.Logging;
+    using Trimble.Quadri.ConnectorCommon.Logging;
     using Logging;
     using Quadri;
     using UI;
     using Properties;
     using Bentley.DgnPlatformNET;
-    using Bentley.MstnPlatformNET.InteropServices;
     using OpenRoads.Proxies;
     using TaskConnectorException = Novapoint.Service.TaskConnector.Exception;
     using ErrorCode = Novapoint.Service.TaskConnector.ErrorCode;

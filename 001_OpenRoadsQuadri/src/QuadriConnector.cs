@@ -26,6 +26,7 @@ using Trimble.Quadri.ConnectorCommon.UI.Utilities;
 using Cyvovo.Novapoint.NDAPI;
 using Cyvovo.Novapoint.Service;
 using UnitSystem = Bentley.CifNET.Formatting.UnitSystem;
+using Session = Novapoint.Service.TaskConnector.Session;
 
 namespace OpenRoadsQuadri
 {
@@ -617,7 +618,7 @@ namespace OpenRoadsQuadri
             {
                 session.Abort();
                 _logger.Log("Exception in Export: " + e.Message, LogEntryType.Warning, e);
-                _messageBox.Show(ORDResources.UnknownError);
+                _messageBox.Show(string.Format(ORDResources.UnknownError, JsonLayout.ProcessSessionId));
                 throw;
             }
         }
@@ -693,7 +694,7 @@ namespace OpenRoadsQuadri
             {
                 session.Abort();
                 _logger.Log("Exception in Export: " + e.Message, LogEntryType.Warning, e);
-                _messageBox.Show(ORDResources.UnknownError);
+                _messageBox.Show(string.Format(ORDResources.UnknownError, JsonLayout.ProcessSessionId));
                 throw;
             }
 

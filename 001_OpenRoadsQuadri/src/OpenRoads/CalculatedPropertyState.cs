@@ -1,13 +1,13 @@
-namespace OpenRoadsQuadri.OpenRoads
+namespace OpenRoadsQuadri
 {
     /// <summary>
     /// Tracks a lazily computed property; DoNotCalculate means it is never attempted.
     /// </summary>
     internal enum CalculatedPropertyState
     {
-        NotCalculatedYet,
-        Calculated,
-        FailedToCalculate,
-        DoNotCalculate
+        NotCalculatedYet = 0,
+        Calculated = 2,
+        FailedToCalculate = 3,
+        DoNotCalculate = 1
     }
 }

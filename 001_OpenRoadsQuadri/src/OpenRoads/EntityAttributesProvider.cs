@@ -5,7 +5,7 @@ using System.Linq;
 using Bentley.DgnPlatformNET;
 using Bentley.DgnPlatformNET.DgnEC;
 using Bentley.ECObjects.Instance;
-using Brimeto.Quadri.ConnectorCommon.Logging;
+using Trimble.Quadri.ConnectorCommon.Logging;
 using OpenRoadsQuadri.Entities.Export;
 using OpenRoadsQuadri.Utilities;
 using OpenRoadsQuadri.OpenRoads.Proxies;
@@ -309,7 +309,7 @@ namespace OpenRoadsQuadri.OpenRoads
                 // otherwise the stored primitive value is read as it stands.
                 if (propertyValue is IECCalculatedPropertyValueProxy calculatedPropertyValue && evaluateECExpressions)
                 {
-                    if (calculatedPropertyValue.State == CalculationState.NeedsRecalc)
+                    if (calculatedPropertyValue.State == CalculatedPropertyState.NotCalculatedYet)
                         calculatedPropertyValue.Calculate();
 
                     calculatedPropertyValue.ShouldCalculatePropertyValue = evaluateECExpressions;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Bentley.DgnPlatformNET;
 using OpenRoadsQuadri.OpenRoads.Proxies;
-using Brimeto.Quadri.ConnectorCommon.Logging;
+using Trimble.Quadri.ConnectorCommon.Logging;
 using Cyvovo.Novapoint.Service.Geometry;
 
 namespace OpenRoadsQuadri.OpenRoads

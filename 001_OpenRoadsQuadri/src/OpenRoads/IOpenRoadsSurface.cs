@@ -4,7 +4,6 @@ using OpenRoadsQuadri.Entities;
 using OpenRoadsQuadri.Entities.Export;
 using OpenRoadsQuadri.OpenRoads.Proxies;
 using OpenRoadsQuadri.Persistence;
-using OpenRoadsQuadri.Persistence.Repositories;
 using Cyvovo.Novapoint.Service.Geometry;
 
 namespace OpenRoadsQuadri.OpenRoads

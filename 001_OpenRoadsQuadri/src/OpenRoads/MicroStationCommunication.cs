@@ -1,4 +1,5 @@
 using System;
+using Exception = System.Exception;
 using System.Collections.Generic;
 using System.Linq;
 using Bentley.GeometryNET;
@@ -9,11 +10,9 @@ using OpenRoadsQuadri.Entities;
 using OpenRoadsQuadri.Entities.Export;
 using Trimble.Quadri.ConnectorCommon.Logging;
 using Trimble.Quadri.ConnectorCommon.Quadri;
-using Trimble.Quadri.ConnectorCommon.UI;
 using Trimble.Quadri.ConnectorCommon.UI.Models;
 using OpenRoadsQuadri.OpenRoads.Proxies;
 using OpenRoadsQuadri.Utilities;
-using OpenRoadsQuadri.Utility;
 using Cyvovo.Novapoint.Service.Geometry;
 using static OpenRoadsQuadri.Utilities.OpenRoadsUtilities;
 

@@ -21,18 +21,18 @@ namespace OpenRoadsQuadri.OpenRoads
                 // Quadri
                 case "EnableSendAndReceive":
                     {
-                        string[] names = { "Quadri" };
-                        return new NamedExpression(name, "", "Quadri.EnableSendAndReceive()", new StringCollection(names));
+                        var names = new StringCollection { "Quadri" };
+                        return new NamedExpression(name, "", "Quadri.EnableSendAndReceive()", names);
                     }
                 case "ConversionRuleThreadRunning":
                     {
-                        string[] names = { "Quadri" };
-                        return new NamedExpression(name, "", "Quadri.ConversionRuleThreadRunning()", new StringCollection(names));
+                        var names = new StringCollection { "Quadri" };
+                        return new NamedExpression(name, "", "Quadri.ConversionRuleThreadRunning()", names);
                     }
                 case "ShowTransferAttachments":
                     {
-                        string[] names = { "Quadri" };
-                        return new NamedExpression(name, "", "Quadri.ShowTransferAttachments()", new StringCollection(names));
+                        var names = new StringCollection { "Quadri" };
+                        return new NamedExpression(name, "", "Quadri.ShowTransferAttachments()", names);
                     }
             }
             // Unknown names yield null, meaning this provider does not define that condition.

@@ -10,11 +10,11 @@ using OpenRoadsQuadri.Entities.Export;
 using OpenRoadsQuadri.OpenRoads.Proxies;
 using OpenRoadsQuadri.Quadri;
 using OpenRoadsQuadri.Utilities;
-using OpenRoadsQuadri.Utility.Colloquiums.Entities;
 using Trimble.Quadri.ConnectorCommon.Logging;
 using Trimble.Quadri.ConnectorCommon.Quadri;
 using Cyvovo.Novapoint.Service;
 using Cyvovo.Novapoint.Service.Geometry;
+using GeometryHelper = OpenRoadsQuadri.Utilities.GeometryHelper;
 
 namespace OpenRoadsQuadri.OpenRoads
 {

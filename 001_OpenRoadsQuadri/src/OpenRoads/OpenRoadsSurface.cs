@@ -6,10 +6,9 @@ using System.Linq;
 using Bentley.DgnPlatformNET;
 using Bentley.GeometryNET;
 using OpenRoadsQuadri.Entities.Export;
-using OpenRoadsQuadri.License;
 using OpenRoadsQuadri.OpenRoads.Proxies;
 using OpenRoadsQuadri.Utilities;
-using Brimeto.Quadri.ConnectorCommon.Logging;
+using Trimble.Quadri.ConnectorCommon.Logging;
 using Cyvovo.Novapoint.Service.Geometry;
 
 namespace OpenRoadsQuadri.OpenRoads

@@ -1,6 +1,5 @@
 using OpenRoadsQuadri.Elements;
 using OpenRoadsQuadri.OpenRoads.Proxies;
-using OpenRoadsQuadri.Utility;
 
 namespace OpenRoadsQuadri.Persistence
 {
@@ -50,13 +49,13 @@ namespace OpenRoadsQuadri.Persistence
         /// Loads the user selection from a given task
         /// </summary>
         /// <param name="task">The task</param>
-        void Load(Brimeto.Quadri.ConnectorCommon.Quadri.IQuadriTask task);
+        void Load(Trimble.Quadri.ConnectorCommon.Quadri.IQuadriTask task);
 
         /// <summary>
         /// Saves the current selection to the given task
         /// </summary>
         /// <param name="task">The task</param>
-        void Save(Brimeto.Quadri.ConnectorCommon.Quadri.IQuadriTask task);
+        void Save(Trimble.Quadri.ConnectorCommon.Quadri.IQuadriTask task);
 
         /// <summary>
         /// Marks an item as selected

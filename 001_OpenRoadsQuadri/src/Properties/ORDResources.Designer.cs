@@ -48,7 +48,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Active model can not be identified. Make sure that the specified model has DTM features assigned..
+        ///   Looks up a localized string similar to Active model: {0}.
         /// </summary>
         internal static string ActiveModelFormat {
             get {
@@ -120,7 +120,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to QuadriNoVA or QuadriNoWIN is not running..
+        ///   Looks up a localized string similar to Quadri is not running..
         /// </summary>
         internal static string QuadriNotRunning {
             get {
@@ -138,7 +138,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Task already exists. Do you want to continue?.
+        ///   Looks up a localized string similar to Task {0} already exists..
         /// </summary>
         internal static string TaskAlreadyExists {
             get {
@@ -156,7 +156,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You are about to clear all task data in current model from QuadriNoVA.
+        ///   Looks up a localized string similar to You are about to clear all data of task {0} in current model from Quadri.
         ///
         ///Do you want to continue?.
         /// </summary>
@@ -167,7 +167,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Task deleted..
+        ///   Looks up a localized string similar to Task {0} deleted..
         /// </summary>
         internal static string TaskDeleted {
             get {
@@ -203,7 +203,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You are about to delete all task data for this task with the associated successor tasks in current model from QuadriNoVA.
+        ///   Looks up a localized string similar to You are about to delete all task data for this task with the associated successor tasks in current model from Quadri.
         ///
         ///Do you want to continue?.
         /// </summary>
@@ -214,9 +214,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to There are successor tasks to this task.
-        ///
-        ///Do you want to continue?.
+        ///   Looks up a localized string similar to There are successor tasks to this task: {0}.
         /// </summary>
         internal static string TaskWithSuccessors {
             get {
@@ -252,7 +250,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unknown error..
+        ///   Looks up a localized string similar to Unknown error. Session id: {0}.
         /// </summary>
         internal static string UnknownError {
             get {
@@ -261,7 +259,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unknown error. Code: .
+        ///   Looks up a localized string similar to Unknown error. Session id: {0}. Code: {1}.
         /// </summary>
         internal static string UnknownErrorWithCode {
             get {

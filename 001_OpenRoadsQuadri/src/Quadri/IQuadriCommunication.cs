@@ -1,9 +1,8 @@
 using OpenRoadsQuadri.Entities.Import;
 using OpenRoadsQuadri.OpenRoads;
 using OpenRoadsQuadri.Quadri;
-using OpenRoadsQuadri.Utility.Export;
-using Brimeto.Quadri.ConnectorCommon.Quadri;
-using Brimeto.Quadri.ConnectorCommon.UI;
+using Trimble.Quadri.ConnectorCommon.Quadri;
+using Trimble.Quadri.ConnectorCommon.UI;
 
 namespace OpenRoadsQuadri.Quadri
 {

@@ -7,6 +7,7 @@ using OpenRoadsQuadri.Entities.Import;
 using OpenRoadsQuadri.OpenRoads;
 using OpenRoadsQuadri.Utilities;
 using System;
+using Exception = System.Exception;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
@@ -27,7 +28,7 @@ namespace OpenRoadsQuadri.Quadri
         private const double VerticalAlignmentRadiusThresholdMeters = 1e-2;
         private const double VerticalAlignmentGapToleranceMeters = 1e-4;
 
-        private readonly Brimeto.Quadri.ConnectorCommon.Logging.ILogger _logger;
+        private readonly Trimble.Quadri.ConnectorCommon.Logging.ILogger _logger;
 
         private readonly Type _alignmentEdit = null;
         private readonly Type _profileEdit = null;
@@ -37,7 +38,7 @@ namespace OpenRoadsQuadri.Quadri
 
         private readonly bool _createPoint = false;
 
-        public QuadriAlignment(Brimeto.Quadri.ConnectorCommon.Logging.ILogger logger, Conversion conversion, IOpenRoadsCommunication openRoadsCommunication)
+        public QuadriAlignment(Trimble.Quadri.ConnectorCommon.Logging.ILogger logger, Conversion conversion, IOpenRoadsCommunication openRoadsCommunication)
         {
             _logger = logger;
             _conversion = conversion;
@@ -423,7 +424,7 @@ namespace OpenRoadsQuadri.Quadri
             // Skip curves without horizontal alignments segments
             if (!curve.HorizontalSegments.Any())
             {
-                _logger.Log($"Skipping design curve \"{name}\" because it does not contain any horizontal alignment segments.", Brimeto.Quadri.ConnectorCommon.Logging.LogEntryType.Warning, null);
+                _logger.Log($"Skipping design curve \"{name}\" because it does not contain any horizontal alignment segments.", Trimble.Quadri.ConnectorCommon.Logging.LogEntryType.Warning, null);
                 // The warning is logged and then an exception is thrown, so the caller gets no
                 // import object for this curve.
                 throw new Exception("No horizontal alignment segments.");
@@ -533,7 +534,7 @@ namespace OpenRoadsQuadri.Quadri
             return profileElements;
         }
 
-        private bool GetAlignmentGeometry(Brimeto.Quadri.ConnectorCommon.Quadri.IQuadriTask task, out List<HorizontalAlignmentElement> hor, out List<VerticalAlignmentElement> ver, out List<VerticalAlignmentPIElement> verPI, out string name, Version mainAppVersion)
+        private bool GetAlignmentGeometry(Trimble.Quadri.ConnectorCommon.Quadri.IQuadriTask task, out List<HorizontalAlignmentElement> hor, out List<VerticalAlignmentElement> ver, out List<VerticalAlignmentPIElement> verPI, out string name, Version mainAppVersion)
         {
             // initialize out, since there may be multiple returns inside the function.
             hor = new List<HorizontalAlignmentElement>();
@@ -558,7 +559,7 @@ namespace OpenRoadsQuadri.Quadri
                 }
                 catch (Exception ex)
                 {
-                    _logger.Log(ex.Message, Brimeto.Quadri.ConnectorCommon.Logging.LogEntryType.Error, ex);
+                    _logger.Log(ex.Message, Trimble.Quadri.ConnectorCommon.Logging.LogEntryType.Error, ex);
                 }
                 // No curve file or no vertical alignment
                 if (ver.Count == 0)
@@ -575,7 +576,7 @@ namespace OpenRoadsQuadri.Quadri
             }
             catch (Exception ex)
             {
-                _logger.Log(ex.Message, Brimeto.Quadri.ConnectorCommon.Logging.LogEntryType.Error, ex);
+                _logger.Log(ex.Message, Trimble.Quadri.ConnectorCommon.Logging.LogEntryType.Error, ex);
             }
             // False is returned only when the fallback throws or the fallback is not taken.
             return false;

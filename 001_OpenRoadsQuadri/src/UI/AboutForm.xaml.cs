@@ -1,5 +1,5 @@
 using System.Windows;
-using IWindowsUtilities = Brimeto.Quadri.ConnectorCommon.UI.Utilities.IWindowsUtilities;
+using IWindowsUtilities = Trimble.Quadri.ConnectorCommon.UI.Utilities.IWindowsUtilities;
 
 namespace OpenRoadsQuadri.UI
 {

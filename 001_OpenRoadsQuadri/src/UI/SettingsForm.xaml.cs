@@ -1,6 +1,6 @@
 using System.Windows;
 using OpenRoadsQuadri.Quadri;
-using IWindowsUtilities = Brimeto.Quadri.ConnectorCommon.UI.Utilities.IWindowsUtilities;
+using IWindowsUtilities = Trimble.Quadri.ConnectorCommon.UI.Utilities.IWindowsUtilities;
 
 namespace OpenRoadsQuadri.UI
 {

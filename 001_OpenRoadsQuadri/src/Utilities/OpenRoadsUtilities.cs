@@ -48,7 +48,7 @@ namespace OpenRoadsQuadri.Utilities
         /// Appends ":1", ":2" and so on to the ExternalID taken from the first item. The list must
         /// not be empty, because ElementAt(0) throws on an empty list.
         /// </summary>
-        public static void SetExternalIdSeq<T>(List<T> exportItems)
+        public static void SetExternalIdSeq<T>(this List<T> exportItems)
         {
             int addSeq = 1;
             if (exportItems.ElementAt(0) as ExportFeature != null)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Novapoint.Service.TaskConnector;
-using Trimble.Quadri.ConnectorCommon.UI.Models;
 
 namespace OpenRoadsQuadri.Entities.Export
 {

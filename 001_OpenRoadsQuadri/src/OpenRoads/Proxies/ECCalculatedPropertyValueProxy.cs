@@ -3,6 +3,8 @@ using Bentley.ECObjects.Schema;
 
 namespace OpenRoadsQuadri.OpenRoads.Proxies
 {
+    using CalculatedPropertyState = Bentley.ECObjects.Instance.CalculatedPropertyState;
+
     /// <summary>
     /// Property value proxy that can also read and change the calculated-value state and trigger
     /// recalculation.

@@ -17,7 +17,7 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
         public ElementColorProxy(Bentley.DgnPlatformNET.Elements.Element element)
         {
             BackingElementColor = new Bentley.DgnPlatformNET.ElementColor(element);
-            Source = BackingElementColor.Source;
+            Source = (ColorSource)BackingElementColor.Source;
             // Stored as a packed ARGB integer from the element's RGB colour.
             Color = BackingElementColor.Rgb.ToArgb();
         }

@@ -4,7 +4,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
     using Bentley.CifNET.GeometryModel.SDK;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Wraps a CifNET geometric model; each collection is mapped to proxies lazily each time it is

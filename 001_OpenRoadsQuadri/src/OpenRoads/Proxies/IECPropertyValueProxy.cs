@@ -1,4 +1,3 @@
-using OpenRoadsQuadri.Utility.EC.ExceptionHandlers;
 using System;
 using System.Collections.Generic;
 

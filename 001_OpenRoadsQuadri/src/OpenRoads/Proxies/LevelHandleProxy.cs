@@ -2,7 +2,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
 {
     using System.Diagnostics.CodeAnalysis;
     using Bentley.DgnPlatformNET;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Wraps a level handle so its name, code, status and colour can be read.

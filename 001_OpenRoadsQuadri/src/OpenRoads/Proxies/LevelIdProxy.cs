@@ -2,7 +2,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
 {
     using System.Diagnostics.CodeAnalysis;
     using Bentley.DgnPlatformNET;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     [ExcludeFromCodeCoverage]
     public class LevelIdProxy : ILevelIdProxy

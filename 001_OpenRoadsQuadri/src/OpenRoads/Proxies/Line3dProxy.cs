@@ -2,7 +2,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
 {
     using System.Diagnostics.CodeAnalysis;
     using Bentley.CifNET.LinearGeometry;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Wraps a CifNET 3D line through the profiled-element wrapper.

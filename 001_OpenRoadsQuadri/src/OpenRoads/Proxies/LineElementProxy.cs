@@ -5,7 +5,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
     using Bentley.DgnPlatformNET.Elements;
     using Bentley.ECObjects.Schema;
     using Bentley.GeometryNET;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Wraps a DGN line element and reads its geometry as a curve vector.

@@ -3,7 +3,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
     using System.Diagnostics.CodeAnalysis;
     using Bentley.CifNET.LinearGeometry;
     using Bentley.GeometryNET;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Wraps a 3D CifNET line string and passes its vertex array through unchanged.

@@ -3,7 +3,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
     using System.Diagnostics.CodeAnalysis;
     using Bentley.CifNET.LinearGeometry;
     using Bentley.GeometryNET;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Wraps a CifNET line string; vertices are read singly by index or all at once.

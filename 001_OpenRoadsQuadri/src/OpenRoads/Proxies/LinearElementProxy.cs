@@ -3,7 +3,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
     using System.Diagnostics.CodeAnalysis;
     using Bentley.CifNET.LinearGeometry;
     using Bentley.GeometryNET;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Base wrapper for CifNET linear elements; ToProxy picks the most specific subclass.

@@ -2,7 +2,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
 {
     using System.Diagnostics.CodeAnalysis;
     using Bentley.CifNET.GeometryModel.SDK;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     [ExcludeFromCodeCoverage]
     public class LinearEntity3dProxy : FeaturizedModelEntityProxy, ILinearEntity3dProxy

@@ -3,7 +3,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
     using System.Collections.Generic;
     using System.Linq;
     using Bentley.GeometryNET;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Wraps a GeometryNET B-spline curve; knots and weights come straight from the curve, while

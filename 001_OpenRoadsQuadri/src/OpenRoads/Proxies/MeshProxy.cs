@@ -2,7 +2,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
 {
     using System.Diagnostics.CodeAnalysis;
     using Bentley.TerrainModelNET;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Wraps a terrain mesh, reading points and faces by index.

@@ -3,7 +3,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
     using System.Diagnostics.CodeAnalysis;
     using Bentley.DgnPlatformNET;
     using Bentley.MstnPlatformNET;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Reads the active file and model from the running MicroStation session on every access, so

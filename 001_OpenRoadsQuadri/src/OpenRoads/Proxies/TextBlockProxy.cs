@@ -1,7 +1,6 @@
 namespace OpenRoadsQuadri.OpenRoads.Proxies
 {
     using Bentley.DgnPlatformNET;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
    
     /// <summary>
     /// Wraps a text block so its content, orientation and origin can be read as proxies.

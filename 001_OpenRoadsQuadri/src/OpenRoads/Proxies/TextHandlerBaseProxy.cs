@@ -1,7 +1,6 @@
 namespace OpenRoadsQuadri.OpenRoads.Proxies
 {
     using Bentley.DgnPlatformNET.Elements;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Base wrapper for text elements, giving access to their text parts by id.

@@ -1,7 +1,6 @@
 namespace OpenRoadsQuadri.OpenRoads.Proxies
 {
     using Bentley.DgnPlatformNET.Elements;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Wraps a text node element through the shared text-handler wrapper.

@@ -2,7 +2,6 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
 {
     using System.Collections.Generic;
     using Bentley.DgnPlatformNET;
-    using OpenRoadsQuadri.OpenRoads.Interfaces;
 
     /// <summary>
     /// Owns a native text-part id collection; dispose it once the ids have been read.

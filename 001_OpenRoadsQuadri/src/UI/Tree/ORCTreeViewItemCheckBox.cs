@@ -10,7 +10,7 @@ namespace OpenRoadsQuadri.UI.Tree
     public class ORCTreeViewItemCheckBox : ORCTreeViewItem
     {
         CheckBox _headCheck;
-        public ORCTreeViewItemCheckBox(string id, string name, bool isChecked)
+        public ORCTreeViewItemCheckBox(string id, string name, bool isChecked = false)
         {
             this.Name = name;
             this.ID = id;

@@ -10,7 +10,7 @@ namespace OpenRoadsQuadri.UI.Tree
     public class ORCTreeViewItemRadio : ORCTreeViewItem
     {
         private RadioButton _headCheck;
-        public ORCTreeViewItemRadio(string id, string name, bool isChecked)
+        public ORCTreeViewItemRadio(string id, string name, bool isChecked = false)
         {
             this.Name = name;
             this.ID = id;

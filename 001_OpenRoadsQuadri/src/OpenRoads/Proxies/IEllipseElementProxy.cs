@@ -1,0 +1,9 @@
+namespace OpenRoadsQuadri.OpenRoads.Proxies
+{
+    /// <summary>
+    /// Wrapper for an ellipse element.
+    /// </summary>
+    public interface IEllipseElementProxy : IEllipticArcBaseElementProxy
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace OpenRoadsQuadri.OpenRoads.Proxies
+{
+    /// <summary>
+    /// Wrapper for a CifNET line.
+    /// </summary>
+    public interface ILineProxy : ILinearElementProxy
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace OpenRoadsQuadri.OpenRoads.Proxies
+{
+    /// <summary>
+    /// Wrapper for a parametric cell element.
+    /// </summary>
+    public interface IParametricCellElementProxy : IElementProxy
+    {
+    }
+}

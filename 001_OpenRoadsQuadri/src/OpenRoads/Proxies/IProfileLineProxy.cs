@@ -1,0 +1,9 @@
+namespace OpenRoadsQuadri.OpenRoads.Proxies
+{
+    /// <summary>
+    /// Wrapper for a profile line.
+    /// </summary>
+    public interface IProfileLineProxy : IProfileElementProxy
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace OpenRoadsQuadri.OpenRoads.Proxies
+{
+    /// <summary>
+    /// Wrapper for a shape element.
+    /// </summary>
+    public interface IShapeElementProxy : ILineStringBaseElementProxy
+    {
+    }
+}

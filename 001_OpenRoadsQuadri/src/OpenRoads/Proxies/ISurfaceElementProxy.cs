@@ -1,0 +1,9 @@
+namespace OpenRoadsQuadri.OpenRoads.Proxies
+{
+    /// <summary>
+    /// Wrapper for a surface element.
+    /// </summary>
+    public interface ISurfaceElementProxy : ISurfaceOrSolidElementProxy
+    {
+    }
+}

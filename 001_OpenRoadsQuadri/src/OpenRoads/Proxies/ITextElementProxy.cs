@@ -1,0 +1,9 @@
+namespace OpenRoadsQuadri.OpenRoads.Proxies
+{
+    /// <summary>
+    /// Wrapper for a text element.
+    /// </summary>
+    public interface ITextElementProxy : ITextHandlerBaseProxy, IElementProxy
+    {
+    }
+}
