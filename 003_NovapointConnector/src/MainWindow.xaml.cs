@@ -18,23 +18,25 @@ namespace NovapointConnector
         private TaskComboBox _myTaskComboBox;
         public MainWindow()
         {
+            // The version number check flag is switched off before any Novapoint call, including
+            // the unit system read by the view model that InitializeComponent creates and the
+            // connection probe below.
+            Novapoint.Service.TaskConnector.TaskConnectionManager.VersionNumberCheckFlag(false);
             InitializeComponent();
             var teklaModelPreConnector = new Tekla.Structures.Model.Model();
-            // The version number check flag is switched off before any Novapoint call, including
-            // the connection probe below.
-            Novapoint.Service.TaskConnector.TaskConnectionManager.VersionNumberCheckFlag(false);
 
-            // The window closes while still inside its constructor when either model is missing.
-            // The later setup steps depend on both connections, so they never run in that case.
+            // When either model is missing the window closes once it is loaded (a window closed in
+            // its constructor can't be shown). The later setup steps depend on both connections,
+            // so they never run in that case.
             if (GetNovapointConnectionStatus() == false)
             {
-                Close();
+                Loaded += (s, e) => Close();
                 return;
             }
             if (teklaModelPreConnector.GetConnectionStatus() == false)
             {
                 MessageBox.Show(Application.Current.MainWindow, "Could not find a open Tekla Structures Model");
-                Close();
+                Loaded += (s, e) => Close();
                 return;
             }
 
@@ -50,17 +52,13 @@ namespace NovapointConnector
             try
             {
                 VM.SetModelDesignTasks();
-
+                // An empty Guid is passed, so at startup no task matches and nothing is preselected.
+                FillComboboxTaskList(new Guid(), VM.TasksWithTag);
             }
             catch (Exception ex)
             {
                 MessageBox.Show(Application.Current.MainWindow, $"Failed to get general design tasks.\n\n" + ex.Message, "ERROR", MessageBoxButton.OK, MessageBoxImage.Warning);
-                // Returning here leaves the task combo box and the attribute tree unfilled, even
-                // though the window stays open.
-                return; 
             }
-            // An empty Guid is passed, so at startup no task matches and nothing is preselected.
-            FillComboboxTaskList(new Guid(), VM.TasksWithTag);
 
             // Populate UDA checklist
 
@@ -259,7 +257,7 @@ namespace NovapointConnector
             // The selected task's GUID is kept so that FillComboboxTaskList can look it up in the
             // refreshed list.
             var inputGuid = new Guid();
-            var selectedItem = _myTaskComboBox.ComboboxRef.SelectedItem as TaskWTag_CmbBoxItem;
+            var selectedItem = cmbBox_TasksWithTag.SelectedItem as TaskWTag_CmbBoxItem;
             if (selectedItem != null) { inputGuid = selectedItem.TaskwTag.NTCTask.GUID; }
             FillComboboxTaskList(inputGuid, VM.TasksWithTag);
 
@@ -309,8 +307,9 @@ namespace NovapointConnector
             }
             var progress = new Progress<string>(s => VM.StatusString = s);
             await Task.Factory.StartNew(() => VM.QTCImport.ImportFeatures(chordHeight, ButtonType.IMPORT, VM.SelectedBasepoint, progress), TaskCreationOptions.LongRunning);
-            // A non-empty internal error returns before the commit, so anything already inserted
-            // in this run is not committed.
+            // What was inserted is committed before any warning is shown, so the features that
+            // imported are kept even when others were skipped.
+            TeklaModel.CommitChanges("Quadri Connector - Import");
             if (VM.QTCImport.internalErrorMessage != "")
             {
                 StartWork(false);
@@ -319,9 +318,6 @@ namespace NovapointConnector
             }
             StartWork(false);
             VM.StatusString = "";
-
-            TeklaModel.CommitChanges("Quadri Connector - Import");
-            StartWork(false);
 
             new TaskFactory().StartNew(() => { VM.StatusString = "Import complete."; Thread.Sleep(3000); VM.StatusString = ""; });
             return;
@@ -436,6 +432,8 @@ namespace NovapointConnector
                 if (!Quadri_tmp.Contains(feature.TS_Feature.NTCFeature.Id))
                     Quadri_tmp.Add(feature.TS_Feature.NTCFeature.Id);
             }
+            // A shape name QTC_task_feature or QTC_task_feature(n) names the feature with that id.
+            bool NamesFeature(string shapeName, int id) => shapeName != null && ShapeNameHandler.DeconstructShapeName(shapeName, out _, out string featureId, out _) && featureId.Split('(')[0] == id.ToString();
             var quadriBreps = model.GetModelObjectSelector().GetAllObjectsWithType(Tekla.Structures.Model.ModelObject.ModelObjectEnum.BREP);
             var phaseFromBrep = new List<KeyValuePair<int, Tekla.Structures.Model.Brep>>();
 
@@ -443,14 +441,11 @@ namespace NovapointConnector
             while (quadriBreps.MoveNext())
             {
                 var item = quadriBreps.Current as Tekla.Structures.Model.Brep;
-                // Matching here is a plain substring test on the profile string, so id 12 also
-                // matches a profile that holds 123. The same test is used again for catalog shape
-                // names below.
+                // A Brep belongs to a feature when its profile is a shape name of that feature.
+                // The same test is used again for catalog shape names below.
                 foreach (var B in Quadri_tmp)
                 {
-                    // This dereferences item.Profile before the null check a few lines below. A
-                    // Brep with no profile throws at this point.
-                    if (item.Profile.ProfileString.Contains(B.ToString()))
+                    if (NamesFeature(item.Profile?.ProfileString, B))
                     {
                         phaseFromBrep.Add(new KeyValuePair<int, Tekla.Structures.Model.Brep>(B, item));
                     }
@@ -488,7 +483,7 @@ namespace NovapointConnector
 
                 foreach (var B in Quadri_tmp)
                 {
-                    if (item.Name.Contains(B.ToString()))
+                    if (NamesFeature(item.Name, B))
                     {
                         selectedShapes_del.Add(item);
                     }
@@ -584,7 +579,7 @@ namespace NovapointConnector
                 var item = shapeEnumerator_rename.Current;
                 foreach (var B in phaseFromBrep)
                 {
-                    if (item.Name.Contains(B.Key.ToString()))
+                    if (NamesFeature(item.Name, B.Key))
                     {
                         B.Value.Profile.ProfileString = item.Name;
                         B.Value.Modify();

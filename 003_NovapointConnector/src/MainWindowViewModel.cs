@@ -83,7 +83,7 @@ namespace NovapointConnector
             set
             {
                 _taskWithTag = value;
-                OnPropertyChanged("TaskWTag");
+                OnPropertyChanged("TasksWithTag");
             }
         }
         private Tekla.Structures.Model.BasePoint _selectedBasepoint;

@@ -63,6 +63,7 @@ namespace NovapointConnector
         /// Performs the export of the current selection of model objects.
         /// </summary>
         public bool PerformExport(Task currentTaskInput, BasePoint inputBasepoint, IProgress<string> progress) {
+            ErrorMessage = "";
             // The lists are cleared on every run so objects from an earlier export are not sent
             // again. The solid and rebar lists are cleared in ConvertSelectedParts.
             SelectedParts.Clear();

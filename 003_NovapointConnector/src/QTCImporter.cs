@@ -307,7 +307,8 @@ namespace NovapointConnector
 
 
                     // A TIN surface becomes SURFACE and a polyline becomes LINE. Anything else is
-                    // unpacked as a multi-geometry, which may also yield alignments.
+                    // unpacked as a multi-geometry; the alignments it yields were already taken
+                    // from the unclipped features, so they are not added twice.
                     if (surface != null)
                     {
                         var convertedFeature = new QuadriFeature(QuadriType.SURFACE, inputCurrentTask, feature, surface,
@@ -323,7 +324,7 @@ namespace NovapointConnector
                     else
                     {
                         ProcessMultiGeometry(geo, feature, inputCurrentTask, Task.ClippingMode.ResultFeaturesClipping,
-                            prioritizerList, validDesignCurveFeatures, err);
+                            prioritizerList, new List<QuadriFeature>(), err);
                     }
                 }
 

@@ -320,12 +320,14 @@ namespace Tekla.Structures.Model
         public ControlPoint(Point point) { Point = point; }
     }
 
-    /// <summary>The stand-in's bolt groups carry no bolt geometry: their solid has no faces.</summary>
     public class BoltGroup : ModelObject
     {
         public bool Bolt { get; set; } = true;
 
-        public Solid GetSolid(bool withHoles) => new Solid(new List<SolidFace>());
+        /// <summary>Stand-in data: the faces of the bolts' solid as the host would compute it, each one loop of model points.</summary>
+        public List<Point[]> Faces { get; } = new List<Point[]>();
+
+        public Solid GetSolid(bool withHoles) => new Solid(Faces.Select(face => new SolidFace(new[] { new SolidLoop(face) })).ToList());
     }
 
     public class CustomPart : ModelObject

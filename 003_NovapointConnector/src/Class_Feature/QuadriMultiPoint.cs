@@ -11,8 +11,8 @@ namespace NovapointConnector.Class_Feature
 
         public QuadriMultiPoint(QuadriFeature inputFeature, Tekla.Structures.Model.BasePoint inputBasepoint)
         {
-            // TS_Feature is never set for the group itself; each point is converted on its own
-            // through the base point.
+            // Each point is converted on its own through the base point.
+            TS_Feature = inputFeature;
             SetMultiPoint(inputFeature, inputBasepoint);
         }
 
