@@ -1,4 +1,5 @@
 [assembly: System.CLSCompliant(false)]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("TBCQuadri.Tests")]
 
 namespace TBCQuadri;
 

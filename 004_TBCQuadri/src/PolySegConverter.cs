@@ -201,8 +201,8 @@ namespace TBCQuadri
           SegmentFittingHelper.ArcMiddlePoint(begX, begY, endX, endY, bulgeList[i], isLargeArc[i], out var xMid, out var yMid);
           var middle = new Point3D(xMid, yMid);
 
-          // A positive radius is treated as a right-hand arc, matching the sign used on export.
-          var side = (bulgeList[i] > 0 ? Side.Right : Side.Left);
+          // A positive radius is treated as a left-hand arc, matching the sign used on export.
+          var side = (bulgeList[i] > 0 ? Side.Left : Side.Right);
           Trimble.Vce.Geometry.Arc.GetThreePointArcProperties(ref p1, ref middle, ref p2,
             out var aCenterPoint, out double circularArcAngle, out bool computedDirectionIsCW,
             out bool computedIsLargeArc, out double radius);

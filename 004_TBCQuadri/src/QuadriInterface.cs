@@ -133,7 +133,7 @@ namespace TBCQuadri
 			// TrimbleBusinessCenterTemplateFolder registration key.
 			var newGeneralTask = Novapoint.Service.TaskConnector.TaskConnectionManager.CreateGeneralDesignTask(taskName, "Default Trimble Business Center", taskFolder);
 
-			return new QuadriTask(newGeneralTask, parentTaskPath);
+			return new QuadriTask(newGeneralTask, (parentTaskPath.Length == 1 ? string.Empty : parentTaskPath) + "/" + taskName);
 		}
 
 		/// <summary>

@@ -37,7 +37,7 @@ namespace Trimble.Vce.Alignment
     }
 
     /// <summary>An alignment as shown in plan and profile; its name is the horizontal alignment's.</summary>
-    public class ProfileView : ViewEntity, IHorizontalPolyseg, IVerticalPolyseg
+    public class ProfileView : ViewEntity, IHorizontalPolyseg, IVerticalPolyseg, IName
     {
         private readonly VerticalAlignment _vertical;
 
@@ -49,6 +49,7 @@ namespace Trimble.Vce.Alignment
 
         public HorizontalAlignment HorizontalAlignment { get; }
         public new string Name { get => HorizontalAlignment.Name; set => HorizontalAlignment.Name = value; }
+        string IName.Name => Name;
         public double ReferenceStation => HorizontalAlignment.ReferenceStation;
         public double StartStation => HorizontalAlignment.ReferenceStation;
         public VerticalAlignment FindVertical() => _vertical;

@@ -422,7 +422,13 @@ namespace Trimble.Vce.Geometry.PolySeg
                 var inAngle = Math.Atan2(pi.Y - pis[i - 1].Y, pi.X - pis[i - 1].X);
                 var outAngle = Math.Atan2(pis[i + 1].Y - pi.Y, pis[i + 1].X - pi.X);
                 var turn = Vector3D.HzAngleBetween(new Vector3D(Math.Cos(inAngle), Math.Sin(inAngle), 0), new Vector3D(Math.Cos(outAngle), Math.Sin(outAngle), 0));
-                if (radius == 0 || Math.Abs(turn) < 1e-12) continue;
+                if (radius == 0 || Math.Abs(turn) < 1e-12)
+                {
+                    // No curve here: the tangents meet at the point itself.
+                    if (Point3D.Distance2D(ref from, ref pi) > 1e-9) poly.Add(new Line(from, pi));
+                    from = pi;
+                    continue;
+                }
                 Point3D begin, end;
                 if (parabolas)
                 {

@@ -1,13 +1,13 @@
 namespace TBCQuadri.Proxies
 {
     /// <summary>
-    /// Delta is in degrees, not radians.
+    /// Delta is in radians, not degrees.
     /// </summary>
     public interface ITbcPolySegSegmentArcProxy
     {
         double Radius { get; }
         /// <summary>
-        /// Angle in degrees
+        /// Angle in radians
         /// </summary>
         double Delta { get; }
 

@@ -27,9 +27,9 @@ namespace Trimble.Quadri.ConnectorCommon.UI.Utilities
         /// Removes the system menu with its close button from the title bar. The window must have
         /// its handle, i.e. be loaded.
         /// </summary>
-        public void HideControlBox(Window window)
+        public void HideControlBox(DependencyObject window)
         {
-            IntPtr handle = new WindowInteropHelper(window).Handle;
+            IntPtr handle = new WindowInteropHelper((Window)window).Handle;
             SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
         }
 
@@ -37,8 +37,9 @@ namespace Trimble.Quadri.ConnectorCommon.UI.Utilities
         /// Brings an open window to the front; false when the window is not open (never shown or
         /// already closed), so the caller builds a new one.
         /// </summary>
-        public bool CanBringToFront(Window window)
+        public bool CanBringToFront(DependencyObject dependencyObject)
         {
+            var window = (Window)dependencyObject;
             if (PresentationSource.FromVisual(window) == null)
             {
                 return false;
@@ -56,8 +57,9 @@ namespace Trimble.Quadri.ConnectorCommon.UI.Utilities
         /// <summary>
         /// Closes the window if it is open; a window that is already closed is left alone.
         /// </summary>
-        public void EnsureClosed(Window window)
+        public void EnsureClosed(DependencyObject dependencyObject)
         {
+            var window = (Window)dependencyObject;
             if (PresentationSource.FromVisual(window) != null)
             {
                 window.Close();
