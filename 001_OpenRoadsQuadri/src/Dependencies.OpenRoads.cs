@@ -84,7 +84,7 @@ namespace OpenRoadsQuadri
             // whose types are registered here, which allows dependencies that constructor
             // injection alone would turn into cycles.
             builder.RegisterType<MicroStationElementGraphicsProcessor>().As<IMicroStationElementGraphicsProcessor>()
-                .InstancePerLifetimeScope().PropertiesAutowired();
+                .InstancePerLifetimeScope().PropertiesAutowired(PropertyWiringOptions.AllowCircularDependencies);
             builder.RegisterType<GeometryConversionProcessor>().As<IGeometryConversionProcessor>()
                 .InstancePerLifetimeScope();
             builder.RegisterType<DgnECManagerProxy>().As<IDgnECManagerProxy>().InstancePerLifetimeScope();

@@ -19,7 +19,8 @@ namespace Bentley.CifNET.SDK
     {
         protected ConsensusItem(DgnModel dgnModel) { DgnModel = dgnModel; }
 
-        public DgnModel DgnModel { get; }
+        /// <summary>The model holding the item; stationing and its equations take their alignment's.</summary>
+        public DgnModel DgnModel { get; internal set; }
     }
 
     /// <summary>Reads the civil data of a model and of the other models of its file.</summary>
@@ -170,9 +171,9 @@ namespace Bentley.CifNET.GeometryModel.SDK
             if (element != null && element.ElementId == default(ElementId)) element.AddToModel();
         }
 
-        public Element Element { get; }
+        public Element Element { get; internal set; }
 
-        public string SyncId { get; set; }
+        public string SyncId { get; set; } = System.Guid.NewGuid().ToString();
     }
 
     public class NamedModelEntity : ModelEntity
@@ -268,7 +269,7 @@ namespace Bentley.CifNET.GeometryModel.SDK
         /// <summary>The 3D entity of the plan geometry with the active profile.</summary>
         public LinearEntity3d ActiveLinearEntity3d { get; private set; }
 
-        public void AddStationing(double startDistance, double startStation, bool byName) => Stationing = new Stationing(startDistance, startStation);
+        public void AddStationing(double startDistance, double startStation, bool byName) => Stationing = new Stationing(startDistance, startStation) { DgnModel = DgnModel };
 
         public Profile CreateProfileByProfileElement(ProfileElement profileElement, bool isActive, bool createRuleProfile)
         {
@@ -304,7 +305,14 @@ namespace Bentley.CifNET.GeometryModel.SDK
         public double StartStation { get; }
         public IEnumerable<StationEquation> StationEquations => _equations.OrderBy(e => e.DistanceAlong).ToList();
 
-        public void AddStationEquation(StationEquation equation) => _equations.Add(equation);
+        /// <summary>The equation is kept in its alignment's model as a data element.</summary>
+        public void AddStationEquation(StationEquation equation)
+        {
+            equation.DgnModel = DgnModel;
+            equation.Element = new CivilDataElement(DgnModel);
+            equation.Element.AddToModel();
+            _equations.Add(equation);
+        }
     }
 
     public class StationEquation : ModelEntity

@@ -1,7 +1,10 @@
-// Stands in for the CAD host SDK (part 001): the host session, add-ins with their events, the view and the dialog manager.
+// Stands in for the CAD host SDK (part 001): the host session with its key-in dispatch, add-ins with their events, the view and the dialog manager.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Xml.Linq;
 using Bentley.DgnPlatformNET;
 using Bentley.DgnPlatformNET.Elements;
 using Bentley.GeometryNET;
@@ -97,6 +100,7 @@ namespace Bentley.MstnPlatformNET
         private DgnFile _activeFile;
         private DgnModel _activeModel;
         private Viewport _viewport;
+        private readonly Dictionary<string, MethodInfo> _keyins = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
 
         private Session() { }
 
@@ -135,12 +139,62 @@ namespace Bentley.MstnPlatformNET
 
         public void DetachReference(DgnModelRef reference) => AddIn.RaiseModelChanged(reference, AddIn.ModelChangedEventArgs.ChangeType.AfterReferenceDetach);
 
-        /// <summary>Creates the add-in through its (IntPtr) constructor and runs it.</summary>
+        /// <summary>
+        /// Reads the add-in assembly's key-in table, then creates the add-in through its (IntPtr)
+        /// constructor and runs it; what the constructor throws comes out as it is.
+        /// </summary>
         public AddIn LoadAddIn(Type addInType, params string[] commandLine)
         {
-            var addIn = (AddIn)Activator.CreateInstance(addInType, IntPtr.Zero);
+            LoadKeyinTable(addInType.Assembly);
+            AddIn addIn;
+            try
+            {
+                addIn = (AddIn)Activator.CreateInstance(addInType, IntPtr.Zero);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
             addIn.RunAddIn(commandLine);
             return addIn;
+        }
+
+        /// <summary>
+        /// The key-in table an add-in ships as its resource KeyinTable.xml: each Keyin element gives
+        /// the words typed and the public static method (namespace.class.method) they run.
+        /// </summary>
+        public void LoadKeyinTable(Assembly assembly)
+        {
+            using (var stream = assembly.GetManifestResourceStream("KeyinTable.xml"))
+            {
+                if (stream == null) return;
+                foreach (var keyin in XDocument.Load(stream).Root.Elements("Keyin"))
+                {
+                    var method = (string)keyin.Attribute("Method");
+                    var type = assembly.GetType(method.Substring(0, method.LastIndexOf('.')), true);
+                    _keyins[(string)keyin.Attribute("Words")] = type.GetMethod(method.Substring(method.LastIndexOf('.') + 1), BindingFlags.Public | BindingFlags.Static);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs a key-in: the longest table entry whose words begin the line gets the rest of the
+        /// line, unparsed. What the method throws comes out as it is.
+        /// </summary>
+        public void SendKeyin(string keyin)
+        {
+            var line = keyin.Trim();
+            var words = _keyins.Keys.Where(k => line.Equals(k, StringComparison.OrdinalIgnoreCase) || line.StartsWith(k + " ", StringComparison.OrdinalIgnoreCase))
+                .OrderByDescending(k => k.Length).FirstOrDefault() ?? throw new ArgumentException($"Unknown key-in '{keyin}'.");
+            try
+            {
+                _keyins[words].Invoke(null, new object[] { line.Substring(words.Length).Trim() });
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
         }
 
         public void UnloadAddIn(AddIn addIn) => addIn.Unload();

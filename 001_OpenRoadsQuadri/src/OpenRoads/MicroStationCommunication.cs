@@ -563,7 +563,6 @@ internal class MicroStationCommunication : IMicroStationCommunication
         // The check runs before any text part is read, so a rejected version adds no text features
         // and the exception reaches the caller.
         if (version.Major < 23 || (version.Major > 22 && version.Build <= 34984)) throw new Exception("Exporting TextElements requires a Quadri version greater than 2022 and build greater than 34984");
-        var annotation = new NDAPI_Annotation();
         // The collection is disposed when the method exits, including when an exception is thrown.
         using var textPartIdCollection = element.GetTextPartIds();
         var label = (IElementProxy)element;
@@ -571,6 +570,7 @@ internal class MicroStationCommunication : IMicroStationCommunication
         foreach (var textPartId in textPartIdCollection.TextPartIds)
         {
             var textBlock = element.GetTextPart(textPartId);
+            var annotation = new NDAPI_Annotation();
             var insertionPointLine = new NDAPI_Polyline();
             // Positions are in UORs and are scaled to metres, e.g. an X origin of 12000 UOR
             // becomes 12 m when UorToMeter is 0.001.

@@ -434,8 +434,8 @@ namespace OpenRoadsQuadri.OpenRoads
 
                 // Station text is formatted in master units rather than meters, so it matches how
                 // stations are shown in the design.
-                var masterEquationText = dgnAlignment.Name + " " + GeometryHelper.ConvertMeterToMaster(1 / _conversion.UorToMeter, station.EquivalentStation).ToString();
-                var refSectionName = masterEquationText + " - " + GeometryHelper.ConvertMeterToMaster(1 / _conversion.UorToMeter, masterEquationStation).ToString();
+                var masterEquationText = dgnAlignment.Name + " " + GeometryHelper.ConvertMeterToMaster(_conversion.MasterToMeter, station.EquivalentStation).ToString();
+                var refSectionName = masterEquationText + " - " + GeometryHelper.ConvertMeterToMaster(_conversion.MasterToMeter, masterEquationStation).ToString();
                 var masterReferentName = masterEquationText;
                 if (!string.IsNullOrEmpty(station.Name))
                 {

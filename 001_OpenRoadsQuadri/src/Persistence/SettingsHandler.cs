@@ -33,6 +33,7 @@ namespace OpenRoadsQuadri.Persistence
         {
             var path = SettingsPath();
             _logger.Log("Saving settings...", LogEntryType.Info);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             _file.WriteAllText(path, JsonConvert.SerializeObject(settings));
         }
         /// <summary>

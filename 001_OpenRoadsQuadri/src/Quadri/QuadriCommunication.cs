@@ -226,7 +226,7 @@ namespace OpenRoadsQuadri.Quadri
                 }
 
                  return new QuadriTask(TaskConnectionManager.CreateGeneralDesignTask(taskName,
-                        OpenRoadsTaskTemplate, currentFolderTask), parentTaskPath);
+                        OpenRoadsTaskTemplate, currentFolderTask), ((parentTaskPath.Length == 1) ? string.Empty : parentTaskPath) + "/" + taskName);
             }
 
             return null;

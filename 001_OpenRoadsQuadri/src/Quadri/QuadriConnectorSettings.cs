@@ -15,8 +15,8 @@ namespace OpenRoadsQuadri.Quadri
         }
 
         /// <summary>
-        /// Shallow copy: ECPropertySettings is shared with the original, so changing its members
-        /// changes both.
+        /// ECPropertySettings is copied too, so a dialog editing the clone leaves the original
+        /// untouched.
         /// </summary>
         public object Clone()
         {
@@ -26,7 +26,7 @@ namespace OpenRoadsQuadri.Quadri
                 ExportActiveProfileOnly = this.ExportActiveProfileOnly,
                 ImportToActiveModelOnly = this.ImportToActiveModelOnly,
                 LaunchConversionRuleEditor = this.LaunchConversionRuleEditor,
-                ECPropertySettings = this.ECPropertySettings,
+                ECPropertySettings = new ECPropertySettings { EvaluateECExpressions = this.ECPropertySettings.EvaluateECExpressions, ExportAllECProperties = this.ECPropertySettings.ExportAllECProperties },
                 State = this.State,
             };
             return clone;

@@ -35,6 +35,11 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
             return elementIdProxy != null && BackingElementId == elementIdProxy.BackingElementId;
         }
 
+        public override int GetHashCode()
+        {
+            return BackingElementId.GetHashCode();
+        }
+
         public override string ToString()
         {
             return BackingElementId.ToString();

@@ -18,6 +18,8 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
 
         public bool Equals(ILevelIdProxy other) => other is LevelIdProxy proxy && this.BackingLevelId == proxy.BackingLevelId;
 
+        public override int GetHashCode() => this.BackingLevelId.GetHashCode();
+
         public override string ToString() => this.BackingLevelId.ToString();
     }
 }

@@ -18,6 +18,8 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
 
         public bool Equals(IModelIdProxy other) => other is ModelIdProxy proxy && this.BackingModelId == proxy.BackingModelId;
 
+        public override int GetHashCode() => this.BackingModelId.GetHashCode();
+
         public override string ToString() => this.BackingModelId.ToString();
     }
 }
