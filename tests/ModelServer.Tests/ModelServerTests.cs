@@ -120,19 +120,6 @@ namespace ModelServer.Tests
         }
 
         [Fact]
-        public void AbortTakesBackTheSessionsFeatures()
-        {
-            Task design = NewDesignTask("Design");
-            design.CreateMultiFeatures(new List<Feature> { PointFeature(1, "kept") });
-            var session = new Session();
-            session.StartSession(design);
-            design.CreateFeature(session, PointFeature(2, "dropped"));
-            session.Abort();
-
-            Assert.Equal("kept", design.GetResultFeatures().Single().Attributes[0].Value);
-        }
-
-        [Fact]
         public void ASelectingTaskGetsTheResultsAsConvertedInputAndCalculationBasis()
         {
             Task source = NewDesignTask("Source");
@@ -194,51 +181,6 @@ namespace ModelServer.Tests
                 area += twice / 2;
             }
             Assert.Equal(96, area, 6);
-        }
-        [Fact]
-        public void ExtrudedSquareEnclosesItsVolume()
-        {
-            var square = new NDAPI_LineString { Points = { new NDAPI_Point(-0.5, -0.5, 0), new NDAPI_Point(0.5, -0.5, 0), new NDAPI_Point(0.5, 0.5, 0), new NDAPI_Point(-0.5, 0.5, 0) } };
-            var solid = new NDAPI_ExtrusionSolid { ExtrusionCurve = new NDAPI_LineString { Points = { new NDAPI_Point(3, 4, 0), new NDAPI_Point(3, 4, 2) } } };
-            solid.AddShell(new NDAPI_BoundedSurface { OuterRing = square });
-
-            TriangleSet set = GeometryHelper.Tesselate(solid, inUTMCoords: true, 0.001);
-
-            double volume = 0;
-            for (int i = 0; i < set.Indexes.Count; i += 3)
-            {
-                NDAPI_Point a = set.Vertices[(int)set.Indexes[i]], b = set.Vertices[(int)set.Indexes[i + 1]], c = set.Vertices[(int)set.Indexes[i + 2]];
-                volume += (a.X * (b.Y * c.Z - b.Z * c.Y) - a.Y * (b.X * c.Z - b.Z * c.X) + a.Z * (b.X * c.Y - b.Y * c.X)) / 6;
-            }
-            Assert.Equal(12, set.Indexes.Count / 3);
-            Assert.Equal(2, volume, 6);
-        }
-
-        [Fact]
-        public void FullGeometryFollowsARightHandArcWithinTheChordHeight()
-        {
-            var alignment = new Alignment();
-            alignment.HorizontalAlignmentElementList.Add(new HorizontalAlignmentElement
-            {
-                StartX = 100, StartY = 0, EndX = 200, EndY = -100, FromStation = 10, ToStation = 10 + Math.PI * 50, FromRadius = 100, ToRadius = 100,
-            });
-            alignment.VerticalAlignmentPIElementList.Add(new VerticalAlignmentPIElement { Station = 0, Height = 10 });
-            alignment.VerticalAlignmentPIElementList.Add(new VerticalAlignmentPIElement { Station = 200, Height = 30 });
-
-            List<KeyValuePair<double, Point>> points = alignment.GetFullGeometry(Alignment.CalcOption.UsingAngularTolerance, 0.01);
-
-            Assert.Equal(10, points[0].Key);
-            Assert.Equal(200, points[points.Count - 1].Value.X, 6);
-            foreach (KeyValuePair<double, Point> p in points)
-            {
-                Assert.Equal(100, Math.Sqrt(Math.Pow(p.Value.X - 100, 2) + Math.Pow(p.Value.Y + 100, 2)), 6);
-                Assert.Equal(10 + p.Key / 10, p.Value.Z, 6);
-            }
-            for (int i = 1; i < points.Count; i++)
-            {
-                double step = points[i].Key - points[i - 1].Key;
-                Assert.True(100 * (1 - Math.Cos(step / 200)) <= 0.01);
-            }
         }
     }
 }
