@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Tekla.Structures.Model;
 using Novapoint.Service.TaskConnector;
+using Novapoint.Service;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;

@@ -12,8 +12,7 @@ namespace NovapointConnector
     {
         public string internalStatus = "";
         public string ShapeName { get; private set; }
-        public QuadriType QuadriType { get; private set; }
-        public ShapeItem ShapeItem { get; private set; } = new ShapeItem();
+        private ShapeItem ShapeItem { get; } = new ShapeItem();
 
         /// <summary>
         /// The brep part in the model that shows this shape.
@@ -23,7 +22,6 @@ namespace NovapointConnector
         public TS_Item(string inputShapeName, QuadriType inputType, FacetedBrepInput inputFBrep)
         {
             ShapeName = inputShapeName;
-            QuadriType = inputType;
 
             if (inputFBrep == null || inputFBrep.fBrepVerticesTotal == null || inputFBrep.fBrepOuterloops == null
                 || inputFBrep.fBrepVerticesTotal.Length == 0 || inputFBrep.fBrepOuterloops.Length == 0)

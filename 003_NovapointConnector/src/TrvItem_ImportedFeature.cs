@@ -6,7 +6,6 @@ namespace NovapointConnector
     public class TrvItem_ImportedFeature : TreeViewItem
     {
         public QuadriFeature InternalQuadriFeature { get; set; }
-        public UnitSystemQuadri UnitSystem { get; set; }
 
         /// <summary>
         /// IsChecked keeps the base default (checked), matching the group nodes the view model
@@ -15,7 +14,6 @@ namespace NovapointConnector
         public TrvItem_ImportedFeature(QuadriFeature inputFeature, UnitSystemQuadri inputUnitSystem)
         {
             this.InternalQuadriFeature = inputFeature;
-            this.UnitSystem = inputUnitSystem;
             this.NodeName = inputFeature.NTCFeatureName;
         }
     }

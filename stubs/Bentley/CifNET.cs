@@ -46,21 +46,22 @@ namespace Bentley.CifNET.SDK
 
 namespace Bentley.CifNET.SDK.Edit
 {
-    /// <summary>Edits the civil data of the active model; transient mode marks an edit session.</summary>
+    /// <summary>Edits the civil data of the active model; edits are applied as they are made.</summary>
     public class ConsensusConnectionEdit
     {
         private ConsensusConnectionEdit(DgnModel model) { Model = model; }
 
         internal DgnModel Model { get; }
 
-        public bool IsInTransientMode { get; private set; }
-
         public static ConsensusConnectionEdit GetActive() => new ConsensusConnectionEdit(Session.Instance.GetActiveDgnModel());
 
-        public void StartTransientMode() => IsInTransientMode = true;
+        public void StartTransientMode()
+        {
+        }
 
-        /// <summary>Edits are applied as they are made, so ending the session is all that is left.</summary>
-        public void PersistTransients() => IsInTransientMode = false;
+        public void PersistTransients()
+        {
+        }
     }
 }
 
@@ -136,16 +137,8 @@ namespace Bentley.CifNET.Formatting
     /// <summary>Format settings of the active design file.</summary>
     public static class FormatSettingsConstants
     {
-        private static readonly Dictionary<DgnFile, UnitSystem> UnitSystems = new Dictionary<DgnFile, UnitSystem>();
-
-        public static void SetUnitSystem(DgnFile file, UnitSystem unitSystem) => UnitSystems[file] = unitSystem;
-
-        /// <summary>Metric unless set for the active file.</summary>
-        public static UnitSystem GetUnitSystem()
-        {
-            var file = Session.Instance.GetActiveDgnFile();
-            return file != null && UnitSystems.TryGetValue(file, out var unitSystem) ? unitSystem : UnitSystem.Metric;
-        }
+        /// <summary>The stand-in's design files are all drawn in metres.</summary>
+        public static UnitSystem GetUnitSystem() => UnitSystem.Metric;
 
         /// <summary>Metres in one master unit: a metre, an international foot or a US survey foot.</summary>
         public static double GetMasterUnitsToMeters()

@@ -75,12 +75,11 @@ namespace Bentley.DgnPlatformNET
         public int Id { get; }
     }
 
-    /// <summary>A design file: its models, levels and colour table.</summary>
+    /// <summary>A design file: its models and levels.</summary>
     public class DgnFile
     {
         private readonly string _fileName;
         private readonly List<DgnModel> _models = new List<DgnModel>();
-        private readonly Dictionary<uint, Color> _colors = new Dictionary<uint, Color>();
         private long _nextElementId = 1;
 
         public DgnFile(string fileName)
@@ -109,10 +108,8 @@ namespace Bentley.DgnPlatformNET
         /// <summary>Adds a level; its id is returned.</summary>
         public LevelId AddLevel(string name, int levelCode, uint color) => LevelCache.Add(name, levelCode, color);
 
-        /// <summary>Sets the colour that a colour index stands for.</summary>
-        public void SetColor(uint colorIndex, Color color) => _colors[colorIndex] = color;
-
-        internal Color GetColor(uint colorIndex) => _colors.TryGetValue(colorIndex, out var color) ? color : Color.Black;
+        /// <summary>The stand-in file's colour table is empty, so every index shows black.</summary>
+        internal Color GetColor(uint colorIndex) => Color.Black;
 
         internal ElementId NextElementId() => new ElementId(_nextElementId++);
     }

@@ -91,7 +91,7 @@ namespace Bentley.ECObjects.Instance
     {
         private readonly List<IECPropertyValue> _contained;
         private readonly bool _isArray;
-        protected string StringValue;
+        private readonly string StringValue;
 
         public ECPropertyValue(IECProperty property, IECType type, string value)
         {
@@ -115,7 +115,7 @@ namespace Bentley.ECObjects.Instance
         public IECProperty Property { get; }
         public IECType Type { get; }
 
-        public virtual bool TryGetStringValue(out string value)
+        public bool TryGetStringValue(out string value)
         {
             value = StringValue;
             return IsPrimitive && value != null;
@@ -128,48 +128,11 @@ namespace Bentley.ECObjects.Instance
         }
     }
 
-    /// <summary>A value worked out by its calculation: always when Mandatory, on Calculate when UserDefined.</summary>
-    public class ECCalculatedPropertyValue : ECPropertyValue, IECCalculatedPropertyValue
-    {
-        private readonly Func<string> _calculation;
-
-        public ECCalculatedPropertyValue(IECProperty property, IECType type, string storedValue, Func<string> calculation) : base(property, type, storedValue)
-        {
-            _calculation = calculation;
-        }
-
-        public CalculatedPropertyState State { get; set; }
-
-        public bool Calculate(CalculatedECPropertyEvaluator evaluator)
-        {
-            try
-            {
-                StringValue = evaluator.Evaluate(_calculation);
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
-
-        public override bool TryGetStringValue(out string value)
-        {
-            if (State == CalculatedPropertyState.Mandatory)
-            {
-                Calculate(new CalculatedECPropertyEvaluator(Property));
-            }
-            return base.TryGetStringValue(out value);
-        }
-    }
-
     public class CalculatedECPropertyEvaluator
     {
-        public CalculatedECPropertyEvaluator(IECProperty property) { Property = property; }
-
-        public IECProperty Property { get; }
-
-        internal string Evaluate(Func<string> calculation) => calculation();
+        public CalculatedECPropertyEvaluator(IECProperty property)
+        {
+        }
     }
 }
 
@@ -179,16 +142,7 @@ namespace Bentley.ECObjects.Expressions
     {
         public NamedExpression(string name, string description, string expression, StringCollection requiredSymbolSets)
         {
-            Name = name;
-            Description = description;
-            Expression = expression;
-            RequiredSymbolSets = requiredSymbolSets;
         }
-
-        public string Name { get; }
-        public string Description { get; }
-        public string Expression { get; }
-        public StringCollection RequiredSymbolSets { get; }
     }
 
     public interface INamedExpressionProvider
@@ -214,35 +168,30 @@ namespace Bentley.ECObjects.Expressions
 
     public abstract class Symbol
     {
-        protected Symbol(string name) { Name = name; }
-
-        public string Name { get; }
+        protected Symbol(string name)
+        {
+        }
     }
 
     public class TypeIdentifier
     {
-        public TypeIdentifier(Type type) { Type = type; }
-
-        public Type Type { get; }
+        public TypeIdentifier(Type type)
+        {
+        }
     }
 
     public class StaticMethodSymbol : Symbol
     {
         public StaticMethodSymbol(string name, TypeIdentifier type, string methodName) : base(name)
         {
-            Type = type;
-            MethodName = methodName;
         }
-
-        public TypeIdentifier Type { get; }
-        public string MethodName { get; }
     }
 
     public class NamespaceSymbol : Symbol
     {
-        public NamespaceSymbol(string name, ECContext context) : base(name) { Context = context; }
-
-        public ECContext Context { get; }
+        public NamespaceSymbol(string name, ECContext context) : base(name)
+        {
+        }
     }
 
     public class ECContext

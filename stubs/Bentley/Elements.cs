@@ -289,11 +289,8 @@ namespace Bentley.DgnPlatformNET.Elements
 
         public CellHeaderElement(DgnModel model, Element template, string cellName, IEnumerable<Element> children) : base(model, template, MSElementType.CellHeader, "Cell")
         {
-            CellName = cellName;
             _children = children.ToList();
         }
-
-        public string CellName { get; }
 
         public override IEnumerable<Element> GetChildren() => _children.ToList();
 

@@ -419,7 +419,6 @@ namespace Bentley.GeometryNET
         public static CurvePrimitive CreateLineString(IEnumerable<DPoint3d> points) => new CurvePrimitive(CurvePrimitiveType.LineString, points: points.ToList());
         public static CurvePrimitive CreateArc(DEllipse3d arc) => new CurvePrimitive(CurvePrimitiveType.Arc, arc: arc);
         public static CurvePrimitive CreateBsplineCurve(MSBsplineCurve curve) => new CurvePrimitive(CurvePrimitiveType.BsplineCurve, bspline: curve);
-        public static CurvePrimitive CreateChildCurveVector(CurveVector child) => new CurvePrimitive(CurvePrimitiveType.CurveVector, child: child);
 
         public CurvePrimitiveType GetCurvePrimitiveType() => _type;
 
@@ -563,9 +562,6 @@ namespace Bentley.GeometryNET
 
         public static SolidPrimitive CreateDgnBox(DgnBoxDetail detail) => new SolidPrimitive(SolidPrimitiveType.DgnBox, detail);
         public static SolidPrimitive CreateDgnCone(DgnConeDetail detail) => new SolidPrimitive(SolidPrimitiveType.DgnCone, detail);
-        public static SolidPrimitive CreateDgnExtrusion(DgnExtrusionDetail detail) => new SolidPrimitive(SolidPrimitiveType.DgnExtrusion, detail);
-        public static SolidPrimitive CreateDgnRuledSweep(DgnRuledSweepDetail detail) => new SolidPrimitive(SolidPrimitiveType.DgnRuledSweep, detail);
-        public static SolidPrimitive CreateDgnSphere(DgnSphereDetail detail) => new SolidPrimitive(SolidPrimitiveType.DgnSphere, detail);
 
         public SolidPrimitiveType PrimitiveType { get; }
 

@@ -53,9 +53,6 @@ namespace Bentley.MstnPlatformNET
         {
             public enum ChangeType { Active, AfterReferenceDetach }
 
-            internal ModelChangedEventArgs(DgnModelRef modelRef, ChangeType change) { DgnModelRef = modelRef; Change = change; }
-
-            public DgnModelRef DgnModelRef { get; }
             public ChangeType Change { get; }
         }
 
@@ -81,11 +78,6 @@ namespace Bentley.MstnPlatformNET
         internal static void RaiseNewDesignFile(string name, NewDesignFileEventArgs.When when)
         {
             foreach (var addIn in Loaded.ToList()) addIn.NewDesignFileEvent?.Invoke(addIn, new NewDesignFileEventArgs(name, when));
-        }
-
-        internal static void RaiseModelChanged(DgnModelRef modelRef, ModelChangedEventArgs.ChangeType change)
-        {
-            foreach (var addIn in Loaded.ToList()) addIn.ModelChangedEvent?.Invoke(addIn, new ModelChangedEventArgs(modelRef, change));
         }
 
         internal static void RaiseElementChanged(Element element)
@@ -130,14 +122,6 @@ namespace Bentley.MstnPlatformNET
             _viewport = null;
             AddIn.RaiseNewDesignFile(file.GetFileName(), AddIn.NewDesignFileEventArgs.When.After);
         }
-
-        public void ActivateModel(DgnModel model)
-        {
-            _activeModel = model;
-            AddIn.RaiseModelChanged(model, AddIn.ModelChangedEventArgs.ChangeType.Active);
-        }
-
-        public void DetachReference(DgnModelRef reference) => AddIn.RaiseModelChanged(reference, AddIn.ModelChangedEventArgs.ChangeType.AfterReferenceDetach);
 
         /// <summary>
         /// Reads the add-in assembly's key-in table, then creates the add-in through its (IntPtr)

@@ -94,15 +94,6 @@ namespace Tekla.Structures.Catalogs
             options.AddRange(Options);
             return true;
         }
-
-        /// <summary>Adds the definition to the catalog; false when no model is open or the name is taken.</summary>
-        public bool Insert()
-        {
-            var items = HostModel.Open?.UserPropertyItems;
-            if (items == null || items.Any(i => i.Name == Name)) return false;
-            items.Add(this);
-            return true;
-        }
     }
 
     public class UserPropertyItemEnumerator

@@ -8,11 +8,10 @@ using Tekla.Structures.Catalogs;
 using Tekla.Structures.Geometry3d;
 using SolidFace = Tekla.Structures.Solid.Face;
 using SolidLoop = Tekla.Structures.Solid.Loop;
-using UIColor = Tekla.Structures.Model.UI.Color;
 
 namespace Tekla.Structures.Model
 {
-    /// <summary>What one open model holds: its objects, its catalog and the view's state.</summary>
+    /// <summary>What one open model holds: its objects, its catalog and the view's selection.</summary>
     internal class OpenModel
     {
         internal string Path;
@@ -20,7 +19,6 @@ namespace Tekla.Structures.Model
         internal readonly List<ShapeItem> Shapes = new List<ShapeItem>();
         internal readonly List<UserPropertyItem> UserPropertyItems = new List<UserPropertyItem>();
         internal readonly List<ModelObject> Selection = new List<ModelObject>();
-        internal readonly Dictionary<ModelObject, UIColor> Representation = new Dictionary<ModelObject, UIColor>();
     }
 
     /// <summary>

@@ -60,17 +60,12 @@ namespace Tekla.Structures.Model.UI
         public PolyLine PolyLine { get; set; }
     }
 
-    /// <summary>Temporary graphics in the view. The stand-in records what is drawn.</summary>
+    /// <summary>Temporary graphics in the view. The stand-in records the texts drawn.</summary>
     public class GraphicsDrawer
     {
-        public static readonly List<GraphicPolyLine> DrawnPolyLines = new List<GraphicPolyLine>();
         public static readonly List<KeyValuePair<Point, string>> DrawnTexts = new List<KeyValuePair<Point, string>>();
 
-        public bool DrawPolyLine(GraphicPolyLine polyLine)
-        {
-            lock (DrawnPolyLines) DrawnPolyLines.Add(polyLine);
-            return true;
-        }
+        public bool DrawPolyLine(GraphicPolyLine polyLine) => true;
 
         public bool DrawText(Point location, string text, Color color)
         {
@@ -79,23 +74,9 @@ namespace Tekla.Structures.Model.UI
         }
     }
 
-    /// <summary>The colour each object is shown with in the view.</summary>
+    /// <summary>The colour an object is given in the view. The stand-in's view gives none, so none is found.</summary>
     public static class ModelObjectVisualization
     {
-        public static bool SetRepresentation(ModelObject modelObject, Color color)
-        {
-            OpenModel model = HostModel.Open;
-            if (model == null) return false;
-            model.Representation[modelObject] = color;
-            return true;
-        }
-
-        public static bool GetRepresentation(ModelObject modelObject, ref Color color)
-        {
-            Color shown = null;
-            if (HostModel.Open?.Representation.TryGetValue(modelObject, out shown) != true) return false;
-            color = shown;
-            return true;
-        }
+        public static bool GetRepresentation(ModelObject modelObject, ref Color color) => false;
     }
 }

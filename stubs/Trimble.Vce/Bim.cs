@@ -70,7 +70,6 @@ namespace Trimble.Vce.Data
         public uint Layer { get; set; }
         public int Color { get; set; }
         System.Drawing.Color IViewMember.Color => System.Drawing.Color.FromArgb(Color);
-        public List<Point3D> Normals { get; } = new List<Point3D>();
 
         /// <summary>Adds a shell: faces are a count followed by that many indices into the shell's own vertices.</summary>
         public void CreateShell(int shellIndex, Guid shellGuid, Point3D[] vertices, int[] faces, Point3D[] normals, int color)
@@ -82,7 +81,6 @@ namespace Trimble.Vce.Data
                 _faces.AddRange(faces.Skip(i + 1).Take(faces[i]).Select(v => v + offset));
             }
             _vertices.AddRange(vertices);
-            Normals.AddRange(normals);
             Color = color;
         }
 
@@ -105,16 +103,12 @@ namespace Trimble.Vce.Data.Construction.IFC.DataRecords
             Name = name;
             Description = description;
             Guid = guid;
-            Placement = placement;
-            HierarchyType = hierarchyType;
         }
 
         public int Id { get; }
         public string Name { get; }
         public string Description { get; }
         public Guid Guid { get; }
-        public pAffineTransform3 Placement { get; }
-        public BimHierarchyType HierarchyType { get; }
     }
 
     public class PropertyRecord : IPropertyRecord
@@ -152,16 +146,7 @@ namespace Trimble.Vce.Data.Construction.IFC
 
     public class pAffineTransform3
     {
-        public pAffineTransform3(pVector3 origin, pVector3 xAxis, pVector3 zAxis)
-        {
-            Origin = origin;
-            XAxis = xAxis;
-            ZAxis = zAxis;
-        }
-
-        public pVector3 Origin { get; }
-        public pVector3 XAxis { get; }
-        public pVector3 ZAxis { get; }
+        public pAffineTransform3(pVector3 origin, pVector3 xAxis, pVector3 zAxis) { }
     }
 
     public class pAngle

@@ -415,7 +415,6 @@ namespace Trimble.Vce.Corridor
 
     public class CorridorSurface : Model3D
     {
-        public uint CorridorSerialNumber { get; set; }
         public uint ActiveLevelId { get; set; }
     }
 
@@ -428,7 +427,7 @@ namespace Trimble.Vce.Corridor
     {
         /// <summary>Adds the (still empty) surface of the corridor to the project.</summary>
         public static CorridorSurface CreateCorridorSurface(Project project, Corridor corridor) =>
-            project.Add(new CorridorSurface { Name = corridor.Name, CorridorSerialNumber = corridor.SerialNumber, Layer = corridor.Layer, Color = corridor.Color });
+            project.Add(new CorridorSurface { Name = corridor.Name, Layer = corridor.Layer, Color = corridor.Color });
     }
 
     public class Level : Entity, IName

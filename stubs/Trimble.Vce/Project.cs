@@ -41,10 +41,7 @@ namespace Trimble.Vce.Interfaces.Core
         ITransactionCollector TransactionCollector { get; }
     }
 
-    public interface ITransactionCollector
-    {
-        void AddMark(string mark);
-    }
+    public interface ITransactionCollector { }
 }
 
 namespace Trimble.Vce.Interfaces.Transactions
@@ -140,29 +137,12 @@ namespace Trimble.Vce.Core
         public static IProject GetHostProject(ISnapIn entity) => (entity as Entity)?.Project;
     }
 
-    /// <summary>Marks a method call in the transaction record: committed, or rolled back when disposed first.</summary>
+    /// <summary>A method call in the undo record; the stand-in keeps no undo record, so it does nothing.</summary>
     public sealed class TransactMethodCall : IDisposable
     {
-        private readonly ITransactionCollector _collector;
-        private bool _done;
-
-        public TransactMethodCall(ITransactionCollector collector)
-        {
-            _collector = collector;
-            _collector.AddMark("Begin method call");
-        }
-
-        public void Commit()
-        {
-            _done = true;
-            _collector.AddMark("Commit method call");
-        }
-
-        public void Dispose()
-        {
-            if (!_done) _collector.AddMark("Rollback method call");
-            _done = true;
-        }
+        public TransactMethodCall(ITransactionCollector collector) { }
+        public void Commit() { }
+        public void Dispose() { }
     }
 }
 
@@ -231,38 +211,19 @@ namespace Trimble.Vce.Core.Components
         }
     }
 
-    /// <summary>Records command marks and transactions as text lines.</summary>
+    /// <summary>Command marks and transactions: the stand-in keeps no undo record, so they do nothing.</summary>
     public class TransactionManager : ITransactionCollector
     {
-        public List<string> Marks { get; } = new List<string>();
-        public void AddMark(string mark) => Marks.Add(mark);
-        public void AddBeginMark(CommandGranularity granularity, params string[] texts) => AddMark($"Begin {granularity}: {string.Join(" | ", texts)}");
-        public void AddEndMark(CommandGranularity granularity, params string[] texts) => AddMark($"End {granularity}: {string.Join(" | ", texts)}");
-        public Transaction StartTransaction() => new Transaction(this);
+        public void AddBeginMark(CommandGranularity granularity, params string[] texts) { }
+        public void AddEndMark(CommandGranularity granularity, params string[] texts) { }
+        public Transaction StartTransaction() => new Transaction();
     }
 
     public sealed class Transaction : IDisposable
     {
-        private readonly ITransactionCollector _collector;
-        private bool _done;
-
-        internal Transaction(ITransactionCollector collector)
-        {
-            _collector = collector;
-            _collector.AddMark("Start transaction");
-        }
-
-        public void Commit()
-        {
-            _done = true;
-            _collector.AddMark("Commit transaction");
-        }
-
-        public void Dispose()
-        {
-            if (!_done) _collector.AddMark("Rollback transaction");
-            _done = true;
-        }
+        internal Transaction() { }
+        public void Commit() { }
+        public void Dispose() { }
     }
 
     /// <summary>

@@ -250,7 +250,6 @@ namespace Trimble.Sdk.UI
 
         public List<string> Messages { get; } = new List<string>();
         public MessageBoxServiceResult Answer { get; set; } = MessageBoxServiceResult.OkOrYes;
-        public List<string> LaunchedCommands { get; } = new List<string>();
         public List<object> Selection { get; } = new List<object>();
         /// <summary>Runs on each built input window before it is accepted, as a user would edit it.</summary>
         public Action<InputElement> EditInputWindow { get; set; }
@@ -267,7 +266,7 @@ namespace Trimble.Sdk.UI
 
         public IObservable<IProject> AssumedProjectObservable => this;
         public IEnumerable<object> SelectedMembers => Selection;
-        public void LaunchHelperCommand(string commandName) => LaunchedCommands.Add(commandName);
+        public void LaunchHelperCommand(string commandName) { }
 
         public IDisposable Subscribe(IObserver<IProject> observer)
         {

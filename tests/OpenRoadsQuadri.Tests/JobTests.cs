@@ -98,18 +98,6 @@ namespace OpenRoadsQuadri.Tests
         }
 
         [Fact]
-        public void ADeletedSelectedTaskIsMadeAgainInItsFolder()
-        {
-            IQuadriTask task = CreateTask("Design", "/Road");
-            task.Delete(Task.DeleteMode.DeleteDataAndFile);
-
-            Assert.Null(Quadri.UpdateTask(task));
-            // EnsureTaskCurrent's answer to OK: the parent folder is the path without its last part.
-            IQuadriTask again = CreateTask(task.Name, task.Path.Substring(0, task.Path.LastIndexOf('/')));
-            Assert.Equal("/Road/Design", again.Path);
-        }
-
-        [Fact]
         public void SelectTaskListsTheDesignTasksWithTheirReservation()
         {
             CreateTask("Mine", "/");

@@ -5,9 +5,9 @@ namespace OpenRoadsQuadri
     /// </summary>
     internal enum CalculatedPropertyState
     {
-        NotCalculatedYet = 0,
-        Calculated = 2,
-        FailedToCalculate = 3,
-        DoNotCalculate = 1
+        NotCalculatedYet,
+        Calculated,
+        FailedToCalculate,
+        DoNotCalculate
     }
 }

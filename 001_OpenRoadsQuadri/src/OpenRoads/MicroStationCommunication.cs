@@ -10,6 +10,7 @@ using OpenRoadsQuadri.Entities;
 using OpenRoadsQuadri.Entities.Export;
 using Trimble.Quadri.ConnectorCommon.Logging;
 using Trimble.Quadri.ConnectorCommon.Quadri;
+using Trimble.Quadri.ConnectorCommon.UI;
 using Trimble.Quadri.ConnectorCommon.UI.Models;
 using OpenRoadsQuadri.OpenRoads.Proxies;
 using OpenRoadsQuadri.Utilities;

@@ -120,7 +120,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Quadri is not running..
+        ///   Looks up a localized string similar to QuadriNoVA or QuadriNoWIN is not running..
         /// </summary>
         internal static string QuadriNotRunning {
             get {
@@ -156,7 +156,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You are about to clear all data of task {0} in current model from Quadri.
+        ///   Looks up a localized string similar to You are about to clear all data of task {0} in current model from QuadriNoVA.
         ///
         ///Do you want to continue?.
         /// </summary>
@@ -203,7 +203,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You are about to delete all task data for this task with the associated successor tasks in current model from Quadri.
+        ///   Looks up a localized string similar to You are about to delete all task data for this task with the associated successor tasks in current model from QuadriNoVA.
         ///
         ///Do you want to continue?.
         /// </summary>

@@ -733,7 +733,7 @@ namespace OpenRoadsQuadri.Quadri
 
         private void AddAlignmentStationing(Alignment alignment, double startDistance, double startStation, bool byName)
         {
-            MethodInfo m = _alignmentEdit?.GetMethod("AddStationing");
+            MethodInfo m = _alignmentEdit?.GetType().GetMethod("AddStationing");
             if (m != null)
             {
                 m.Invoke(_alignmentEdit, new object[] { startDistance, startStation, byName });

@@ -1,13 +1,13 @@
 namespace TBCQuadri.Proxies
 {
     /// <summary>
-    /// Delta is in radians, not degrees.
+    /// Delta is in degrees, not radians.
     /// </summary>
     public interface ITbcPolySegSegmentArcProxy
     {
         double Radius { get; }
         /// <summary>
-        /// Angle in radians
+        /// Angle in degrees
         /// </summary>
         double Delta { get; }
 

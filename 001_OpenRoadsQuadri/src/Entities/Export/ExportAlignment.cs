@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Novapoint.Service.TaskConnector;
+using Trimble.Quadri.ConnectorCommon.UI.Models;
 
 namespace OpenRoadsQuadri.Entities.Export
 {

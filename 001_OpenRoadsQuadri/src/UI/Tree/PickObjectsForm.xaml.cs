@@ -8,6 +8,7 @@ using OpenRoadsQuadri.OpenRoads.Proxies;
 using OpenRoadsQuadri.Quadri;
 using OpenRoadsQuadri.UI.Tree;
 using OpenRoadsQuadri.Utilities;
+using Trimble.Quadri.ConnectorCommon.UI.Utilities;
 using IWindowsUtilities =  Trimble.Quadri.ConnectorCommon.UI.Utilities.IWindowsUtilities;
 
 namespace OpenRoadsQuadri.UI.Tree
