@@ -59,7 +59,23 @@ namespace TBCQuadri
         public static bool SaveAsVce { get; set; }
         public static bool SaveAsVcl { get; set; }
 
-        public static IQuadriTask? SelectedTask { get; set; }
+        private static IQuadriTask? s_selectedTask;
+
+        /// <summary>
+        /// Raised when SelectedTask is set, so the commands that need a task can update their
+        /// enablement.
+        /// </summary>
+        public static event EventHandler SelectedTaskChanged;
+
+        public static IQuadriTask? SelectedTask
+        {
+            get => s_selectedTask;
+            set
+            {
+                s_selectedTask = value;
+                SelectedTaskChanged?.Invoke(null, EventArgs.Empty);
+            }
+        }
 
         public static List<IQuadriTask>? PulledTasks { get; set; }
 

@@ -32,6 +32,8 @@ namespace TBCQuadri
 
         private UiCommandBaseImplementation _uiCommandBaseImplementation;
 
+        private EventHandler _canExecuteChanged;
+
         protected QuadriBaseCmd(IClientSupport clientSupport)
         {
             _clientSupport = clientSupport;
@@ -51,6 +53,8 @@ namespace TBCQuadri
             _handleCanExecuteForICommands = new AlwaysCanExecuteImplementation();
             QuadriVersion = QuadriDependencies.Container.Resolve<IQuadriVersion>();
             _connector = QuadriDependencies.Container.Resolve<IConnector>();
+            // Send and Clear depend on the selected task too, which changes without a project change.
+            Connector.SelectedTaskChanged += (sender, e) => _canExecuteChanged?.Invoke(this, EventArgs.Empty);
 
         }
 
@@ -60,8 +64,16 @@ namespace TBCQuadri
         /// </summary>
         public virtual event EventHandler CanExecuteChanged
         {
-            add => _handleCanExecuteForICommands.CanExecuteChanged += value;
-            remove => _handleCanExecuteForICommands.CanExecuteChanged -= value;
+            add
+            {
+                _handleCanExecuteForICommands.CanExecuteChanged += value;
+                _canExecuteChanged += value;
+            }
+            remove
+            {
+                _handleCanExecuteForICommands.CanExecuteChanged -= value;
+                _canExecuteChanged -= value;
+            }
         }
 
         public virtual ICommandSettings CommandSettings => null;

@@ -17,12 +17,16 @@ namespace TBCQuadri.Tests
         {
             var send = new QuadriSendCmd(Client);
             var clear = new QuadriClearTaskCmd(Client);
+            var raised = 0;
+            send.CanExecuteChanged += (s, e) => raised++;
 
             Assert.False(send.IsLicenseValid());
             Assert.False(send.CanExecute(null));
+            raised = 0;
 
             Connector.SelectedTask = CreateTask("Road");
 
+            Assert.Equal(1, raised);
             Assert.True(send.CanExecute(null));
             Assert.True(clear.CanExecute(null));
         }
