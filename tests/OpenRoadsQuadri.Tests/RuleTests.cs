@@ -165,5 +165,16 @@ namespace OpenRoadsQuadri.Tests
 
             Assert.Equal(same, result);
         }
+
+        [Fact]
+        public void AnAttachmentIsWrittenOnlyInsideItsFolder()
+        {
+            MethodInfo isInside = typeof(QuadriConnector).GetMethod("IsInsideFolder", BindingFlags.Static | BindingFlags.NonPublic);
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "road_Quadri_Attachments");
+
+            Assert.True((bool)isInside.Invoke(null, new object[] { folder, System.IO.Path.Combine(folder, "plan.pdf") }));
+            Assert.False((bool)isInside.Invoke(null, new object[] { folder, System.IO.Path.Combine(folder, "..", "plan.pdf") }));
+            Assert.False((bool)isInside.Invoke(null, new object[] { folder, System.IO.Path.Combine(folder + "2", "plan.pdf") }));
+        }
     }
 }
