@@ -248,7 +248,8 @@ namespace NovapointConnector
 
 
                     // find the top parent to attach to
-                    outputList.Find(x => x.NodeName == objectTypeName).Children.Add(temp);
+                    temp._parent = outputList.Find(x => x.NodeName == objectTypeName);
+                    temp._parent.Children.Add(temp);
 
 
                 }

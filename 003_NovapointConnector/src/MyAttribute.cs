@@ -49,6 +49,7 @@ namespace NovapointConnector
         public void SetDoubleValue(double input)
         {
             this.DoubleValue = input;
+            this.StringValue = input.ToString(CultureInfo.InvariantCulture);
             HasValue = true;
         }
 
@@ -61,6 +62,7 @@ namespace NovapointConnector
         public void SetIntegerValue(int input)
         {
             this.IntValue = input;
+            this.StringValue = input.ToString(CultureInfo.InvariantCulture);
             HasValue = true;
         }
 

@@ -98,6 +98,10 @@ namespace NovapointConnector.Tests
         public void DeselectAllLeavesNothingToImportAndSelectAllEverything()
         {
             MainWindowViewModel vm = Tree();
+            vm.ImportedFeatures[0].Children[0].Children[0].IsChecked = false;
+            vm.SelectAll();
+            vm.SetBackEndTreeViewItems();
+            Assert.Equal(5, vm.QTCImport.AllSelectedFeatures.Count);
             vm.DeselectAll();
             vm.SetBackEndTreeViewItems();
             Assert.Equal("No features selected", vm.QTCImport.ImportCheck());
@@ -179,10 +183,10 @@ namespace NovapointConnector.Tests
         }
 
         [Fact]
-        public void GetUdasFromSelectedAddsTheSelectionsUserAttributes()
+        public void GetUdasFromSelectedAddsTheSelectionsUserAttributesThatExportSendsAsTheyAreNow()
         {
             MainWindowViewModel vm = ViewModel();
-            var beam = new Beam();
+            var beam = new Beam { StartPoint = new Point(0, 0, 0), EndPoint = new Point(6000, 0, 0), Profile = { ProfileString = "200*100" } };
             beam.SetUserProperty("comment", "north");
             beam.SetUserProperty("fire_rating", 60);
             beam.SetUserProperty("camber", 12.5);
@@ -191,6 +195,19 @@ namespace NovapointConnector.Tests
             vm.PerformLoadFromSelectedObjects();
             Assert.Equal(new[] { "camber FLOAT", "comment CHARACTER", "fire_rating INTEGER" },
                 vm.QTCExport.TreeView_Attributes.GetAllSelectedBottomAttributes().Select(a => a.Name + " " + a.DataType));
+            beam.SetUserProperty("fire_rating", 90);
+            beam.SetUserProperty("camber", 7.25);
+            Task task = DesignTask();
+            Assert.True(vm.QTCExport.PerformExport(task, bp, Progress));
+            Assert.Equal(new[] { Pair("camber", "7.25"), Pair("comment", "north"), Pair("fire_rating", "90") }, task.GetResultFeatures().Single().Attributes.OrderBy(a => a.Key));
+        }
+
+        [Fact]
+        public void TheStartUriNamesTheCompiledWindow()
+        {
+            string startupUri = System.Xml.Linq.XDocument.Load("App.xaml").Root.Attribute("StartupUri").Value;
+            using (var resources = new System.Resources.ResourceReader(typeof(MainWindowViewModel).Assembly.GetManifestResourceStream("NovapointConnector.g.resources")))
+                Assert.Contains(Path.ChangeExtension(startupUri, "baml").ToLowerInvariant(), resources.Cast<DictionaryEntry>().Select(e => (string)e.Key));
         }
 
         [Fact]
