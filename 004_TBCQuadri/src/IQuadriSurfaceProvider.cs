@@ -14,6 +14,6 @@ public interface IQuadriSurfaceProvider
     /// <summary>
     /// Export a surface to Quadri
     /// </summary>
-    EntityProcessedStatus ExportToNDAPI_TinSurface(IQuadriSession session, Guid generalDesignTaskGUID, IProject project, Model3D surface, string featurename, string featurePhase, out string error, out Novapoint.Service.TaskConnector.ErrorCode code);
+    EntityProcessedStatus ExportToNDAPI_TinSurface(IQuadriSession session, Guid generalDesignTaskGUID, IProject project, Model3D surface, string featurename, string layername, string featurePhase, out string error, out Novapoint.Service.TaskConnector.ErrorCode code);
 
 }

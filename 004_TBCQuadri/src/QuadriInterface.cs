@@ -480,7 +480,7 @@ namespace TBCQuadri
 			}
 			else if (_snapInUtils.TryGetModel3d(snap, out var model3d))
 			{
-				return _quadriSurfaceProvider.ExportToNDAPI_TinSurface(session, generalDesignTaskGUID, proj, model3d, featurename, featurePhase, out error, out quadriErrorCode);
+				return _quadriSurfaceProvider.ExportToNDAPI_TinSurface(session, generalDesignTaskGUID, proj, model3d, featurename, layername, featurePhase, out error, out quadriErrorCode);
 			}
 			else if (_snapInUtils.TryGetShell3d(snap, out var shell3d))
 			{

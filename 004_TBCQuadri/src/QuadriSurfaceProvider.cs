@@ -35,7 +35,7 @@ namespace TBCQuadri
         /// are only sent to the task after all conversions succeed, so a conversion failure sends
         /// nothing.
         /// </summary>
-        public EntityProcessedStatus ExportToNDAPI_TinSurface(IQuadriSession session, Guid generalDesignTaskGUID, IProject project, Model3D surface, string featurename, string featurePhase, out string error, out ErrorCode code)
+        public EntityProcessedStatus ExportToNDAPI_TinSurface(IQuadriSession session, Guid generalDesignTaskGUID, IProject project, Model3D surface, string featurename, string layername, string featurePhase, out string error, out ErrorCode code)
         {
             error = "";
             code = ErrorCode.Undefined;
@@ -108,7 +108,7 @@ namespace TBCQuadri
                 string specifiedfeaturename = multipleMaterials ? featurename + "_" + conversionResult.Materials[surfaceIndex - 1] : featurename;
 
                 tbcTinFeature = CreateTinSurfaceFeatureWithAttributes(project, surface, surfaceType, surfaceTypeFullName, specifiedfeaturename, surface.Classification.ToString(), colorStr, surface.ContourLineTolerance.ToString(),
-                    featurename, featurePhase, materialLayer, conversionResult.Materials[surfaceIndex - 1]);
+                    layername, featurePhase, materialLayer, conversionResult.Materials[surfaceIndex - 1]);
 
                 tbcTinFeature.Geometry = (Cyvovo.Novapoint.Service.Geometry.Geometry)ndapiModel3D;
                 surfaceIndex++;
@@ -199,8 +199,7 @@ namespace TBCQuadri
             string materialName)
         {
             Feature taskFeature = new Feature();
-            // The feature name is passed for two parameters of the common attributes.
-            taskFeature.Attributes.AddRange(_quadriFeatureProvider.GetCommonAttributes(proj, surface, tbctype, featurename, featurename, color, featurephase));
+            taskFeature.Attributes.AddRange(_quadriFeatureProvider.GetCommonAttributes(proj, surface, tbctype, featurename, layername, color, featurephase));
             taskFeature.Attributes.Add(new KeyValuePair<string, string>("Surface Type", surfacetype));
             taskFeature.Attributes.Add(new KeyValuePair<string, string>("Classification", classification));
             taskFeature.Attributes.Add(new KeyValuePair<string, string>("Tolerance", tolerance));

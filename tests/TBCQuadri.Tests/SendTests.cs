@@ -81,6 +81,7 @@ namespace TBCQuadri.Tests
             Assert.Equal(3, Assert.IsType<NDAPI_TinSurface>(features["Ground"].Geometry).Indexes.Count);
             Assert.IsType<NDAPI_ExtrusionSolid>(features["Storm"].Geometry);
             Assert.Contains(new KeyValuePair<string, string>("Layer", "Design"), features["Edge"].Attributes);
+            Assert.Contains(new KeyValuePair<string, string>("Layer", "Design"), features["Ground"].Attributes);
             Assert.Contains(new KeyValuePair<string, string>("Material", "Grass"), features["Ground"].Attributes);
             Assert.Contains(new KeyValuePair<string, string>("Diameter", "0.2"), features["Storm"].Attributes);
         }
