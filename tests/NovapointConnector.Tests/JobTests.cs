@@ -171,7 +171,7 @@ namespace NovapointConnector.Tests
             // Model mm become server m from the base point: (0, -50, -100) is (0.95, 2, 0.4), (1000, 0, 0) is (1, 1, 0.5).
             List<Feature> features = task.GetResultFeatures();
             Feature girder = features.Single(f => f.Attributes.Contains(Pair("NAME", "Girder")));
-            Assert.Equal(new[] { Pair("WEIGHT", "300"), Pair("NAME", "Girder"), Pair("MATERIAL", "C45") }, girder.Attributes);
+            Assert.Equal(new[] { Pair("WEIGHT", "300"), Pair("NAME", "Girder"), Pair("MATERIAL", "C45") }, girder.Attributes.Take(3));
             Assert.Equal(6, ((NDAPI_BoundedSolid)girder.Geometry).Boundaries.Count);
             Assert.Contains(Corners(girder), p => Near(p, 0.95, 2, 0.4));
             Feature bolt = features.Single(f => f.Attributes.Contains(Pair("NAME", "M20")));

@@ -77,8 +77,10 @@ namespace Cyvovo.Novapoint.Service.Geometry
         public void AddGeometry(Geometry geometry) => Geometries.Add(geometry);
     }
 
-    public class NDAPI_MultiPoint : NDAPI_MultiGeometry
+    // Not a multi geometry: 003 takes those apart before it looks for multipoints.
+    public class NDAPI_MultiPoint : Geometry
     {
+        public List<Geometry> Geometries { get; set; } = new List<Geometry>();
     }
 
     public class NDAPI_Annotation : Geometry

@@ -1,4 +1,4 @@
-// Stand-in for the model server: its state, kept as one JSON file in the folder named by MODEL_SERVER_DIR.
+// Stand-in for the model server: its state, kept as one JSON file in the folder named by MODEL_SERVER_DIR; a feature it stores gets a SOURCE_FEATURE_GUID and, without one, an OBJ_TYPE_NAME after its geometry kind.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -80,10 +80,19 @@ namespace Novapoint.Service.TaskConnector
                 throw new Exception(ErrorCode.TASK_IS_READONLY, $"Task '{task.Name}' is not reserved.");
         }
 
+        // The server keeps its own copy, adding a GUID of its own and, when the sender named no type, one
+        // after the geometry kind as 004 names such a feature ("NDAPI_Point" is "Point"); a sender's values stay.
         public int AddFeature(TaskRecord task, Feature feature)
         {
             feature.Id = NextFeatureId++;
-            Features[feature.Id] = feature;
+            var added = new[] { ("OBJ_TYPE_NAME", feature.Geometry?.GetType().Name.Replace("NDAPI_", "")), ("SOURCE_FEATURE_GUID", Guid.NewGuid().ToString()) };
+            Features[feature.Id] = new Feature
+            {
+                Id = feature.Id,
+                Geometry = feature.Geometry,
+                Attributes = feature.Attributes.Concat(added.Where(a => a.Item2 != null && !feature.Attributes.Exists(x => x.Key == a.Item1))
+                    .Select(a => new KeyValuePair<string, string>(a.Item1, a.Item2))).ToList(),
+            };
             task.Results.Add(feature.Id);
             return feature.Id;
         }
