@@ -124,5 +124,20 @@ namespace TBCQuadri.Tests
             var equation = Assert.Single(profile.HorizontalAlignment.StationTable);
             Assert.Equal((50, 50), (equation.Back, equation.Ahead));
         }
+
+        [Fact]
+        public void Receive_SecondTimeFindsWhatTheFeatureBroughtInBefore()
+        {
+            var survey = TaskConnectionManager.GetTaskByGUID(CreateTask("Survey").GUID);
+            survey.CreateMultiFeatures(new List<Feature> { Feature("P1", new NDAPI_Point(1, 2, 3)) });
+            var design = CreateTask("Design");
+            ServerDesk.SelectInputTasks(design.GUID, survey.GUID);
+            var snap = Assert.Single(Receive(design));
+
+            // What Connector.PullFromQuadri checks a feature against before it lists it again.
+            var (existing, _) = Connector.GetExistingQuadriObjectGuids(Project);
+            var again = Assert.Single(design.GetClippedFeaturesFromInputQuery());
+            Assert.Equal(new[] { snap.SerialNumber }, existing[QuadriObjectUtilities.GetSourceFeatureGuid(again)]);
+        }
     }
 }
