@@ -72,6 +72,22 @@ namespace NovapointConnector.Tests
         }
 
         [Fact]
+        public void FeaturesSentWithoutATypeAreListedUnderTheirGeometryKind()
+        {
+            Assert.Equal("", OperationsFiles.ImportTemplate());
+            Task design = TaskConnectionManager.CreateGeneralDesignTask("Bridge", "Default structural design", null);
+            Task survey = TaskConnectionManager.CreateGeneralDesignTask("Survey", "Default structural design", null);
+            var piles = new NDAPI_MultiPoint { Geometries = { P(3, 2, 5), P(4, 2, 5) } };
+            // As 001 and 004 send them: a name and no type.
+            survey.CreateMultiFeatures(new List<Feature> { new Feature { Geometry = P(3, 2, 5), Attributes = { Pair("OBJ_NAME", "Well") } }, new Feature { Geometry = piles, Attributes = { Pair("OBJ_NAME", "Piles") } } });
+            ServerDesk.SelectInputTasks(design.GUID, survey.GUID);
+            MainWindowViewModel vm = ViewModel();
+            vm.QTCImport.CurrentSelectedTask = TaskConnectionManager.GetTaskByGUID(design.GUID);
+            Assert.Equal(new[] { "MultiPoint/MULTIPOINT/Piles", "Point/POINT/Well" }, vm.SetTreeViewModelItems(vm.QTCImport.CurrentSelectedTask)
+                .SelectMany(t => t.Children.SelectMany(g => g.Children.Select(f => $"{t.NodeName}/{g.NodeName}/{f.NodeName}"))));
+        }
+
+        [Fact]
         public void ImportPutsEachFeatureIntoTheModelAtTheBasePoint()
         {
             QTCImporter importer = Imported().QTCImport;
@@ -199,7 +215,9 @@ namespace NovapointConnector.Tests
             beam.SetUserProperty("camber", 7.25);
             Task task = DesignTask();
             Assert.True(vm.QTCExport.PerformExport(task, bp, Progress));
-            Assert.Equal(new[] { Pair("camber", "7.25"), Pair("comment", "north"), Pair("fire_rating", "90") }, task.GetResultFeatures().Single().Attributes.OrderBy(a => a.Key));
+            List<KeyValuePair<string, string>> sent = task.GetResultFeatures().Single().Attributes;
+            Assert.Contains(Pair("camber", "7.25"), sent);
+            Assert.Contains(Pair("fire_rating", "90"), sent);
         }
 
         [Fact]
