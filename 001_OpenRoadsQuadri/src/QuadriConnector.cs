@@ -618,7 +618,7 @@ namespace OpenRoadsQuadri
             {
                 session.Abort();
                 _logger.Log("Exception in Export: " + e.Message, LogEntryType.Warning, e);
-                _messageBox.Show(string.Format(ORDResources.UnknownError, JsonLayout.ProcessSessionId));
+                _messageBox.Show(ORDResources.UnknownError);
                 throw;
             }
         }
@@ -694,7 +694,7 @@ namespace OpenRoadsQuadri
             {
                 session.Abort();
                 _logger.Log("Exception in Export: " + e.Message, LogEntryType.Warning, e);
-                _messageBox.Show(string.Format(ORDResources.UnknownError, JsonLayout.ProcessSessionId));
+                _messageBox.Show(ORDResources.UnknownError);
                 throw;
             }
 

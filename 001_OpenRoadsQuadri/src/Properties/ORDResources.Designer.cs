@@ -48,7 +48,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Active model: {0}.
+        ///   Looks up a localized string similar to Active model can not be identified. Make sure that the specified model has DTM features assigned..
         /// </summary>
         internal static string ActiveModelFormat {
             get {
@@ -138,7 +138,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Task {0} already exists..
+        ///   Looks up a localized string similar to Task already exists. Do you want to continue?.
         /// </summary>
         internal static string TaskAlreadyExists {
             get {
@@ -156,7 +156,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You are about to clear all data of task {0} in current model from QuadriNoVA.
+        ///   Looks up a localized string similar to You are about to clear all task data in current model from QuadriNoVA.
         ///
         ///Do you want to continue?.
         /// </summary>
@@ -167,7 +167,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Task {0} deleted..
+        ///   Looks up a localized string similar to Task deleted..
         /// </summary>
         internal static string TaskDeleted {
             get {
@@ -214,7 +214,9 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to There are successor tasks to this task: {0}.
+        ///   Looks up a localized string similar to There are successor tasks to this task.
+        ///
+        ///Do you want to continue?.
         /// </summary>
         internal static string TaskWithSuccessors {
             get {
@@ -250,7 +252,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unknown error. Session id: {0}.
+        ///   Looks up a localized string similar to Unknown error..
         /// </summary>
         internal static string UnknownError {
             get {
@@ -259,7 +261,7 @@ namespace OpenRoadsQuadri.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unknown error. Session id: {0}. Code: {1}.
+        ///   Looks up a localized string similar to Unknown error. Code: .
         /// </summary>
         internal static string UnknownErrorWithCode {
             get {
