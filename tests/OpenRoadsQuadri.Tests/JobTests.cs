@@ -103,11 +103,13 @@ namespace OpenRoadsQuadri.Tests
             CreateTask("Mine", "/");
             IQuadriTask other = CreateTask("Other", "/");
             ServerDesk.SetReservation(other.GUID, ReservationStatus.ReservedByOther);
+            ServerDesk.SetReservation(CreateTask("Released", "/").GUID, ReservationStatus.Released);
 
             List<IQuadriTask> tasks = Quadri.GetGeneralDesignTasks(false).ChildTasks;
-            Assert.Equal(new[] { "Mine", "Other" }, tasks.Select(t => t.Name));
+            Assert.Equal(new[] { "Mine", "Other", "Released" }, tasks.Select(t => t.Name));
             Assert.False(tasks[0].IsTaskReservationStatusLocked() || tasks[0].IsTaskReservationStatusUndefined());
             Assert.True(tasks[1].IsTaskReservationStatusLocked());
+            Assert.True(tasks[2].IsTaskReservationStatusUndefined());
             Assert.Equal(new[] { "Mine" }, Quadri.GetGeneralDesignTasks(true).ChildTasks.Select(t => t.Name));
         }
 
@@ -152,6 +154,23 @@ namespace OpenRoadsQuadri.Tests
 
             Assert.Empty(Results(task));
             Assert.Empty(TaskConnectionManager.GetTaskByGUID(task.GUID).ChildTasks);
+        }
+
+        [Fact]
+        public void ClearStopsAtAnAlignmentTaskThatAnotherTaskTakesAsInput()
+        {
+            ServerDesk.SetVersions(new Version(20, 0, 0, 0), new Version(20, 0, 0, 0));
+            IQuadriTask task = CreateTask("Road", "/");
+            Send(task);
+            Task alignment = TaskConnectionManager.GetTaskByGUID(task.GUID).ChildTasks.Single();
+            ServerDesk.SelectInputTasks(CreateTask("Bridge", "/").GUID, alignment.GUID);
+            QuadriConnector connector = Connector;
+            connector.SelectedTask = Quadri.UpdateTask(task);
+
+            var error = Assert.Throws<TaskConnectorException>(() => Step(connector, "ClearTask"));
+
+            Assert.Equal(-21, (int)error.Code);
+            Assert.NotNull(TaskConnectionManager.GetTaskByGUID(alignment.GUID));
         }
 
         [Fact]

@@ -91,6 +91,8 @@ namespace TBCQuadri.Tests
             kerb.AppendVertex(0, 10, 0);
             var wall = new NDAPI_BoundedSolid();
             wall.AddBoundary(Tin((0, 0, 0), (1, 0, 0), (1, 1, 1), (0, 1, 0)));
+            // A bounded face goes in as the triangles the server's helper makes of it.
+            wall.AddBoundary(new NDAPI_BoundedSurface { OuterRing = new NDAPI_LineString { Points = { new NDAPI_Point(0, 0, 0), new NDAPI_Point(0, 1, 0), new NDAPI_Point(0, 1, 1), new NDAPI_Point(0, 0, 1), new NDAPI_Point(0, 0, 0) } } });
             survey.CreateMultiFeatures(new List<Feature>
             {
                 Feature("P1", new NDAPI_Point(1, 2, 3), ("Owner", "City")),
@@ -119,7 +121,7 @@ namespace TBCQuadri.Tests
             Assert.Equal(Side.Left, arc.Side);
             Assert.Equal(0.5, Assert.IsType<Trimble.Vce.ForeignCad.Circle>(byName["Well"]).Radius);
             Assert.Equal(2, Assert.IsType<Trimble.Vce.Gem.Model3D>(byName["Ground"]).NumberOfTriangles);
-            Assert.IsType<Trimble.Vce.Data.Construction.IFC.IFCMesh>(byName["Wall"]);
+            Assert.Equal(4 * 4, Assert.IsType<Trimble.Vce.Data.Construction.IFC.IFCMesh>(byName["Wall"]).GetIndices(default).Length);
             var profile = Assert.IsType<ProfileView>(byName["CL"]);
             var equation = Assert.Single(profile.HorizontalAlignment.StationTable);
             Assert.Equal((50, 50), (equation.Back, equation.Ahead));
