@@ -1,11 +1,11 @@
-namespace TBCQuadri;
-
 using System;
 using System.Globalization;
 using Trimble.Vce.Data.Construction.IFC.DataRecords;
 using Trimble.Vce.Data.Construction.IFC;
 using Trimble.Vce.Interfaces.BIMInterfaces;
 using Trimble.Vce.Interfaces.Client;
+
+namespace TBCQuadri;
 
 internal partial class QuadriFeatureProvider
 {
