@@ -31,9 +31,9 @@ namespace OpenRoadsQuadri.Tests
     }
 
     /// <summary>
-    /// A fresh model server and a design file open in the host for each test, and the part's own
-    /// registrations (Dependencies.Configure) without its windows, which need WPF: the tests put
-    /// plain forms in their place.
+    /// A fresh model server and a design file open in the host for each test, and a container
+    /// that repeats Dependencies.Configure's registrations less the windows, which need WPF: the
+    /// tests put plain forms in their place.
     /// </summary>
     public abstract class HostTest : IDisposable
     {
