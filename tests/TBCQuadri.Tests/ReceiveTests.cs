@@ -91,7 +91,7 @@ namespace TBCQuadri.Tests
             kerb.AppendVertex(0, 10, 0);
             var wall = new NDAPI_BoundedSolid();
             wall.AddBoundary(Tin((0, 0, 0), (1, 0, 0), (1, 1, 1), (0, 1, 0)));
-            // A bounded face goes in as the triangles the server's helper makes of it.
+            // A bounded face goes in as the triangles the server's helper makes of it: two here.
             wall.AddBoundary(new NDAPI_BoundedSurface { OuterRing = new NDAPI_LineString { Points = { new NDAPI_Point(0, 0, 0), new NDAPI_Point(0, 1, 0), new NDAPI_Point(0, 1, 1), new NDAPI_Point(0, 0, 1), new NDAPI_Point(0, 0, 0) } } });
             survey.CreateMultiFeatures(new List<Feature>
             {
