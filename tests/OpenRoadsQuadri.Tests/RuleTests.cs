@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using Autofac;
 using Bentley.CifNET.Formatting;
 using Bentley.CifNET.GeometryModel.SDK;
+using Bentley.CifNET.LinearGeometry;
 using Bentley.DgnPlatformNET;
 using Bentley.DgnPlatformNET.DgnEC;
 using Bentley.DgnPlatformNET.Elements;
@@ -150,6 +151,22 @@ namespace OpenRoadsQuadri.Tests
             Assert.Equal("CL 1200 - 1260", equation.Attributes.Single(a => a.Key == "refSectionName").Value);
             Assert.Equal("CL 1200 | E1", equation.Attributes.Single(a => a.Key == "referentName").Value);
             Assert.Equal(0.4.ToString(), equation.Attributes.Single(a => a.Key == "__ALIGNMENTMAPPING_ATPOS__").Value);
+        }
+
+        [Fact]
+        public void AVerticalArcKeepsItsStationPastANonzeroStartStation()
+        {
+            // A 2021 server takes the profile as intersection points; CL's stationing starts at 1000.
+            ModelServer.ServerDesk.SetVersions(new Version(21, 0, 0, 0), new Version(21, 0, 0, 0));
+            var crest = ProfileCircularArcConstructor.CreateCircularArcByTangents(new DPoint3d(50, 12.5), new DVector3d(1, 0.05, 0), new DVector3d(1, -0.05, 0), 200);
+            Centerline.CreateProfileByProfileElement(new ProfileComplex(new ProfileElement[] { new ProfileLine(new DPoint3d(0, 10), crest.StartPoint.Coordinates), crest, new ProfileLine(crest.EndPoint.Coordinates, new DPoint3d(100, 10)) }), true, false);
+            Container.Resolve<Conversion>().SetValues(0.001, 1, 1);
+
+            var sent = (NDAPI_DesignCurve)Container.Resolve<OpenRoadsAlignment>().ConvertAlignmentToFeatures(new OpenRoadsQuadri.Quadri.QuadriConnectorSettings(),
+                new BentleyAlignmentProxy(Centerline), new Dictionary<string, string>(), new AlignmentExportEntityInformation()).Single().Feature.Geometry;
+
+            Assert.Equal(new[] { 1000.0, 1050.0, 1100.0 }, sent.VerticalSegments.Select(p => Math.Round(p.Station, 9)));
+            Assert.Equal(new[] { 0.0, 200.0, 0.0 }, sent.VerticalSegments.Select(p => p.Radius));
         }
 
         [Theory]

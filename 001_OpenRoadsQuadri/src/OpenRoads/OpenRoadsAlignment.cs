@@ -625,7 +625,7 @@ namespace OpenRoadsQuadri.OpenRoads
             // otherwise the radius is negative.
             var radius = arc.SweepAngle < 0 ? Math.Abs(arc.Radius) : -Math.Abs(arc.Radius);
             // Anything sweeping more than half a turn is the large arc for the bulge computation.
-            var largeArc = arc.SweepAngle > Math.PI;
+            var largeArc = Math.Abs(arc.SweepAngle) > Math.PI;
 
             var startPoint = arc.StartPoint.Coordinates;
             var endPoint = arc.EndPoint.Coordinates;
@@ -850,10 +850,11 @@ namespace OpenRoadsQuadri.OpenRoads
                         element.ToRadius = radius;
 
                         element.EndX = element.StartX + 2 * radius; // Split due to quadri bug
-                        element.ToStation = element.FromStation + (Math.PI * radius); // Split due to quadri bug
+                        element.ToStation = element.FromStation + (Math.PI * Math.Abs(radius)); // Split due to quadri bug
                         horizontalElements.Add(element);
 
                         var element2 = new HorizontalAlignmentElement();
+                        element2.HorizontalElementType = HorizontalAlignmentElement.ElementType.CIRCULARARC;
                         element2.StartX = element.EndX;
                         element2.StartY = subGeometry.StartPoint.Coordinates.Y;
                         
@@ -862,7 +863,7 @@ namespace OpenRoadsQuadri.OpenRoads
                         element2.FromRadius = radius;
                         element2.ToRadius = radius;
 
-                        element2.ToStation = element.ToStation + (Math.PI * radius); // Split due to quadri bug
+                        element2.ToStation = element.ToStation + (Math.PI * Math.Abs(radius)); // Split due to quadri bug
                         // The second half starts in station where the first half ends, so the two
                         // halves stay contiguous.
                         element2.FromStation = element.ToStation;
@@ -1151,6 +1152,7 @@ namespace OpenRoadsQuadri.OpenRoads
 
                     // QUADRI 2019: Using vertical data (profile), convert to PI Elements
                     var profile = alignment.Profiles.First(p => p.Name == profileName);
+                    var stationAtPOB = alignment.Stationing != null ? alignment.Stationing.StartStation : 0.0;
 
                     // Convert all profile elements into VPI points for QUADRI
                     var VPIPoints = new List<VerticalAlignmentPIElement>();
@@ -1180,11 +1182,11 @@ namespace OpenRoadsQuadri.OpenRoads
                                 // Uses the arc's own intersection point from the profile, with the
                                 // arc's radius as the curve radius. It is looked up by start
                                 // station with the shared tolerance.
-                                if (GetProfileElementByStation(profile, currentElement.StartStation, StationToleranceMeters) is IProfileCircularArcProxy arc)
+                                if (GetProfileElementByStation(profile, currentElement.StartStation - stationAtPOB, StationToleranceMeters) is IProfileCircularArcProxy arc)
                                 {
                                     VPIPoints.Add(new VerticalAlignmentPIElement
                                     {
-                                        Station = arc.VPIPoint.X,
+                                        Station = arc.VPIPoint.X + stationAtPOB,
                                         Height = arc.VPIPoint.Y,
                                         Radius = currentElement.Constant
                                     });
