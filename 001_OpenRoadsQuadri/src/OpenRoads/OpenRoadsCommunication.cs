@@ -110,6 +110,7 @@ namespace OpenRoadsQuadri.OpenRoads
                 foreach (int modelId in df.GetModelIds())
                 {
                     var model = df.FindLoadedModelById(modelId);
+                    if (model == null) continue;
                     graphicElements.AddRange(model.GetGraphicElements());
                 }
             }
@@ -443,17 +444,20 @@ namespace OpenRoadsQuadri.OpenRoads
                             data.SkippedElements.Add(linearEntity.GetExternalId());
                             continue;
                         }
-                        //We need to remove the alignment from the FeaturesInfo, since we will generate a new alignment feature later
-                        //And they will conflict with each other.
-                        string alignmentKey = linearEntity.Alignment.GetExternalId();
-                        data.FeaturesInfo.Remove(alignmentKey);
-                        var dgnFileName = geomModel.DgnModel.GetDgnFile().GetFileName();
-                        var model = $"'{geomModel.DgnModel.ModelName}' ({Path.GetFileName(dgnFileName)})";
-                        //Now, remove the convert alignment feature from the features. And later, a new linear attributes alignment feature will be generated
-                        int removeIndex = data.Features[model].FindIndex(x => x.ExternalId == alignmentKey);
-                        if (removeIndex >= 0)
+                        if (collectGeometry && linearEntity.IsFinalElement && selectionHandler.IsElementToExportSelected(linearEntity))
                         {
-                            data.Features[model].RemoveAt(removeIndex);
+                            //We need to remove the alignment from the FeaturesInfo, since we will generate a new alignment feature later
+                            //And they will conflict with each other.
+                            string alignmentKey = linearEntity.Alignment.GetExternalId();
+                            data.FeaturesInfo.Remove(alignmentKey);
+                            var dgnFileName = geomModel.DgnModel.GetDgnFile().GetFileName();
+                            var model = $"'{geomModel.DgnModel.ModelName}' ({Path.GetFileName(dgnFileName)})";
+                            //Now, remove the convert alignment feature from the features. And later, a new linear attributes alignment feature will be generated
+                            int removeIndex = data.Features[model].FindIndex(x => x.ExternalId == alignmentKey);
+                            if (removeIndex >= 0)
+                            {
+                                data.Features[model].RemoveAt(removeIndex);
+                            }
                         }
                     }
                     // Null corridor information means the linear feature is not part of a
