@@ -192,7 +192,7 @@ namespace OpenRoadsQuadri.OpenRoads
             }
             // Half the focal distance is the linear eccentricity c; divided by the major radius it
             // gives e, e.g. c = 3, a = 5 gives 0.6.
-            var eccentricity = (focus1.Distance(focus2) / 2) * _conversion.UorToMeter;
+            var eccentricity = focus1.Distance(focus2) / 2;
             var startPointOfEllipse = newTransform.Multiply(ellipse.PointAtAngle(ellipse.StartAngle));
             var endPoint2 = newTransform.Multiply(ellipse.PointAtAngle(ellipse.EndAngle));
             var center2 = newTransform.Multiply(ellipse.Center);
