@@ -68,7 +68,7 @@ namespace OpenRoadsQuadri.Tests
         }
 
         [Fact]
-        public void ABoxGoesAsASolidWithItsVolume()
+        public void ABoxGoesAsASolidWithItsCornersAndVolume()
         {
             var box = new DgnBoxDetail(new DPoint3d(0, 0, 0), new DPoint3d(0, 0, 3000), DVector3d.UnitX, DVector3d.UnitY, 1000, 2000, 1000, 2000);
 
@@ -80,7 +80,8 @@ namespace OpenRoadsQuadri.Tests
 
             Feature sent = Converted(solid);
 
-            Assert.IsAssignableFrom<NDAPI_Solid>(sent.Geometry);
+            var corners = ((NDAPI_TinSurface)((NDAPI_BoundedSolid)sent.Geometry).Boundaries.Single()).Vertexes;
+            Assert.Equal(new[] { 1.0, 2.0, 3.0 }, new[] { corners[6].X, corners[6].Y, corners[6].Z }.Select(v => Math.Round(v, 9)));
             Assert.Equal("6", sent.Attributes.Single(a => a.Key == "Volume").Value);
         }
 

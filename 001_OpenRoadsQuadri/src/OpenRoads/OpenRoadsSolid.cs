@@ -86,7 +86,7 @@ internal class OpenRoadsSolid : IOpenRoadsSolid
         IDPoint3dProxy coneCenterA = transform.Multiply(dgnConeDetail.CenterA);
         IDPoint3dProxy coneCenterB = transform.Multiply(dgnConeDetail.CenterB);
         // Normalized because it is used only as the disk normal; the actual height comes from the
-        // start point difference below.
+        // center difference below.
         IDVector3dProxy heightVector = coneCenterB.Subtract(coneCenterA);
         heightVector.NormalizeInPlace();
 
@@ -98,9 +98,9 @@ internal class OpenRoadsSolid : IOpenRoadsSolid
 
         baseCurve.GetStartPoint(out IDPoint3dProxy basePosition);
         topCurve.GetStartPoint(out IDPoint3dProxy topPosition);
-        // Start points are compared so the extrusion lands the base disk on the top disk's center
-        // plane; with unequal radii the top disk's size is not reproduced.
-        IDVector3dProxy extrusionVector = topPosition.Subtract(basePosition);
+        // Centers are compared so the extrusion lands the base disk on the top disk's center
+        // along the axis; with unequal radii the top disk's size is not reproduced.
+        IDVector3dProxy extrusionVector = coneCenterB.Subtract(coneCenterA);
 
         return _openRoadsExtrusionSolid.CreateExtrusionSolidFromEndCurves(baseCurve, extrusionVector);
     }
@@ -121,18 +121,6 @@ internal class OpenRoadsSolid : IOpenRoadsSolid
 
         IDVector3dProxy baseVectorX = dgnBoxDetail.VectorX.Multiply(scaleToLocal);
         IDVector3dProxy baseVectorY = dgnBoxDetail.VectorY.Multiply(scaleToLocal);
-        // Z comes from the cross product of the scaled X and Y vectors, so its length is the
-        // product of their lengths, not a unit length.
-        IDVector3dProxy baseVectorZ = baseVectorX.CrossProduct(baseVectorY);
-
-        IDVector3dProxy rotationAxis = baseVectorX.Add(baseVectorY).Add(baseVectorZ);
-
-        double alphaAngle = dgnBoxDetail.VectorX.AngleXY.Radians;
-        double betaAngle = dgnBoxDetail.VectorY.AngleXYPlaneTowardsZ.Radians;
-        double gammaAngle = Math.PI - dgnBoxDetail.VectorX.CrossProduct(dgnBoxDetail.VectorY).AngleXY.Radians;
-        // All eight corners are rotated by the sum of these three angles about the axis through
-        // point0.
-        double rotationAngle = alphaAngle + betaAngle + gammaAngle;
 
         // Corners 0 to 3 form the base face and 4 to 7 the top face, each running origin, +X,
         // +X+Y, +Y, so index i on the base lies under index i+4 on top.
@@ -149,15 +137,12 @@ internal class OpenRoadsSolid : IOpenRoadsSolid
         // Order matters: triangle indices below refer to positions in this array.
         IDPoint3dProxy[] allPoints = new[] { point0, point1, point2, point3, point4, point5, point6, point7 };
 
-        IDMatrix4dProxy rotationMatrix = DMatrix4dProxy.CreateRotationAroundPoint(rotationAxis, rotationAngle, point0);
-
         var basePolygon = new NDAPI_LineString { IsClosed = true };
         tin.Boundary.OuterRing = basePolygon;
 
         for (int index = 0; index < allPoints.Length; index++)
         {
             IDPoint3dProxy point = allPoints[index];
-            point = rotationMatrix.Transform(point);
             var newPoint = new NDAPI_Point(point.X, point.Y, point.Z);
 
             tin.Vertexes.Add(newPoint);
