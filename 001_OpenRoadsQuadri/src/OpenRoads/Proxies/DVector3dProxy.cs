@@ -9,7 +9,7 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
     [ExcludeFromCodeCoverage]
     internal class DVector3dProxy : IDVector3dProxy
     {
-        public Bentley.GeometryNET.DVector3d BackingVector { get; }
+        public Bentley.GeometryNET.DVector3d BackingVector { get; private set; }
 
         public DVector3dProxy(Bentley.GeometryNET.DVector3d backingVector)
         {
@@ -21,12 +21,15 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
         public double Z => BackingVector.Z;
 
         /// <summary>
-        /// BackingVector is a get-only property of a struct type, so this normalises a copy and the
-        /// stored vector stays as it was; only the returned value is useful.
+        /// BackingVector is a property of a struct type, so this normalises a copy and stores it
+        /// back as the wrapped vector.
         /// </summary>
         public double NormalizeInPlace()
         {
-            return BackingVector.NormalizeInPlace();
+            var vector = BackingVector;
+            var magnitude = vector.NormalizeInPlace();
+            BackingVector = vector;
+            return magnitude;
         }
 
         public double DotProduct(IDVector3dProxy other)
