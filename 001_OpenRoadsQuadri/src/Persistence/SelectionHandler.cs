@@ -132,15 +132,20 @@ namespace OpenRoadsQuadri.Persistence
         }
 
         /// <summary>
-        /// Copies the current set and the outer dictionary only. Inner model dictionaries and their
-        /// sets stay shared with the original.
+        /// Copies the current set, the outer dictionary, the inner model dictionaries and their
+        /// sets. The copied current set is the same instance stored in the copied map.
         /// </summary>
         public object Clone()
         {
+            var currentCopy = _currentSelectedObjects == null ? null : new HashSet<string>(_currentSelectedObjects);
             return new SelectionHandler(_logger, _file)
             {
-                _currentSelectedObjects = _currentSelectedObjects == null ? null : new HashSet<string>(_currentSelectedObjects),
-                _selectedObjectsByDgnFilePath = _selectedObjectsByDgnFilePath == null ? null : new Dictionary<string, Dictionary<string, HashSet<string>>>(_selectedObjectsByDgnFilePath)
+                _currentSelectedObjects = currentCopy,
+                _selectedObjectsByDgnFilePath = _selectedObjectsByDgnFilePath == null ? null : _selectedObjectsByDgnFilePath.ToDictionary(
+                    f => f.Key,
+                    f => f.Value == null ? null : f.Value.ToDictionary(
+                        m => m.Key,
+                        m => ReferenceEquals(m.Value, _currentSelectedObjects) ? currentCopy : (m.Value == null ? null : new HashSet<string>(m.Value))))
             };
         }
 
