@@ -335,7 +335,7 @@ namespace OpenRoadsQuadri.Quadri
                 {
                     // At a PI without a curve, a tangent closes the profile from the end of the
                     // previous element up to this PI.
-                    if (lastElement != null)
+                    if (lastElement != null && lastElement.EndPoint.Coordinates.Distance(mid) > VerticalAlignmentGapToleranceMeters)
                     {
                         profileElements.Add(new ProfileLine(lastElement.EndPoint.Coordinates, mid));
                     }
@@ -733,10 +733,10 @@ namespace OpenRoadsQuadri.Quadri
 
         private void AddAlignmentStationing(Alignment alignment, double startDistance, double startStation, bool byName)
         {
-            MethodInfo m = _alignmentEdit?.GetType().GetMethod("AddStationing");
+            MethodInfo m = _alignmentEdit?.GetMethod("AddStationing");
             if (m != null)
             {
-                m.Invoke(_alignmentEdit, new object[] { startDistance, startStation, byName });
+                m.Invoke(_alignmentEdit, new object[] { alignment, startDistance, startStation, byName });
             }
             else
             {
