@@ -318,10 +318,6 @@ namespace OpenRoadsQuadri
             _summaryForm?.EnsureClosed();
             _summaryForm = null;
 
-            // Sending always clears the task first, so the export replaces the task's contents
-            // rather than adding to them. This runs before the empty-selection check, so a send
-            // with nothing selected still leaves the task cleared.
-            ClearTask();
             // The export table and the remembered selection must be loaded before
             // HasElementsToExport can give a meaningful answer.
             CollectFeatureInfoToExportTable();
@@ -332,6 +328,11 @@ namespace OpenRoadsQuadri
                 _messageBox.Show(ORDResources.NoDataToExport, ORDResources.DataError, System.Windows.MessageBoxButton.OK);
                 return;
             }
+
+            // Sending always clears the task before exporting, so the export replaces the task's
+            // contents rather than adding to them. This runs after the empty-selection check, so a
+            // send with nothing selected leaves the task untouched.
+            ClearTask();
 
             ProgressModel progressModel = new ProgressModel
             {
@@ -600,8 +601,8 @@ namespace OpenRoadsQuadri
 
         private void EndThreadExportSession(IQuadriSession session, IQuadriTask task)
         {
-            // This runs off the calling thread, so an exception rethrown here is not caught by the
-            // catch in Export.
+            // This runs off the calling thread, so an exception here is not caught by the catch in
+            // Export and is handled here instead.
             try
             {
                 session.ShowConversionRuleEditor();
@@ -609,8 +610,7 @@ namespace OpenRoadsQuadri
 
                 _quadriCommunication.RemoveAlignmentTaskResultsFromParentTaskResults(task);
 
-                // On failure this flag is never reset, so the UI keeps reporting the thread as
-                // running.
+                // On failure this flag is reset in the catch below.
                 ConversionRuleThreadRunning = false;
                 _openRoadsCommunication.ImmediateUpdateUI();
             }
@@ -619,7 +619,8 @@ namespace OpenRoadsQuadri
                 session.Abort();
                 _logger.Log("Exception in Export: " + e.Message, LogEntryType.Warning, e);
                 _messageBox.Show(ORDResources.UnknownError);
-                throw;
+                ConversionRuleThreadRunning = false;
+                _openRoadsCommunication.ImmediateUpdateUI();
             }
         }
 

@@ -63,11 +63,11 @@ namespace OpenRoadsQuadri.Tests
             QuadriConnector connector = Connector;
             connector.SelectedTask = task;
             Step(connector, "SetupConversionsForCurrentProject");
-            Step(connector, "ClearTask");
             Step(connector, "CollectFeatureInfoToExportTable");
             Step(connector, "HandleRememberSelectionLoad");
             foreach (var element in Model.GetGraphicElements())
                 Step(connector, "HandleLeafExportItemChecked", Id(element), true);
+            Step(connector, "ClearTask");
             using (IProgress progress = Progress())
             {
                 ExportedData data = Container.Resolve<IOpenRoadsCommunication>().GetExportData(true, new QuadriConnectorSettings(), progress, connector._selectionHandler);
