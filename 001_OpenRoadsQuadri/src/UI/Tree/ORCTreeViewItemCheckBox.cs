@@ -124,8 +124,12 @@ namespace OpenRoadsQuadri.UI.Tree
                     var currentChild = this.Children[i];
                     // Among radio children only the first gets checked, and the parent turns
                     // mixed, because a radio group has one choice.
-                    if (currentChild is ORCTreeViewItemRadio && this._IsChecked == true)
+                    if (currentChild is ORCTreeViewItemRadio && value == true)
                     {
+                        if (this._IsChecked == null)
+                        {
+                            continue;
+                        }
                         // Going mixed first keeps a later VerifyCheckState from reading this node
                         // as fully checked.
                         this._IsChecked = null;
@@ -136,12 +140,11 @@ namespace OpenRoadsQuadri.UI.Tree
                         {
                             reCalVerifyCheckState = true;
                         }
-                        break;
                     }
                     else
                     {                       
                         //bind to Child here, and recalculate the selected leaf node count
-                        bool? childChecked = currentChild.SetIsChecked(this._IsChecked, true, false);
+                        bool? childChecked = currentChild.SetIsChecked(value, true, false);
 
                         // A checked parent whose child stays mixed must itself become mixed.
                         if (value == true && childChecked==null)
