@@ -435,7 +435,7 @@ namespace NovapointConnector
         /// </summary>
         private void SetFacetedBrepInnerLoop(List<Tekla.Structures.Geometry3d.Point> combinedPoints, List<List<Tekla.Structures.Geometry3d.Point>> innerLoops)
         {
-            int counter = 0;
+            List<int[]> loopList = new List<int[]>();
             foreach (var innerLoop in innerLoops)
             {
                 List<int> indexList = new List<int>();
@@ -449,9 +449,12 @@ namespace NovapointConnector
                         }
                     }
                 }
-                // Keys count from zero per inner ring and hold a single loop each.
-                this.fBrepInnerLoop.Add(counter, new int[1][] { indexList.ToArray() });
-                counter++;
+                // All inner rings belong to the single outer face, key zero.
+                loopList.Add(indexList.ToArray());
+            }
+            if (loopList.Count > 0)
+            {
+                this.fBrepInnerLoop.Add(0, loopList.ToArray());
             }
         }
         /// <summary>
