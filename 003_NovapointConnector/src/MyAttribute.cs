@@ -290,9 +290,10 @@ namespace NovapointConnector
             else if (datatype == AttributeDataType.CHARACTER.ToString() && this.StringValue != null)
             {
                 string unit = GetValueFromDict("UNITTYPE");
-                if (unit == GlobalAttributeUnit.Angle)
+                double angle;
+                if (unit == GlobalAttributeUnit.Angle && double.TryParse(this.StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out angle))
                 {
-                    return Math.Round(Convert.ToDouble(this.StringValue) * Math.PI / 180.0, 3).ToString(CultureInfo.InvariantCulture);
+                    return Math.Round(angle * Math.PI / 180.0, 3).ToString(CultureInfo.InvariantCulture);
                 }
                 else
                 {
