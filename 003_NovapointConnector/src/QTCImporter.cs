@@ -286,7 +286,7 @@ namespace NovapointConnector
                 foreach (var feature in allDesignCurveFeatures)
                 {
                     var geo = feature.Geometry as NDAPI_MultiGeometry;
-                    if (geo.Geometries.Count == 0) continue;
+                    if (geo == null || geo.Geometries.Count == 0) continue;
                     var poliLine = geo[0] as NDAPI_Polyline;
                     if (poliLine == null) continue;
                     var convertedFeature = new QuadriFeature(QuadriType.LINE, inputCurrentTask, feature, poliLine,
@@ -299,12 +299,11 @@ namespace NovapointConnector
                 foreach (var feature in allModifiedSolidFeatures)
                 {
                     var geo = feature.Geometry as NDAPI_MultiGeometry;
-                    var surface = geo[0] as NDAPI_TinSurface;
-                    var line = geo[0] as NDAPI_Polyline;
-
                     if (geo == null) continue;
                     if (geo.Geometries.Count == 0) continue;
 
+                    var surface = geo[0] as NDAPI_TinSurface;
+                    var line = geo[0] as NDAPI_Polyline;
 
                     // A TIN surface becomes SURFACE and a polyline becomes LINE. Anything else is
                     // unpacked as a multi-geometry; the alignments it yields were already taken
