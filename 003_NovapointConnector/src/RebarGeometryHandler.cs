@@ -275,7 +275,7 @@ namespace NovapointConnector
 
       SetRotationCentre(leg1, leg2);
       // Near-collinear legs get no bend point, which suppresses the arc in GetCompositeCurve.
-      if (angle > .01)
+      if (angle > .01 && angle < Math.PI - .01)
       {
         SetBendCentrePoint(leg1, leg2, angle);
       }

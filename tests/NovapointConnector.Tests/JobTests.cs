@@ -176,10 +176,11 @@ namespace NovapointConnector.Tests
             var beam = new Beam { Name = "Girder", StartPoint = new Point(0, 0, 0), EndPoint = new Point(6000, 0, 0), Profile = { ProfileString = "200*100" }, Material = { MaterialString = "C45" }, ReportProperties = { ["WEIGHT"] = 300.0 } };
             var bolts = new BoltGroup { ReportProperties = { ["NAME"] = "M20" }, Faces = { new[] { new Point(0, 0, 0), new Point(20, 0, 0), new Point(0, 20, 0) } } };
             var rebar = new SingleRebar { Geometries = { new RebarGeometry { Shape = new PolyLine(new[] { new Point(0, 0, 0), new Point(1000, 0, 0) }), Diameter = 16 } } };
+            var straightOn = new SingleRebar { Geometries = { new RebarGeometry { Shape = new PolyLine(new[] { new Point(0, 0, 0), new Point(500, 0, 0), new Point(1000, 0, 0) }), BendingRadiuses = new ArrayList { 40.0 }, Diameter = 16 } } };
             new ModelObjectSelector().Select(new ArrayList { new BasePoint() });
             Assert.True(vm.GetTeklaObjectSelection(out error));
             Assert.False(vm.QTCExport.PerformExport(task, bp, Progress));
-            new ModelObjectSelector().Select(new ArrayList { beam, bolts, rebar });
+            new ModelObjectSelector().Select(new ArrayList { beam, bolts, rebar, straightOn });
             Assert.True(vm.GetTeklaObjectSelection(out error));
             Assert.True(vm.QTCExport.PerformExport(task, bp, Progress));
             Assert.Equal("", vm.QTCExport.ErrorMessage);
@@ -193,9 +194,11 @@ namespace NovapointConnector.Tests
             Feature bolt = features.Single(f => f.Attributes.Contains(Pair("NAME", "M20")));
             Assert.Contains(Pair("VIPSSURFACENAME", "M20"), bolt.Attributes);
             Assert.Contains(Corners(bolt), p => Near(p, 1, 2, 0.5));
-            var bar = (NDAPI_ExtrusionSolid)features.Single(f => f.Geometry is NDAPI_ExtrusionSolid).Geometry;
-            Assert.Equal(0.008, ((NDAPI_Circle)((NDAPI_BoundedSurface)bar.Shells[0]).OuterRing).Radius, 9);
-            Assert.Equal(new[] { "1 2 0.5", "1 1 0.5" }, ((NDAPI_LineString)bar.ExtrusionCurve).Points.Select(p => $"{p.X} {p.Y} {p.Z}"));
+            var bars = features.Select(f => f.Geometry).OfType<NDAPI_ExtrusionSolid>().ToList();
+            Assert.Equal(0.008, ((NDAPI_Circle)((NDAPI_BoundedSurface)bars[0].Shells[0]).OuterRing).Radius, 9);
+            Assert.Equal(new[] { "1 2 0.5", "1 1 0.5" }, ((NDAPI_LineString)bars[0].ExtrusionCurve).Points.Select(p => $"{p.X} {p.Y} {p.Z}"));
+            // The second bar runs straight on through its middle point, so it gets no bend there.
+            Assert.Equal(new[] { "1 2 0.5", "1 1.5 0.5", "1 1.5 0.5", "1 1 0.5" }, ((NDAPI_LineString)bars[1].ExtrusionCurve).Points.Select(p => $"{p.X} {p.Y} {p.Z}"));
         }
 
         [Fact]
