@@ -433,7 +433,7 @@ namespace NovapointConnector
                     Quadri_tmp.Add(feature.TS_Feature.NTCFeature.Id);
             }
             // A shape name QTC_task_feature or QTC_task_feature(n) names the feature with that id.
-            bool NamesFeature(string shapeName, int id) => shapeName != null && ShapeNameHandler.DeconstructShapeName(shapeName, out _, out string featureId, out _) && featureId.Split('(')[0] == id.ToString();
+            bool NamesFeature(string shapeName, int id) => shapeName != null && ShapeNameHandler.DeconstructShapeName(shapeName, out _, out string featureId, out _) && featureId == id.ToString();
             var quadriBreps = model.GetModelObjectSelector().GetAllObjectsWithType(Tekla.Structures.Model.ModelObject.ModelObjectEnum.BREP);
             var phaseFromBrep = new List<KeyValuePair<int, Tekla.Structures.Model.Brep>>();
 

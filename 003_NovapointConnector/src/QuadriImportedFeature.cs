@@ -133,7 +133,7 @@ namespace NovapointConnector
             return profile != null
                 && ShapeNameHandler.DeconstructShapeName(profile, out string taskId, out string featureId, out string duplicateNumber)
                 && taskId == TS_Feature.ParentDesignTask.ID.ToString()
-                && featureId.Split('(')[0] == TS_Feature.NTCFeature.Id.ToString();
+                && featureId == TS_Feature.NTCFeature.Id.ToString();
         }
     }
 }

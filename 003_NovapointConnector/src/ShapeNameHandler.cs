@@ -133,7 +133,7 @@ namespace NovapointConnector
             if (tempSplit.Length >= 3)
             {
                 parentTaskID = tempSplit[1];
-                featureID = tempSplit[2];
+                featureID = tempSplit[2].Split('(')[0];
                 
                 if(inputName.Contains('(') && inputName.Contains(')'))
                 {

@@ -240,7 +240,7 @@ namespace NovapointConnector.Tests
             Assert.Equal("QTC_4_12(4)", ShapeNameHandler.CreateValidShapeName("QTC_4_12"));
             Assert.Equal("QTC_5_12", ShapeNameHandler.CreateValidShapeName("QTC_5_12"));
             Assert.True(ShapeNameHandler.DeconstructShapeName("QTC_4_12(4)", out string taskId, out string featureId, out string duplicate));
-            Assert.Equal("4 12(4) 4", $"{taskId} {featureId} {duplicate}");
+            Assert.Equal("4 12 4", $"{taskId} {featureId} {duplicate}");
             Assert.False(ShapeNameHandler.DeconstructShapeName("HEA300", out taskId, out featureId, out duplicate));
         }
 
