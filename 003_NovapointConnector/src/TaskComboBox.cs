@@ -70,7 +70,8 @@ namespace NovapointConnector
                     }
 
                     //Avoid collecting multiple instances of leaf tasks due to tree splits in NPT GUI
-                    leafTasks.Add(Convert.ToString(subTask.GUID), new KeyValuePair<string, Task> (inputLeafPath, subTask));
+                    if (!leafTasks.ContainsKey(Convert.ToString(subTask.GUID)))
+                        leafTasks.Add(Convert.ToString(subTask.GUID), new KeyValuePair<string, Task> (inputLeafPath, subTask));
                 }
                 else
                 {
