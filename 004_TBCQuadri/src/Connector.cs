@@ -918,7 +918,7 @@ namespace TBCQuadri
                 {
                     foreach (var referentGuid in QuadriObjectUtilities.GetReferentFeatureGUIDs(feature))
                     {
-                        if (linearElementGuid.ToString()
+                        if (linearElementGuid != null && linearElementGuid.ToString()
                             .Equals(referentGuid, StringComparison.OrdinalIgnoreCase))
                         {
                             var referent = new QuadriObjectUtilities.ReferentData(feature);
@@ -1032,7 +1032,8 @@ namespace TBCQuadri
         private void RemoveSnapsForFeature(IProject project, Dictionary<string, List<uint>> guidToSerialNoMap,
             Feature feature)
         {
-            if (guidToSerialNoMap.TryGetValue(QuadriObjectUtilities.GetSourceFeatureGuid(feature),
+            var sourceFeatureGuid = QuadriObjectUtilities.GetSourceFeatureGuid(feature);
+            if (sourceFeatureGuid != null && guidToSerialNoMap.TryGetValue(sourceFeatureGuid,
                     out var existingSerialNos))
             {
                 // Ensure UI thread
