@@ -69,16 +69,12 @@ namespace TBCQuadri
     {
       // Layer is left out of the hash, which is allowed because equal items still hash equally.
       int hash = GeometryType.ToString().GetHashCode();
-      var i = 0;
       foreach (var kvp in AttributeNameTypeDictionary)
       {
         var a = kvp.Key.GetHashCode() ^ kvp.Value.GetHashCode();
-        // Each entry is rotated by i bits, with i going 0, 3, 6, and so on modulo 32; when i is 0
-        // the right shift by 32 is masked to 0, so a becomes a | a. The result depends on
-        // dictionary enumeration order, so two equal maps with a different insertion order can
-        // hash differently.
-        hash ^= (a << i) | (a >> (32 - i));
-        i = (i + 3) % 32;
+        // Each entry is combined by XOR, so the result does not depend on dictionary enumeration
+        // order and two equal maps with a different insertion order hash equally.
+        hash ^= a;
       }
       return hash;
     }

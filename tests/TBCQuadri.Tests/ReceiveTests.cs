@@ -141,5 +141,26 @@ namespace TBCQuadri.Tests
             var again = Assert.Single(design.GetClippedFeaturesFromInputQuery());
             Assert.Equal(new[] { snap.SerialNumber }, existing[QuadriObjectUtilities.GetSourceFeatureGuid(again)]);
         }
+
+        [Fact]
+        public void Receive_PointsWithTheSameAttributesInAnotherOrderShareOneFeatureDefinition()
+        {
+            var survey = TaskConnectionManager.GetTaskByGUID(CreateTask("Survey").GUID);
+            survey.CreateMultiFeatures(new List<Feature>
+            {
+                Feature("P1", new NDAPI_Point(1, 2, 3), ("Owner", "City"), ("Kind", "Well")),
+                Feature("P2", new NDAPI_Point(4, 5, 6), ("Kind", "Hydrant"), ("Owner", "State")),
+            });
+            var design = CreateTask("Design");
+            ServerDesk.SelectInputTasks(design.GUID, survey.GUID);
+
+            // The same attribute names and types in another order are one kind of feature for the import cache.
+            var points = Receive(design).Cast<Trimble.Vce.Coordinates.Point>().ToList();
+
+            Assert.Equal(2, points.Count);
+            var definition = points[0].Provide().Definition;
+            Assert.NotNull(definition);
+            Assert.Same(definition, points[1].Provide().Definition);
+        }
     }
 }
