@@ -86,7 +86,10 @@ namespace TBCQuadri
       if (entity is ILineFeatureHost lineFeatureHost)
       {
         var lineFeatureDefinition = (ILineFeatureDefinition)FeatureDefinition;
-
+        if (lineFeatureDefinition == null)
+        {
+          return null;
+        }
 
         // A line feature also needs its default line definition, looked up through the project
         // concordance.
