@@ -118,24 +118,24 @@ namespace TBCQuadri.Logging
             switch (logLevel)
             {
                 case LogLevel.Critical:
-                    s_log.Fatal(message);
+                    s_log.Fatal(message, exception);
                     break;
 
                 case LogLevel.Debug:
                 case LogLevel.Trace:
-                    s_log.Debug(message);
+                    s_log.Debug(message, exception);
                     break;
 
                 case LogLevel.Error:
-                    s_log.Error(message);
+                    s_log.Error(message, exception);
                     break;
 
                 case LogLevel.Information:
-                    s_log.Info(message);
+                    s_log.Info(message, exception);
                     break;
 
                 case LogLevel.Warning:
-                    s_log.Warn(message);
+                    s_log.Warn(message, exception);
                     break;
 
                 default:
