@@ -25,9 +25,8 @@ namespace TBCQuadri
 
             try
             {
-                // Vertices whose index is absent are skipped, but triangle indices still use the
-                // original numbering. With gaps, an index can point past or to the wrong vertex in
-                // the compacted list.
+                // Vertices whose index is absent are skipped, and triangle indices are renumbered
+                // to match the compacted list.
                 var vertices = ExtractVertices(model3D);
                 var triangles = ExtractTriangles(model3D);
 
@@ -80,6 +79,14 @@ namespace TBCQuadri
         {
             var triangles = new List<uint>();
 
+            // Map original vertex numbering to positions in the compacted vertex list.
+            var remap = new int[model3D.NumberOfVertices];
+            int next = 0;
+            for (int v = 0; v < model3D.NumberOfVertices; v++)
+            {
+                remap[v] = model3D.IsVertexPresent(v) ? next++ : -1;
+            }
+
             for (int i = 0; i < model3D.NumberOfTriangles; i++)
             {
                 // Triangles without a material are left out of this output.
@@ -93,9 +100,9 @@ namespace TBCQuadri
                     model3D.GetTriangleVertex(i, 2, out vertexIndex3, out discard);
 
                     // Add triangle indices
-                    triangles.Add((uint)vertexIndex1);
-                    triangles.Add((uint)vertexIndex2);
-                    triangles.Add((uint)vertexIndex3);
+                    triangles.Add((uint)remap[vertexIndex1]);
+                    triangles.Add((uint)remap[vertexIndex2]);
+                    triangles.Add((uint)remap[vertexIndex3]);
                 }
             }
 
