@@ -27,9 +27,14 @@ internal class TbcIPolySegProxy(IPolyseg polySeg) : ITbcIPolySegProxy
 
     public IPolySegProxy? ComputeVerticalPolySeg()
     {
-        // Throws InvalidCastException if the wrapped object is not a vertical polyseg; unlike the
-        // horizontal path, the result is wrapped without a null check.
+        // Throws InvalidCastException if the wrapped object is not a vertical polyseg; as in the
+        // horizontal path, a null result is returned as null.
         var polySeg = ((IVerticalPolyseg)_polySeg).ComputeVerticalPolySeg();
+
+        if (polySeg == null)
+        {
+            return null;
+        }
 
         return new PolySegProxy(polySeg);
     }
