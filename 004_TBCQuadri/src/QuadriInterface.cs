@@ -1023,12 +1023,22 @@ namespace TBCQuadri
 				return false;
 			}
 
-			// The pipe is treated as a point based only on its first node being 3D. Its length is
-			// not checked here.
+			// The pipe is treated as a point only when all its nodes share one plan position and
+			// its first node is 3D.
 			if (phs.PolySeg?.FirstNode?.Point is null)
 			{
 				_logger.LogDebug("PolySeg, FirstNode, or Point is null");
 				return false;
+			}
+
+			var nodePoints = phs.PolySeg.ToPoint3DArray();
+			for (var i = 1; i < nodePoints.Length; i++)
+			{
+				if (nodePoints[i].X != nodePoints[0].X || nodePoints[i].Y != nodePoints[0].Y)
+				{
+					_logger.LogDebug("Pipe segment is not zero length");
+					return false;
+				}
 			}
 
 			var is3d = phs.PolySeg.FirstNode.Point.Is3D;
