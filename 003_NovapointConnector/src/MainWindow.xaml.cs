@@ -424,13 +424,13 @@ namespace NovapointConnector
             await Task.Factory.StartNew(() => VM.QTCImport.ImportFeatures(chordHeight, ButtonType.MODIFY, VM.SelectedBasepoint, progress), // to keep usecase simple, modify buttons import and modify from scratch
                 TaskCreationOptions.LongRunning);
             var model = new Tekla.Structures.Model.Model();
-            var Quadri_tmp = new List<int>();
+            var featureIds = new List<int>();
             foreach (var feature in VM.QTCImport.InstantiatedFeatures)
             {
                 // Duplicate ids are skipped so each feature id is only matched once against the
                 // Breps and shapes.
-                if (!Quadri_tmp.Contains(feature.TS_Feature.NTCFeature.Id))
-                    Quadri_tmp.Add(feature.TS_Feature.NTCFeature.Id);
+                if (!featureIds.Contains(feature.TS_Feature.NTCFeature.Id))
+                    featureIds.Add(feature.TS_Feature.NTCFeature.Id);
             }
             // A shape name QTC_task_feature or QTC_task_feature(n) names the feature with that id.
             bool NamesFeature(string shapeName, int id) => shapeName != null && ShapeNameHandler.DeconstructShapeName(shapeName, out _, out string featureId, out _) && featureId == id.ToString();
@@ -443,7 +443,7 @@ namespace NovapointConnector
                 var item = quadriBreps.Current as Tekla.Structures.Model.Brep;
                 // A Brep belongs to a feature when its profile is a shape name of that feature.
                 // The same test is used again for catalog shape names below.
-                foreach (var B in Quadri_tmp)
+                foreach (var B in featureIds)
                 {
                     if (NamesFeature(item.Profile?.ProfileString, B))
                     {
@@ -456,7 +456,7 @@ namespace NovapointConnector
                     var profile_string_delimited = item.Profile.ProfileString.Split(new[] { '_', '(', ')' });
                     // Profile strings are split on '_', '(' and ')', and the third piece is taken
                     // as a Quadri feature id when it parses as an integer. Features whose id never
-                    // shows up this way end up in Quadri_tmp2 and are drawn fresh below.
+                    // shows up this way end up in featureIdsWithoutBrep and are drawn fresh below.
                     if (profile_string_delimited.Length > 2 && int.TryParse(profile_string_delimited[2], out var phaseID))
                     {
                         phaseFromQProfile.Add(phaseID);
@@ -466,11 +466,11 @@ namespace NovapointConnector
             // BinarySearch further down only gives a reliable result on a sorted list. A negative
             // result means the id was not found.
             phaseFromQProfile.Sort();
-            var Quadri_tmp2 = new List<int>();
-            foreach (var quadriId in Quadri_tmp)
+            var featureIdsWithoutBrep = new List<int>();
+            foreach (var quadriId in featureIds)
             {
                 var r = phaseFromQProfile.BinarySearch(quadriId);
-                if (r <= -1) { Quadri_tmp2.Add(quadriId); }
+                if (r <= -1) { featureIdsWithoutBrep.Add(quadriId); }
             }
             //delete shapeitems with specific name from the list (from Tekla Catalog)
 
@@ -481,7 +481,7 @@ namespace NovapointConnector
             {
                 var item = shapeEnumerator_del.Current;
 
-                foreach (var B in Quadri_tmp)
+                foreach (var B in featureIds)
                 {
                     if (NamesFeature(item.Name, B))
                     {
@@ -504,7 +504,7 @@ namespace NovapointConnector
                     // Ids with no Brep in the model get new geometry drawn by feature type. Ids
                     // that already have a Brep get a new shape item, and that existing Brep is
                     // updated in place.
-                    if (Quadri_tmp2.Contains(feature.TS_Feature.NTCFeature.Id))
+                    if (featureIdsWithoutBrep.Contains(feature.TS_Feature.NTCFeature.Id))
                     {
 
                         var tempString = ""; // needed for graph feature method signatures 
