@@ -443,11 +443,11 @@ namespace NovapointConnector
                 var item = quadriBreps.Current as Tekla.Structures.Model.Brep;
                 // A Brep belongs to a feature when its profile is a shape name of that feature.
                 // The same test is used again for catalog shape names below.
-                foreach (var B in featureIds)
+                foreach (var featureId in featureIds)
                 {
-                    if (NamesFeature(item.Profile?.ProfileString, B))
+                    if (NamesFeature(item.Profile?.ProfileString, featureId))
                     {
-                        phaseFromBrep.Add(new KeyValuePair<int, Tekla.Structures.Model.Brep>(B, item));
+                        phaseFromBrep.Add(new KeyValuePair<int, Tekla.Structures.Model.Brep>(featureId, item));
                     }
                 }
 
@@ -481,9 +481,9 @@ namespace NovapointConnector
             {
                 var item = shapeEnumerator_del.Current;
 
-                foreach (var B in featureIds)
+                foreach (var featureId in featureIds)
                 {
-                    if (NamesFeature(item.Name, B))
+                    if (NamesFeature(item.Name, featureId))
                     {
                         selectedShapes_del.Add(item);
                     }
@@ -577,13 +577,13 @@ namespace NovapointConnector
             while (shapeEnumerator_rename.MoveNext())
             {
                 var item = shapeEnumerator_rename.Current;
-                foreach (var B in phaseFromBrep)
+                foreach (var featureBrep in phaseFromBrep)
                 {
-                    if (NamesFeature(item.Name, B.Key))
+                    if (NamesFeature(item.Name, featureBrep.Key))
                     {
-                        B.Value.Profile.ProfileString = item.Name;
-                        B.Value.Modify();
-                        selectedShapes_rename.Add(B);
+                        featureBrep.Value.Profile.ProfileString = item.Name;
+                        featureBrep.Value.Modify();
+                        selectedShapes_rename.Add(featureBrep);
                     }
                 }
             }
