@@ -435,9 +435,9 @@ namespace NovapointConnector
             // A shape name QTC_task_feature or QTC_task_feature(n) names the feature with that id.
             bool NamesFeature(string shapeName, int id) => shapeName != null && ShapeNameHandler.DeconstructShapeName(shapeName, out _, out string featureId, out _) && featureId == id.ToString();
             var quadriBreps = model.GetModelObjectSelector().GetAllObjectsWithType(Tekla.Structures.Model.ModelObject.ModelObjectEnum.BREP);
-            var phaseFromBrep = new List<KeyValuePair<int, Tekla.Structures.Model.Brep>>();
+            var featureBreps = new List<KeyValuePair<int, Tekla.Structures.Model.Brep>>();
 
-            var phaseFromQProfile = new List<int>();
+            var profileFeatureIds = new List<int>();
             while (quadriBreps.MoveNext())
             {
                 var item = quadriBreps.Current as Tekla.Structures.Model.Brep;
@@ -447,7 +447,7 @@ namespace NovapointConnector
                 {
                     if (NamesFeature(item.Profile?.ProfileString, featureId))
                     {
-                        phaseFromBrep.Add(new KeyValuePair<int, Tekla.Structures.Model.Brep>(featureId, item));
+                        featureBreps.Add(new KeyValuePair<int, Tekla.Structures.Model.Brep>(featureId, item));
                     }
                 }
 
@@ -457,19 +457,19 @@ namespace NovapointConnector
                     // Profile strings are split on '_', '(' and ')', and the third piece is taken
                     // as a Quadri feature id when it parses as an integer. Features whose id never
                     // shows up this way end up in featureIdsWithoutBrep and are drawn fresh below.
-                    if (profile_string_delimited.Length > 2 && int.TryParse(profile_string_delimited[2], out var phaseID))
+                    if (profile_string_delimited.Length > 2 && int.TryParse(profile_string_delimited[2], out var profileFeatureId))
                     {
-                        phaseFromQProfile.Add(phaseID);
+                        profileFeatureIds.Add(profileFeatureId);
                     }
                 }
             }
             // BinarySearch further down only gives a reliable result on a sorted list. A negative
             // result means the id was not found.
-            phaseFromQProfile.Sort();
+            profileFeatureIds.Sort();
             var featureIdsWithoutBrep = new List<int>();
             foreach (var quadriId in featureIds)
             {
-                var r = phaseFromQProfile.BinarySearch(quadriId);
+                var r = profileFeatureIds.BinarySearch(quadriId);
                 if (r <= -1) { featureIdsWithoutBrep.Add(quadriId); }
             }
             //delete shapeitems with specific name from the list (from Tekla Catalog)
@@ -555,7 +555,7 @@ namespace NovapointConnector
                         // FirstOrDefault on a KeyValuePair list returns a default pair with a null
                         // Value when nothing matches. That null Value is what this check tests
                         // for.
-                        var match = phaseFromBrep.FirstOrDefault(pair => pair.Key == feature.TS_Feature.NTCFeature.Id);
+                        var match = featureBreps.FirstOrDefault(pair => pair.Key == feature.TS_Feature.NTCFeature.Id);
                         if (match.Value != null)
                         {
                             var tmp = match.Value;
@@ -577,7 +577,7 @@ namespace NovapointConnector
             while (shapeEnumerator_rename.MoveNext())
             {
                 var item = shapeEnumerator_rename.Current;
-                foreach (var featureBrep in phaseFromBrep)
+                foreach (var featureBrep in featureBreps)
                 {
                     if (NamesFeature(item.Name, featureBrep.Key))
                     {
