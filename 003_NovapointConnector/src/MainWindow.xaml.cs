@@ -62,14 +62,14 @@ namespace NovapointConnector
 
             // Populate UDA checklist
 
-            string errorMessage2 = "";
+            string attributeErrorMessage = "";
             try
             {
-                VM.SetAttributeTree(out errorMessage2);
+                VM.SetAttributeTree(out attributeErrorMessage);
             }
             catch (Exception ex)
             {
-                MessageBox.Show(Application.Current.MainWindow, $"Failed to load system attributes from file.\n\n" + ex.Message + "\n\nInner exception: " + errorMessage2, "ERROR", MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(Application.Current.MainWindow, $"Failed to load system attributes from file.\n\n" + ex.Message + "\n\nInner exception: " + attributeErrorMessage, "ERROR", MessageBoxButton.OK, MessageBoxImage.Warning);
 
             }
 
@@ -204,8 +204,8 @@ namespace NovapointConnector
             bool ExportResult = false;
             // Progress<T> is created on the UI thread, so the status text can be updated safely
             // from the background export.
-            var progress3 = new Progress<string>(s => txtBlock_status.Text = s);
-            await Task.Factory.StartNew(() => ExportResult = VM.QTCExport.PerformExport(VM.QTCImport.CurrentSelectedTask, VM.SelectedBasepoint, progress3), TaskCreationOptions.LongRunning);
+            var progress = new Progress<string>(s => txtBlock_status.Text = s);
+            await Task.Factory.StartNew(() => ExportResult = VM.QTCExport.PerformExport(VM.QTCImport.CurrentSelectedTask, VM.SelectedBasepoint, progress), TaskCreationOptions.LongRunning);
             // A false result means the export failed and nothing is committed. A true result with
             // a non-empty ErrorMessage is treated as a partial success: a warning is shown and the
             // commit still goes ahead.
@@ -558,9 +558,9 @@ namespace NovapointConnector
                         var match = featureBreps.FirstOrDefault(pair => pair.Key == feature.TS_Feature.NTCFeature.Id);
                         if (match.Value != null)
                         {
-                            var tmp = match.Value;
-                            feature.SetBrepAttributes(VM.QTCImport.PartAttributes, feature.TS_Feature.AttributesAsDict, ref tmp);
-                            tmp.Modify();
+                            var brep = match.Value;
+                            feature.SetBrepAttributes(VM.QTCImport.PartAttributes, feature.TS_Feature.AttributesAsDict, ref brep);
+                            brep.Modify();
                         }
                     }
                 }
@@ -665,15 +665,15 @@ namespace NovapointConnector
             // Every attribute checkbox is cleared first, so the loaded file sets exactly the saved
             // selection with nothing left over from before.
             await new TaskFactory().StartNew(() => VM.SelectAllAttributes(false));
-            var errorMessage2 = "";
+            var errorMessage = "";
             try
             {
-                VM.LoadContentAttributesFromFile(out errorMessage2);
+                VM.LoadContentAttributesFromFile(out errorMessage);
 
             }
             catch (Exception ex)
             {
-                MessageBox.Show(Application.Current.MainWindow, $"Failed to load selection from model folder.\n\nExepxtion: " + ex.Message + "\n\nInternal error: " + errorMessage2, "ERROR", MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(Application.Current.MainWindow, $"Failed to load selection from model folder.\n\nExepxtion: " + ex.Message + "\n\nInternal error: " + errorMessage, "ERROR", MessageBoxButton.OK, MessageBoxImage.Warning);
                 StartWork(false);
                 return;
             }
