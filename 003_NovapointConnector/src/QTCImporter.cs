@@ -689,14 +689,14 @@ namespace NovapointConnector
             // metric. They become 50, 25 and 5 when the call is not metric or the model is
             // imperial. The non-short-circuit | evaluates both sides, which has no side effects
             // here.
-            var lb10 = 10;
-            var lb5 = 5;
-            var lb1 = 1;
+            var largeTickInterval = 10;
+            var mediumTickInterval = 5;
+            var smallTickInterval = 1;
             if (!metric | imperial)
             {
-                lb10 = 50;
-                lb5 = 25;
-                lb1 = 5;
+                largeTickInterval = 50;
+                mediumTickInterval = 25;
+                smallTickInterval = 5;
             }
 
 
@@ -760,7 +760,7 @@ namespace NovapointConnector
                 // hasLabel is reset at the start of every pass and is tested only after a higher
                 // tick size has already been ruled out. The largest matching tick therefore wins.
                 // For example, 20 gets LARGE, 15 gets MEDIUM and 13 gets SMALL.
-                if (currentNum % lb10 == 0)
+                if (currentNum % largeTickInterval == 0)
                 {
                     new ChainageVisualize(startPointInt, metric, ChainageVisualize.DrawerSize.LARGE, currentNum,
                         null).DrawChainageGraphic();
@@ -769,7 +769,7 @@ namespace NovapointConnector
                             .DrawChainageGraphic();
                     hasLabel = true;
                 }
-                else if (currentNum % lb5 == 0 && !hasLabel)
+                else if (currentNum % mediumTickInterval == 0 && !hasLabel)
                 {
                     new ChainageVisualize(startPointInt, metric, ChainageVisualize.DrawerSize.MEDIUM, 0, null)
                         .DrawChainageGraphic();
@@ -778,7 +778,7 @@ namespace NovapointConnector
                             .DrawChainageGraphic();
                     hasLabel = true;
                 }
-                else if (currentNum % lb1 == 0 && !hasLabel)
+                else if (currentNum % smallTickInterval == 0 && !hasLabel)
                 {
                     new ChainageVisualize(startPointInt, metric, ChainageVisualize.DrawerSize.SMALL, 0, null)
                         .DrawChainageGraphic();
@@ -787,10 +787,10 @@ namespace NovapointConnector
                         // On the final pair, the end tick is sized from the next chainage,
                         // currentNum + 1. A start of 19 with a metric step means 20 is drawn LARGE
                         // with its number.
-                        if ((currentNum + 1) % lb10 == 0)
+                        if ((currentNum + 1) % largeTickInterval == 0)
                             new ChainageVisualize(endPointInt, metric, ChainageVisualize.DrawerSize.LARGE, currentNum + 1,
                                 null).DrawChainageGraphic();
-                        else if ((currentNum + 1) % lb5 == 0)
+                        else if ((currentNum + 1) % mediumTickInterval == 0)
                             new ChainageVisualize(endPointInt, metric, ChainageVisualize.DrawerSize.MEDIUM, 0, null)
                                 .DrawChainageGraphic();
                         else
