@@ -138,10 +138,10 @@ namespace NovapointConnector
             ClearAllSelectedLists();
 
             foreach (TrvItem_ImportedFeature item in inputTreeView)
-            foreach (TreeViewItem item1 in item.Children)
-            foreach (TreeViewItem item11 in item1.Children)
-                if (item11.IsChecked.GetValueOrDefault())
-                    allSelectedFeatures.Add(item11);
+            foreach (TreeViewItem groupItem in item.Children)
+            foreach (TreeViewItem featureItem in groupItem.Children)
+                if (featureItem.IsChecked.GetValueOrDefault())
+                    allSelectedFeatures.Add(featureItem);
 
 
             foreach (TreeViewItem validFeature in allSelectedFeatures)
