@@ -1129,28 +1129,28 @@ namespace NovapointConnector
         }
 
         //Merges feature attributes from calcbasisqueries ConverterFeatures. 
-        private void MergeFeatureAttributes(List<Feature> allFeaturesList1, Task inputCurrentTask,
+        private void MergeFeatureAttributes(List<Feature> inputFeatures, Task inputCurrentTask,
             List<Feature> allFeaturesList)
         {
-            if (allFeaturesList1 == null) return;  //Return if output is null
+            if (inputFeatures == null) return;  //Return if output is null
 
             FeatureSet localOutputFeatures = inputCurrentTask?.CalculationBasisQuery?.ConvertedResultFeatures;
 
-            for (int ifeat = 0; ifeat < allFeaturesList1.Count; ifeat++)
+            for (int ifeat = 0; ifeat < inputFeatures.Count; ifeat++)
             {      
             int index;
 
             if (localOutputFeatures != null)
             {
             //Checks for feature id in the input task, if not -1: merges localOutPut and input feature dictionaries.
-            index = ((List<Feature>)localOutputFeatures).FindIndex(e => e.Id == allFeaturesList1[ifeat].Id);
+            index = ((List<Feature>)localOutputFeatures).FindIndex(e => e.Id == inputFeatures[ifeat].Id);
                     
                     if(index > -1) 
                     {
-                        allFeaturesList1[ifeat].Attributes.AddRange(((List<Feature>)localOutputFeatures)[index].Attributes.FindAll(e => !allFeaturesList1[ifeat].Attributes.Exists(a => a.Key == e.Key)));
+                        inputFeatures[ifeat].Attributes.AddRange(((List<Feature>)localOutputFeatures)[index].Attributes.FindAll(e => !inputFeatures[ifeat].Attributes.Exists(a => a.Key == e.Key)));
                     }
             }
-                allFeaturesList.Add(allFeaturesList1[ifeat]);
+                allFeaturesList.Add(inputFeatures[ifeat]);
             }
         }
 
