@@ -236,7 +236,7 @@ namespace NovapointConnector
             //Creates and applies information to feature to be sent to Admin
             Feature feat = new Feature();
             feat.Attributes.AddRange(additionalProperties);
-            feat.Geometry = (Cyvovo.Novapoint.Service.Geometry.Geometry)inputPartSolid.QuadriSolid;
+            feat.Geometry = inputPartSolid.QuadriSolid;
             return feat;
         }
 
@@ -245,7 +245,7 @@ namespace NovapointConnector
             //Creates and applies information to feature to be sent to Admin
             Feature feat = new Feature();
             feat.Attributes.AddRange(additionalProperties);
-            feat.Geometry = (Cyvovo.Novapoint.Service.Geometry.Geometry)inputMultiGeometry.QuadriMultiGeometry;
+            feat.Geometry = inputMultiGeometry.QuadriMultiGeometry;
             return feat;
         }
 
