@@ -305,10 +305,10 @@ namespace NovapointConnector
             foreach (object reinf in mEnum)
 
             {
-                if (reinf is TeklaModel.SingleRebar tSet)
+                if (reinf is TeklaModel.SingleRebar singleRebar)
 
                 {
-                    ArrayList rGeom = tSet.GetRebarGeometries(true);
+                    ArrayList rGeom = singleRebar.GetRebarGeometries(true);
 
                     myReturn.AddRange(ConvertMyRebar(rGeom, inputSet, inputBasepoint, true));
                 }
@@ -349,9 +349,9 @@ namespace NovapointConnector
             // The version numbers fetched here are not read later in this method.
             TaskConnectionManager.VersionNumber(out verBuildQuadri, out verBuildNTC);
 
-            foreach (object iPart in inputGeom)
+            foreach (object geometryItem in inputGeom)
             {
-                if (iPart is TeklaModel.RebarGeometry rGeom)
+                if (geometryItem is TeklaModel.RebarGeometry rGeom)
                 {
                     List<Point> rCoordinates = RebarGeometryHandler.GetPoints(RebarGeometryHandler.ConvertRebarGeometry(rGeom, includeBends));
 
@@ -372,10 +372,10 @@ namespace NovapointConnector
                     // metres when the diameter is in millimetres, e.g. a 16 mm bar gives a circle
                     // of radius 0.008.
                     NDAPI_Circle outerRing = new NDAPI_Circle(0.0, 0.0, rGeom.Diameter/2000);
-                    NDAPI_ExtrusionSolid t0 = CreateExtrusionSolid(outerRing);
-                    t0.ExtrusionCurve = closedPath;
+                    NDAPI_ExtrusionSolid extrusionSolid = CreateExtrusionSolid(outerRing);
+                    extrusionSolid.ExtrusionCurve = closedPath;
 
-                    returnGeom.Add(new ConvertedExtrusionSolid(inputReinforcement, t0));
+                    returnGeom.Add(new ConvertedExtrusionSolid(inputReinforcement, extrusionSolid));
                 }
             }
             return returnGeom;
