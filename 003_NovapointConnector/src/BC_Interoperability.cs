@@ -20,12 +20,12 @@ namespace NovapointConnector
                 //EXAMPLE
                 //GEOM=POINT_LIST; 
                 //X1,Y1,Z1, X2,Y2,Z2, X3,Y3,Z3, …Xn,Yn,Zn
-                ((ModelObject)inputTS_ImportedFeature.TeklaItem.InternalBrep).SetDynamicStringProperty("BC_AlignmentGeom", GenerateDynamicString(casted));
+                inputTS_ImportedFeature.TeklaItem.InternalBrep.SetDynamicStringProperty("BC_AlignmentGeom", GenerateDynamicString(casted));
 
             }
             else if (inputTS_ImportedFeature as QuadriAlignment != null)
             {
-                ((ModelObject)inputTS_ImportedFeature.TeklaItem.InternalBrep).SetDynamicStringProperty("BC_AlignmentGeom", GenerateDynamicString((QuadriAlignment)inputTS_ImportedFeature));
+                inputTS_ImportedFeature.TeklaItem.InternalBrep.SetDynamicStringProperty("BC_AlignmentGeom", GenerateDynamicString((QuadriAlignment)inputTS_ImportedFeature));
             }
         }
 
@@ -71,13 +71,13 @@ namespace NovapointConnector
 
             if (casted != null)
             {
-                ((ModelObject)inputTS_ImportedFeature.TeklaItem.InternalBrep).SetUserProperty("BC_AlignmentName", casted.TS_Feature.NTCFeatureName);
+                inputTS_ImportedFeature.TeklaItem.InternalBrep.SetUserProperty("BC_AlignmentName", casted.TS_Feature.NTCFeatureName);
                 double tempLength = inputTS_ImportedFeature.GenerateRoadLineLength(casted);
                 // The line length is divided by 1000 and rounded to two decimals, so 12345.6
                 // becomes 12.35.
                 tempLength = Math.Round((tempLength / 1000.0), 2);
-                ((ModelObject)inputTS_ImportedFeature.TeklaItem.InternalBrep).SetUserProperty("BC_AlignmentLength", tempLength);
-                ((ModelObject)inputTS_ImportedFeature.TeklaItem.InternalBrep).SetUserProperty("BC_AlignmentStart", 0.0);
+                inputTS_ImportedFeature.TeklaItem.InternalBrep.SetUserProperty("BC_AlignmentLength", tempLength);
+                inputTS_ImportedFeature.TeklaItem.InternalBrep.SetUserProperty("BC_AlignmentStart", 0.0);
             }
             else if (inputTS_ImportedFeature as QuadriAlignment != null)
             {
@@ -87,9 +87,9 @@ namespace NovapointConnector
                 // BC_AlignmentStart and BC_AlignmentLength.
                 alignmentCasted.SetAlignmentStartAndLength();
 
-                ((ModelObject)inputTS_ImportedFeature.TeklaItem.InternalBrep).SetUserProperty("BC_AlignmentName", alignmentCasted.AlignmentName);
-                ((ModelObject)inputTS_ImportedFeature.TeklaItem.InternalBrep).SetUserProperty("BC_AlignmentStart", alignmentCasted.BC_AlignmentStart);
-                ((ModelObject)inputTS_ImportedFeature.TeklaItem.InternalBrep).SetUserProperty("BC_AlignmentLength", alignmentCasted.BC_AlignmentLength);
+                inputTS_ImportedFeature.TeklaItem.InternalBrep.SetUserProperty("BC_AlignmentName", alignmentCasted.AlignmentName);
+                inputTS_ImportedFeature.TeklaItem.InternalBrep.SetUserProperty("BC_AlignmentStart", alignmentCasted.BC_AlignmentStart);
+                inputTS_ImportedFeature.TeklaItem.InternalBrep.SetUserProperty("BC_AlignmentLength", alignmentCasted.BC_AlignmentLength);
             }
         }
     }
