@@ -79,10 +79,7 @@ namespace NovapointConnector
         /// </summary>
         private List<KeyValuePair<double, Cyvovo.Novapoint.Service.Point>> GetFullGeometry(double inputChordHeight)
         {
-            List<KeyValuePair<double, Cyvovo.Novapoint.Service.Point>> FullGeometry_raw =
-            NP_AlignmentTask.GetFullGeometry(Alignment.CalcOption.UsingAngularTolerance, inputChordHeight);
-
-            return FullGeometry_raw;
+            return NP_AlignmentTask.GetFullGeometry(Alignment.CalcOption.UsingAngularTolerance, inputChordHeight);
         }
 
 
