@@ -44,8 +44,6 @@ namespace NovapointConnector
             // Create an instance of the XmlSerializer
             XmlSerializer serializer = new XmlSerializer(typeof(TaskAttributeConfiguration));
 
-            var testConfig = taskAttributeConfiguration;
-
             Model baseModel = new Model();
             ModelInfo info = baseModel.GetInfo();
 
@@ -72,7 +70,7 @@ namespace NovapointConnector
                     using (XmlWriter writer = XmlWriter.Create(fs, settings))
                     {
 
-                        serializer.Serialize(writer, testConfig);
+                        serializer.Serialize(writer, taskAttributeConfiguration);
                     }
                 }
                 catch (Exception e)
