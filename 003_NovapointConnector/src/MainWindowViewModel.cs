@@ -469,18 +469,18 @@ namespace NovapointConnector
             // type tag that tells how to read them back.
             foreach (var udaDouble in tempDoubleUDA)
             {
-                MyUdaAttribute tempUDAAttr = new MyUdaAttribute((string)udaDouble.Key, udaDouble.Value.ToString(), SupportedAttributeTarget.FROM_MODEL.ToString(), AttributeLegacy.UDA.ToString(), AttributeDataType.FLOAT.ToString());
+                MyUdaAttribute tempUDAAttr = new MyUdaAttribute(udaDouble.Key, udaDouble.Value.ToString(), SupportedAttributeTarget.FROM_MODEL.ToString(), AttributeLegacy.UDA.ToString(), AttributeDataType.FLOAT.ToString());
                 output.Add(tempUDAAttr);
             }
             foreach (var udaString in tempStringUDA)
             {
-                MyUdaAttribute tempUDAAttr = new MyUdaAttribute((string)udaString.Key, udaString.Value.ToString(), SupportedAttributeTarget.FROM_MODEL.ToString(), AttributeLegacy.UDA.ToString(), AttributeDataType.CHARACTER.ToString());
+                MyUdaAttribute tempUDAAttr = new MyUdaAttribute(udaString.Key, udaString.Value.ToString(), SupportedAttributeTarget.FROM_MODEL.ToString(), AttributeLegacy.UDA.ToString(), AttributeDataType.CHARACTER.ToString());
 
                 output.Add(tempUDAAttr);
             }
             foreach (var udaIntegar in tempIntegerUDA)
             {
-                MyUdaAttribute tempUDAAttr = new MyUdaAttribute((string)udaIntegar.Key, udaIntegar.Value.ToString(), SupportedAttributeTarget.FROM_MODEL.ToString(), AttributeLegacy.UDA.ToString(), AttributeDataType.INTEGER.ToString());
+                MyUdaAttribute tempUDAAttr = new MyUdaAttribute(udaIntegar.Key, udaIntegar.Value.ToString(), SupportedAttributeTarget.FROM_MODEL.ToString(), AttributeLegacy.UDA.ToString(), AttributeDataType.INTEGER.ToString());
 
                 output.Add(tempUDAAttr);
             }
