@@ -53,23 +53,23 @@ namespace NovapointConnector
     {
       // Each feature is keyed by its NTC feature id, so one id can appear in several buckets or
       // more than once in a bucket.
-      foreach (QuadriFeature i in inputList)
+      foreach (QuadriFeature feature in inputList)
       {
-        switch (i.ClippingMode)
+        switch (feature.ClippingMode)
         {
           // no clipping
           case Task.ClippingMode.NO_CLIPPING:
-            this.NoClippingFeatures.Add(new KeyValuePair<int, QuadriFeature>(i.NTCFeature.Id, i));
+            this.NoClippingFeatures.Add(new KeyValuePair<int, QuadriFeature>(feature.NTCFeature.Id, feature));
             break;
 
           // ref lin
           case Task.ClippingMode.REF_LINK:
-            this.RefLinkFeatures.Add(new KeyValuePair<int, QuadriFeature>(i.NTCFeature.Id, i));
+            this.RefLinkFeatures.Add(new KeyValuePair<int, QuadriFeature>(feature.NTCFeature.Id, feature));
             break;
 
           // polygon
           case Task.ClippingMode.POLYGON:
-            this.PolygonFeatures.Add(new KeyValuePair<int, QuadriFeature>(i.NTCFeature.Id, i));
+            this.PolygonFeatures.Add(new KeyValuePair<int, QuadriFeature>(feature.NTCFeature.Id, feature));
             break;
         }
       }
@@ -119,9 +119,9 @@ namespace NovapointConnector
       foreach (KeyValuePair<int, QuadriFeature> polygonLine in polygonLines)
       {
         bool anyExists = TempOutputFeatures.Any(o => o.Key == polygonLine.Key);
-        bool anyExists2 = listofids.Any(o => o == polygonLine.Key);
+        bool alreadyListed = listofids.Any(o => o == polygonLine.Key);
 
-        if (!anyExists && !anyExists2)
+        if (!anyExists && !alreadyListed)
         {
           listofids.Add(polygonLine.Key);
         }
@@ -145,9 +145,9 @@ namespace NovapointConnector
       foreach (KeyValuePair<int, QuadriFeature> noClipPair in this.NoClippingFeatures)
       {
         bool anyExists = TempOutputFeatures.Any(o => o.Key == noClipPair.Key);
-        bool anyExists2 = listofNOids.Any(o => o == noClipPair.Key);
+        bool alreadyListed = listofNOids.Any(o => o == noClipPair.Key);
 
-        if (!anyExists && !anyExists2)
+        if (!anyExists && !alreadyListed)
         {
           listofNOids.Add(noClipPair.Key);
         }
