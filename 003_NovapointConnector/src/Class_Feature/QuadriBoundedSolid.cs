@@ -155,8 +155,8 @@ namespace NovapointConnector.Class_Feature
             // first input object is changed in place. The success flag from Append is not checked.
             for (int i = 1; i < surfaceSurfaces.Count; i++) 
             {
-                bool blInput;
-                surfaceSurfaces[0].Append(surfaceSurfaces[i], out blInput);
+                bool appended;
+                surfaceSurfaces[0].Append(surfaceSurfaces[i], out appended);
             }
 
             this.FBrepInput = surfaceSurfaces[0];
