@@ -271,28 +271,28 @@ namespace NovapointConnector
                 pointSurfaceFBrep[tempCounter + 3] = point3;
                 tempCounter = tempCounter + 4;
             }
-            int tempCounter2 = 0;
-            int counter2 = 0;
-            int counter3 = 0;
+            int vertexIndex = 0;
+            int faceIndex = 0;
+            int cornerIndex = 0;
             int[] faceIndexes = new int[4];
             // Every fourth vertex closes a face; with four vertices per segment the faces fill the
             // array exactly.
             foreach (var point in pointSurfaceFBrep)
             {
-                if (counter3 < 3)
+                if (cornerIndex < 3)
                 {
-                    faceIndexes[counter3] = tempCounter2;
-                    counter3++;
+                    faceIndexes[cornerIndex] = vertexIndex;
+                    cornerIndex++;
                 }
                 else
                 {
-                    faceIndexes[counter3] = tempCounter2;
-                    counter3 = 0;
-                    indexOfEachPointOnSurface[counter2] = faceIndexes;
+                    faceIndexes[cornerIndex] = vertexIndex;
+                    cornerIndex = 0;
+                    indexOfEachPointOnSurface[faceIndex] = faceIndexes;
                     faceIndexes = new int[4];
-                    counter2++;
+                    faceIndex++;
                 }
-                tempCounter2++;
+                vertexIndex++;
             }
                 this.fBrepVerticesTotal = pointSurfaceFBrep;
                 this.fBrepOuterloops = indexOfEachPointOnSurface;
