@@ -23,14 +23,14 @@ namespace NovapointConnector
 
             Teklsol.LoopEnumerator loopEnumer = inputFace.GetLoopEnumerator();
 
-            int outerRing = 0;
+            int loopCount = 0;
             while (loopEnumer.MoveNext())
             {
                 Teklsol.Loop loop = loopEnumer.Current;
 
                 // The first loop the enumerator returns is always taken as the outer ring, and
                 // every later loop becomes a hole. The counter only tells first from later.
-                if (outerRing == 0)
+                if (loopCount == 0)
                 {
                     List<Cyvovo.Novapoint.Service.Geometry.NDAPI_Point> outerRingPoints = new List<Cyvovo.Novapoint.Service.Geometry.NDAPI_Point>();
 
@@ -46,7 +46,7 @@ namespace NovapointConnector
                     };
 
                     nbs.OuterRing = newOuterRing;
-                    outerRing++;
+                    loopCount++;
 
                 }
                 else
@@ -73,7 +73,7 @@ namespace NovapointConnector
                     };
                     nbs.AddInnerRing(newInnerRing);
 
-                    outerRing++;
+                    loopCount++;
                 }
             }
             // This always returns true, so callers that test the result never skip a face.
