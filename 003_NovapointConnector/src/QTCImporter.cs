@@ -458,7 +458,7 @@ namespace NovapointConnector
         public void ImportAlignments(List<Brep> inputBrepList, string inputArrowHeight, ButtonType inputButtonType,
             BasePoint inputBasepoint, IProgress<string> inputProgress)
         {
-            var allItems = new Model();
+            var model = new Model();
             InstantiatedAlignments = new List<QuadriAlignment>();
             if (SelectedAlignments.Count == 0) return;
 
@@ -499,7 +499,7 @@ namespace NovapointConnector
                     inputProgress.Report($"Importing alignment {alignI} of {InstantiatedAlignments.Count}");
                     // Chainage graphics are drawn before each alignment is committed and graphed.
                     DisplayChainageValuesByInterpolation(alignment.ChainagePointPairList, true);
-                    allItems.CommitChanges();
+                    model.CommitChanges();
                     alignment.GraphLineItem(PartAttributes, inputBrepList, out var errGraphAlign);
                     if (errGraphAlign != "") allerrors.Append(errGraphAlign);
                 }
@@ -840,7 +840,7 @@ namespace NovapointConnector
         /// </summary>
         public bool DrawChainageNumbersByModelPicking()
         {
-            var allItems = new Model();
+            var model = new Model();
             var p = new Picker();
 
             try
@@ -914,7 +914,7 @@ namespace NovapointConnector
             InstantiatedFeatures.AddRange(InstantiatedLines.Cast<QuadriImportedFeature>().ToList());
 
             internalErrorMessage += errM;
-            var allItems = new Model();
+            var model = new Model();
             if (inputType == ButtonType.IMPORT)
             {
                 var errorMessagesLines = "";
@@ -958,7 +958,7 @@ namespace NovapointConnector
             ButtonType buttonType, IProgress<string> progress, out string errorMsg)
         {
             errorMsg = "";
-            var allItems = new Model();
+            var model = new Model();
             var groupedData = inputFeatures;
 
             var stringBuilder = new StringBuilder();
@@ -1048,7 +1048,7 @@ namespace NovapointConnector
 
             if (buttonType == ButtonType.IMPORT)
             {
-                var allItems = new Model();
+                var model = new Model();
                 foreach (var inputPoint in InstPointList)
                     inputPoint.InsertQuadriPoint();
             }
@@ -1067,7 +1067,7 @@ namespace NovapointConnector
 
             if (buttonType == ButtonType.IMPORT)
             {
-                var allItems = new Model();
+                var model = new Model();
                 foreach (var mulItem in InstMultiPointList)
                 foreach (var inputPoint in mulItem.QuadriPointList)
                     inputPoint.InsertQuadriPoint();
@@ -1168,10 +1168,10 @@ namespace NovapointConnector
 
         public List<Brep> GetAllBrepsInModel()
         {
-            var allItems = new Model();
+            var model = new Model();
             var allBreps = new List<Brep>();
 
-            var modelItemSelector = allItems.GetModelObjectSelector()
+            var modelItemSelector = model.GetModelObjectSelector()
                 .GetAllObjectsWithType(ModelObject.ModelObjectEnum.BREP);
             modelItemSelector.SelectInstances = true;
 
