@@ -243,13 +243,13 @@ namespace NovapointConnector
                 if (!addedTopParents[objectTypeName].ContainsKey(TempQuadriType))
                 {
                     // add parent with new type
-                    TrvItem_ImportedFeature temp = new TrvItem_ImportedFeature(feature, QTCImport.GetUnitSystem()) { IsTopParent = false, NodeName = TempQuadriType.ToString(), IsChecked = true };
-                    addedTopParents[objectTypeName][TempQuadriType] = temp;
+                    TrvItem_ImportedFeature groupNode = new TrvItem_ImportedFeature(feature, QTCImport.GetUnitSystem()) { IsTopParent = false, NodeName = TempQuadriType.ToString(), IsChecked = true };
+                    addedTopParents[objectTypeName][TempQuadriType] = groupNode;
 
 
                     // find the top parent to attach to
-                    temp._parent = outputList.Find(x => x.NodeName == objectTypeName);
-                    temp._parent.Children.Add(temp);
+                    groupNode._parent = outputList.Find(x => x.NodeName == objectTypeName);
+                    groupNode._parent.Children.Add(groupNode);
 
 
                 }
