@@ -19,23 +19,23 @@ namespace OpenRoadsQuadri.Utilities
         /// Converts a meter to a master unit
         /// </summary>
         /// <param name="masterUnitsToMeter">units of masters to meter</param>
-        /// <param name="num">number</param>
+        /// <param name="meters">number</param>
         /// <returns>converted number</returns>
-        public static double ConvertMeterToMaster(double masterUnitsToMeter, double num)
+        public static double ConvertMeterToMaster(double masterUnitsToMeter, double meters)
         {
             // Divides because the factor is master units to meter; for example, with a factor of
             // 0.3048, 1 m gives 3.28.
-            return num / masterUnitsToMeter;
+            return meters / masterUnitsToMeter;
         }
 
         /// <summary>
         /// Converts a US ft to a meter
         /// </summary>
-        /// <param name="num">number</param>
+        /// <param name="usFeet">number</param>
         /// <returns>converted number</returns>
-        public static double ConvertUsFtToMeter(double num)
+        public static double ConvertUsFtToMeter(double usFeet)
         {
-            return num * UsFtToMeter;
+            return usFeet * UsFtToMeter;
         }
 
         /// <summary>
