@@ -946,10 +946,6 @@ namespace OpenRoadsQuadri.OpenRoads
                                 element.FromRadius = spiral.StartRadius;
                                 element.ToRadius = spiral.EndRadius;
 
-                                _ = spiral.StartDirection;
-                                _ = spiral.Direction;
-                                _ = spiral.Deflection;
-
                                 horizontalElements.Add(element);
                                 break;
                             case Bentley.CifNET.LinearGeometry.SpiralType.HS:
@@ -1347,7 +1343,6 @@ namespace OpenRoadsQuadri.OpenRoads
             var endPoint = arc.EndPoint.Coordinates;
 
             var startSlope = arc.StartSlope;
-            _ = arc.EndSlope;
 
             // A non-negative radius is treated as convex, and the stored radius is always
             // positive.
