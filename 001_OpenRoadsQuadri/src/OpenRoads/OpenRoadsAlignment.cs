@@ -419,11 +419,11 @@ namespace OpenRoadsQuadri.OpenRoads
                 double masterEquationStation;
                 if (i + 1 != dgnAlignment.Stationing.StationEquations.Count())
                 {
-                    var thisStation = dgnAlignment.Stationing.StationEquations.ElementAt(i + 1);
+                    var nextStation = dgnAlignment.Stationing.StationEquations.ElementAt(i + 1);
                     // The referent runs from the equation's ahead station to just before the next
                     // equation. For example, ahead station 1200 with the next equation 300 further
                     // along gives 1500.
-                    masterEquationStation = station.EquivalentStation + (thisStation.DistanceAlong - station.DistanceAlong);
+                    masterEquationStation = station.EquivalentStation + (nextStation.DistanceAlong - station.DistanceAlong);
                 }
                 else
                 {
