@@ -194,13 +194,13 @@ namespace OpenRoadsQuadri.OpenRoads
             // gives e, e.g. c = 3, a = 5 gives 0.6.
             var eccentricity = focus1.Distance(focus2) / 2;
             var startPointOfEllipse = newTransform.Multiply(ellipse.PointAtAngle(ellipse.StartAngle));
-            var endPoint2 = newTransform.Multiply(ellipse.PointAtAngle(ellipse.EndAngle));
-            var center2 = newTransform.Multiply(ellipse.Center);
+            var endPointOfEllipse = newTransform.Multiply(ellipse.PointAtAngle(ellipse.EndAngle));
+            var centerOfEllipse = newTransform.Multiply(ellipse.Center);
             var boundedCurveEllipse = new NDAPI_Conic
             {
                 Eccentricity = eccentricity / ma,
                 SemiLatusRectum = mi * mi / ma,
-                Center = new NDAPI_Point(center2.X,center2.Y,center2.Z),
+                Center = new NDAPI_Point(centerOfEllipse.X,centerOfEllipse.Y,centerOfEllipse.Z),
                 StartConstrParam = ellipse.StartAngle.Radians,
                 EndConstrParam = ellipse.EndAngle.Radians,
                 IsClosed = ellipse.IsFull(),
@@ -208,7 +208,7 @@ namespace OpenRoadsQuadri.OpenRoads
                 MinorAxis = vector90,
                 Length = _conversion.UorToMeter * ellipse.ArcLength(),
                 StartPoint = new NDAPI_Point(startPointOfEllipse.X, startPointOfEllipse.Y, startPointOfEllipse.Z),
-                EndPoint = new NDAPI_Point(endPoint2.X, endPoint2.Y, endPoint2.Z)
+                EndPoint = new NDAPI_Point(endPointOfEllipse.X, endPointOfEllipse.Y, endPointOfEllipse.Z)
             };
             return boundedCurveEllipse;
         }
