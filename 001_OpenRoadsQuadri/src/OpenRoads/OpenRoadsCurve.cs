@@ -268,8 +268,7 @@ namespace OpenRoadsQuadri.OpenRoads
                 {
                     // A B-spline child is approximated by its control points as straight vertices,
                     // not by points on the curve.
-                    var curveVert = child;
-                    var bSplineCurve = CreateBSplineCurve(curveVert, transform);
+                    var bSplineCurve = CreateBSplineCurve(child, transform);
                     foreach (var point in bSplineCurve.ControlPoints)
                     {
                         polyLine.AppendVertex(point.X, point.Y, point.Z, 0);
