@@ -150,11 +150,9 @@ namespace OpenRoadsQuadri.OpenRoads
             // The mesh points are taken as they are, with no UOR to meter scaling;
             // ConvertDtmElementToTinSurface is the scaling variant.
             var (vertices, bbmin, bbmax) = GetSurfacePointAndBBox(mesh1, needConversion: false);
-            var verticesNew = vertices;
             var indexes = GetSurfacePointIndex(mesh1);
-            var indexesNew = indexes;
 
-            var tinSurface = CreateNdapiTinSurface(verticesNew, indexesNew);
+            var tinSurface = CreateNdapiTinSurface(vertices, indexes);
             int numberBoundaries = FakeTinBoundaryUsingBBox(ref tinSurface, bbmin, bbmax);
 
             // Same threshold as above: a valid box gives 7 boundary points, so only an empty mesh
@@ -247,11 +245,9 @@ namespace OpenRoadsQuadri.OpenRoads
         public NDAPI_TinSurface ConvertDtmElementToTinSurface(IMeshProxy mesh1)
         {
             var (vertices, bbmin, bbmax) = GetSurfacePointAndBBox(mesh1, needConversion: true);
-            var verticesNew = vertices;
             var indexes = GetSurfacePointIndex(mesh1);
-            var indexesNew = indexes;
 
-            var tinSurface = CreateNdapiTinSurface(verticesNew, indexesNew);
+            var tinSurface = CreateNdapiTinSurface(vertices, indexes);
             int numberBoundaries = FakeTinBoundaryUsingBBox(ref tinSurface, bbmin, bbmax);
 
             const int minimumPoints = 3;
