@@ -51,16 +51,16 @@ namespace OpenRoadsQuadri.OpenRoads
         /// <summary>
         /// Converts a IMeshProxy object to a NDAPI_TinSurface object
         /// </summary>
-        /// <param name="mesh1">IMeshProxy object to be converted</param>
+        /// <param name="mesh">IMeshProxy object to be converted</param>
         /// <returns>NDAPI_TinSurface equivalent of a IMeshProxy object</returns>
-        NDAPI_TinSurface ConvertToTinSurface(IMeshProxy mesh1);
+        NDAPI_TinSurface ConvertToTinSurface(IMeshProxy mesh);
 
         /// <summary>
         /// Converts a IMeshProxy used on a DTM to a NDAPI_TinSurface object
         /// </summary>
-        /// <param name="mesh1">IMeshProxy object to be converted</param>
+        /// <param name="mesh">IMeshProxy object to be converted</param>
         /// <returns>NDAPI_TinSurface object</returns>
-        NDAPI_TinSurface ConvertDtmElementToTinSurface(IMeshProxy mesh1);
+        NDAPI_TinSurface ConvertDtmElementToTinSurface(IMeshProxy mesh);
         
         /// <summary>
         /// Resets the debug name counter

@@ -145,12 +145,12 @@ namespace OpenRoadsQuadri.OpenRoads
             }
         }
 
-        public NDAPI_TinSurface ConvertToTinSurface(IMeshProxy mesh1)
+        public NDAPI_TinSurface ConvertToTinSurface(IMeshProxy mesh)
         {
             // The mesh points are taken as they are, with no UOR to meter scaling;
             // ConvertDtmElementToTinSurface is the scaling variant.
-            var (vertices, bbmin, bbmax) = GetSurfacePointAndBBox(mesh1, needConversion: false);
-            var indexes = GetSurfacePointIndex(mesh1);
+            var (vertices, bbmin, bbmax) = GetSurfacePointAndBBox(mesh, needConversion: false);
+            var indexes = GetSurfacePointIndex(mesh);
 
             var tinSurface = CreateNdapiTinSurface(vertices, indexes);
             int numberBoundaries = FakeTinBoundaryUsingBBox(ref tinSurface, bbmin, bbmax);
@@ -172,16 +172,16 @@ namespace OpenRoadsQuadri.OpenRoads
         /// The box starts at +/- infinity so the first point sets both min and max. With no points
         /// it stays inverted, and FakeTinBoundaryUsingBBox then writes no boundary.
         /// </summary>
-        private (List<NDAPI_Point> Vertices, DPoint3d BBoxMin, DPoint3d BBoxMax) GetSurfacePointAndBBox(IMeshProxy mesh1, bool needConversion)
+        private (List<NDAPI_Point> Vertices, DPoint3d BBoxMin, DPoint3d BBoxMax) GetSurfacePointAndBBox(IMeshProxy mesh, bool needConversion)
         {
             DPoint3d bbmin = new DPoint3d(double.PositiveInfinity, double.PositiveInfinity, double.PositiveInfinity);
             DPoint3d bbmax = new DPoint3d(double.NegativeInfinity, double.NegativeInfinity, double.NegativeInfinity);
 
             List<NDAPI_Point> verticesNew = new List<NDAPI_Point>();
 
-            for (var i = 0; i < mesh1.PointCount; i++)
+            for (var i = 0; i < mesh.PointCount; i++)
             {
-                IDPoint3dProxy meshPoint = mesh1.GetPoint(i);
+                IDPoint3dProxy meshPoint = mesh.GetPoint(i);
                 // With needConversion each coordinate is multiplied by UorToMeter, e.g. 1000 UOR
                 // at 0.001 gives 1 m.
                 DPoint3d p = needConversion ? new DPoint3d(meshPoint.X * _conversion.UorToMeter, meshPoint.Y * _conversion.UorToMeter, meshPoint.Z * _conversion.UorToMeter) : new DPoint3d(meshPoint.X, meshPoint.Y, meshPoint.Z);
@@ -197,22 +197,22 @@ namespace OpenRoadsQuadri.OpenRoads
         /// Reads FaceCount / 3 faces. Mesh point indices are one-based, and zero or anything beyond
         /// PointCount ends the whole read, not just the current face.
         /// </summary>
-        private static List<uint> GetSurfacePointIndex(IMeshProxy mesh1)
+        private static List<uint> GetSurfacePointIndex(IMeshProxy mesh)
         {
             var indexes = new List<uint>();
 
-            for (var i = 0; i < mesh1.FaceCount / 3; i++)
+            for (var i = 0; i < mesh.FaceCount / 3; i++)
             {
-                IMeshFaceProxy face = mesh1.GetFace(i);
+                IMeshFaceProxy face = mesh.GetFace(i);
 
                 var p1 = face.GetMeshPointIndex(0); // Starts from 1 (index of point in the vertices array)
                 var p2 = face.GetMeshPointIndex(1);
                 var p3 = face.GetMeshPointIndex(2);
 
                 // The below can happen when there is a weird group of triangles at the end of the surface
-                if (p1 > mesh1.PointCount || p1 == 0 ||
-                    p2 > mesh1.PointCount || p2 == 0 ||
-                    p3 > mesh1.PointCount || p3 == 0)
+                if (p1 > mesh.PointCount || p1 == 0 ||
+                    p2 > mesh.PointCount || p2 == 0 ||
+                    p3 > mesh.PointCount || p3 == 0)
                 {
                     break;
                 }
@@ -242,10 +242,10 @@ namespace OpenRoadsQuadri.OpenRoads
         /// <summary>
         /// Same as ConvertToTinSurface(IMeshProxy) but scales coordinates from UOR to meters.
         /// </summary>
-        public NDAPI_TinSurface ConvertDtmElementToTinSurface(IMeshProxy mesh1)
+        public NDAPI_TinSurface ConvertDtmElementToTinSurface(IMeshProxy mesh)
         {
-            var (vertices, bbmin, bbmax) = GetSurfacePointAndBBox(mesh1, needConversion: true);
-            var indexes = GetSurfacePointIndex(mesh1);
+            var (vertices, bbmin, bbmax) = GetSurfacePointAndBBox(mesh, needConversion: true);
+            var indexes = GetSurfacePointIndex(mesh);
 
             var tinSurface = CreateNdapiTinSurface(vertices, indexes);
             int numberBoundaries = FakeTinBoundaryUsingBBox(ref tinSurface, bbmin, bbmax);
