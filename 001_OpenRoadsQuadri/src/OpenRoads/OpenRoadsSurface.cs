@@ -283,15 +283,15 @@ namespace OpenRoadsQuadri.OpenRoads
             {
                 var ctrlPoint = bSplineSurface.Poles[i];
 
-                var poleTransform = customTrans.Multiply(ctrlPoint);
-                var controlPointInMeters = new NDAPI_Point(poleTransform.X / nurbs.Weights[i], poleTransform.Y / nurbs.Weights[i], poleTransform.Z / nurbs.Weights[i]);
+                var transformedPole = customTrans.Multiply(ctrlPoint);
+                var controlPointInMeters = new NDAPI_Point(transformedPole.X / nurbs.Weights[i], transformedPole.Y / nurbs.Weights[i], transformedPole.Z / nurbs.Weights[i]);
                 
                 nurbs.ControlPoints.Add(controlPointInMeters);
             }
             // The boundary is a box around the control points, not the actual trimmed edge of the
             // surface.
-            var ctrlPoints = FakeNurbsSurfaceBoundaryUsingBBox(nurbs.ControlPoints);
-            nurbs.Boundary = ctrlPoints;
+            var boundary = FakeNurbsSurfaceBoundaryUsingBBox(nurbs.ControlPoints);
+            nurbs.Boundary = boundary;
             nurbs.KnotsU = bSplineSurface.UKnots.ToList();
             nurbs.KnotsV = bSplineSurface.VKnots.ToList();
 
@@ -430,9 +430,9 @@ namespace OpenRoadsQuadri.OpenRoads
                 double.TryParse(surface.EndStation, out var endStat);
 
                 var endPoint = corridorAlignment.LinearGeometry.EndPoint;
-                var corrLen = corridorAlignment.LinearGeometry.ProjectPointOnPerpendicular(endPoint.Coordinates);
+                var endOnAlignment = corridorAlignment.LinearGeometry.ProjectPointOnPerpendicular(endPoint.Coordinates);
                 // The alignment length is found by projecting its own end point onto it.
-                var stationLength = corrLen.DistanceOnExtension + corrLen.DistanceAlong;
+                var stationLength = endOnAlignment.DistanceOnExtension + endOnAlignment.DistanceAlong;
                 
                 if (string.IsNullOrEmpty(corridorAlignment.SyncId))
                 {
@@ -592,11 +592,11 @@ namespace OpenRoadsQuadri.OpenRoads
             }
 
             filename = "U:\\" + corridorName + debug_filename + "_tin_" + _debugNameCounter.ToString() + ".obj";
-            using (var writer1 = new StreamWriter(Path.Combine(filename)))
+            using (var writer = new StreamWriter(Path.Combine(filename)))
             {
                 foreach (var p in tin.Vertexes)
                 {
-                    writer1.WriteLine("v " + p.X.ToString(NumberFormatInfo.InvariantInfo) + " " + p.Y.ToString(NumberFormatInfo.InvariantInfo) + " " + p.Z.ToString(NumberFormatInfo.InvariantInfo));
+                    writer.WriteLine("v " + p.X.ToString(NumberFormatInfo.InvariantInfo) + " " + p.Y.ToString(NumberFormatInfo.InvariantInfo) + " " + p.Z.ToString(NumberFormatInfo.InvariantInfo));
                 }
 
                 // The last partial triangle is skipped when Indexes.Count is not a multiple of 3;
@@ -604,12 +604,12 @@ namespace OpenRoadsQuadri.OpenRoads
                 for (var i = 0; i < tin.Indexes.Count - 2; i += 3)
                 {
                     var pointIndexes = tin.Indexes.GetRange(i, 3);
-                    writer1.Write("f");
+                    writer.Write("f");
                     foreach (var pointIndex in pointIndexes)
                     {
-                        writer1.Write(" " + (pointIndex + 1).ToString());
+                        writer.Write(" " + (pointIndex + 1).ToString());
                     }
-                    writer1.Write("\n");
+                    writer.Write("\n");
                 }
             }
 
