@@ -57,12 +57,12 @@ namespace OpenRoadsQuadri.OpenRoads
             }
             else
             {
-                var boundedSurface2 = new NDAPI_BoundedSurface
+                var boundedSurface = new NDAPI_BoundedSurface
                 {
                     RepresentationPoint = new NDAPI_Point(pl.X, pl.Y, pl.Z),
                     OuterRing = _openRoadsCurve.CreateCurve(baseCurve, wtl)
                 };
-                ndapiExtrusionSolid.AddShell(boundedSurface2);
+                ndapiExtrusionSolid.AddShell(boundedSurface);
             }
             // The reference point is the local frame's origin in world metres.
             ndapiExtrusionSolid.ReferencePoint = new NDAPI_Point(_conversion.UorToMeter * startPoint.X, _conversion.UorToMeter * startPoint.Y, _conversion.UorToMeter * startPoint.Z);
