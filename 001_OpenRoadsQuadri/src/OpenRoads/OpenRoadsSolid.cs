@@ -90,11 +90,11 @@ internal class OpenRoadsSolid : IOpenRoadsSolid
         IDVector3dProxy heightVector = coneCenterB.Subtract(coneCenterA);
         heightVector.NormalizeInPlace();
 
-        IDEllipse3dProxy basePoint = _ellipse3dProvider.FromCenterRadiusNormal(coneCenterA, dgnConeDetail.RadiusA, heightVector);
-        IDEllipse3dProxy topPoint = _ellipse3dProvider.FromCenterRadiusNormal(coneCenterB, dgnConeDetail.RadiusB, heightVector);
+        IDEllipse3dProxy baseEllipse = _ellipse3dProvider.FromCenterRadiusNormal(coneCenterA, dgnConeDetail.RadiusA, heightVector);
+        IDEllipse3dProxy topEllipse = _ellipse3dProvider.FromCenterRadiusNormal(coneCenterB, dgnConeDetail.RadiusB, heightVector);
 
-        ICurveVectorProxy baseCurve = _curveVectorProvider.CreateOuterDisk(basePoint);
-        ICurveVectorProxy topCurve = _curveVectorProvider.CreateOuterDisk(topPoint);
+        ICurveVectorProxy baseCurve = _curveVectorProvider.CreateOuterDisk(baseEllipse);
+        ICurveVectorProxy topCurve = _curveVectorProvider.CreateOuterDisk(topEllipse);
 
         baseCurve.GetStartPoint(out IDPoint3dProxy basePosition);
         topCurve.GetStartPoint(out IDPoint3dProxy topPosition);
