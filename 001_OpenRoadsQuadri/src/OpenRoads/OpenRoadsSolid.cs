@@ -254,11 +254,11 @@ internal class OpenRoadsSolid : IOpenRoadsSolid
 
         for (uint parallelIndex = 0; parallelIndex < parallelFacetCount; parallelIndex++)
         {
-            for (uint meridionalIndex2 = 0; meridionalIndex2 < meridionalFacetCount; ++meridionalIndex2)
+            for (uint meridionalIndex = 0; meridionalIndex < meridionalFacetCount; ++meridionalIndex)
             {
                 // Row stride is meridionalFacetCount + 1, matching the inclusive vertex loop;
                 // parallelIndex2 is the same column one row down.
-                uint parallelIndex1 = (parallelIndex * (meridionalFacetCount + 1)) + meridionalIndex2;
+                uint parallelIndex1 = (parallelIndex * (meridionalFacetCount + 1)) + meridionalIndex;
                 uint parallelIndex2 = parallelIndex1 + meridionalFacetCount + 1;
 
                 // Each grid cell is split into two triangles; at the poles one triangle collapses
