@@ -672,8 +672,8 @@ namespace OpenRoadsQuadri.Quadri
                     }
                     else
                     {
-                        Line arc = Line.Create1(p0, p1);
-                        linearElements.Add(arc);
+                        Line segment = Line.Create1(p0, p1);
+                        linearElements.Add(segment);
                     }
                 }
             }
