@@ -555,11 +555,11 @@ namespace OpenRoadsQuadri.Quadri
         private string GetFeatureType(Feature feature)
         {
             string type = "";
-            foreach (KeyValuePair<string, string> attributes in feature.Attributes)
+            foreach (KeyValuePair<string, string> attribute in feature.Attributes)
             {
-                if (attributes.Key == "OBJ_TYPE_NAME")
+                if (attribute.Key == "OBJ_TYPE_NAME")
                 {
-                    type = attributes.Value;
+                    type = attribute.Value;
                     break;
                 }
             }
@@ -612,8 +612,8 @@ namespace OpenRoadsQuadri.Quadri
                     case NDAPI_LineString ls:
                         objects.Add(_alignment.ImportNDAPI_LineString(ls, name, con));
                         break;
-                    case NDAPI_Point pl:
-                        objects.Add(_alignment.ImportNDAPI_Point(pl, name, con));
+                    case NDAPI_Point pt:
+                        objects.Add(_alignment.ImportNDAPI_Point(pt, name, con));
                         break;
                 }
             }
