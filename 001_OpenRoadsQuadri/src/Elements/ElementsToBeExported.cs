@@ -292,12 +292,12 @@ namespace OpenRoadsQuadri.Elements
                                 selectedEntities.Add(surface.Key);
                         break;
                     case NonLinears nonLinear:
-                        foreach (var surface in nonLinear.NonLinearToExport)
-                            selectedEntities.Add(surface.Key);
+                        foreach (var nonLinearElement in nonLinear.NonLinearToExport)
+                            selectedEntities.Add(nonLinearElement.Key);
                         break;
                     case Linears linear:
-                        foreach (var surface in linear.LinearToExport)
-                            selectedEntities.Add(surface.Key);
+                        foreach (var linearElement in linear.LinearToExport)
+                            selectedEntities.Add(linearElement.Key);
                         break;
                 }
             }
