@@ -92,8 +92,8 @@ namespace OpenRoadsQuadri.Entities.Export
                 case TerrainModelExportEntityInformation terrainModelExportEntityInformation:
                     summaryData.ParentNodes = new List<string> { terrainModelExportEntityInformation.EntityType, terrainModelExportEntityInformation.EntityGroupName };
                     break;
-                case NonFeaturizedExportEntityInformation featurizedExportEntityInformation:
-                    summaryData.ParentNodes = new List<string> { featurizedExportEntityInformation.EntityType, featurizedExportEntityInformation.Level, featurizedExportEntityInformation.QuadriType };
+                case NonFeaturizedExportEntityInformation nonFeaturizedExportEntityInformation:
+                    summaryData.ParentNodes = new List<string> { nonFeaturizedExportEntityInformation.EntityType, nonFeaturizedExportEntityInformation.Level, nonFeaturizedExportEntityInformation.QuadriType };
                     break;
                 case MicroStationElementExportEntityInformation microStationExportEntityInformation:
                     // The category's Description text, such as "Lines", is shown rather than the
