@@ -26,27 +26,27 @@ namespace OpenRoadsQuadri
             // Shared connector UI registrations go in first. Autofac lets the last registration
             // for a service win, so a later line below that names the same service replaces the
             // shared one.
-            foreach (var list in new Trimble.Quadri.ConnectorCommon.UI.Dependencies().List)
+            foreach (var dependency in new Trimble.Quadri.ConnectorCommon.UI.Dependencies().List)
             {
-                switch (list.Registration)
+                switch (dependency.Registration)
                 {
                     // "Singleton" is mapped to one instance per lifetime scope, not
                     // SingleInstance. Resolving from a child scope would give that scope its own
                     // copy.
                     case Trimble.Quadri.ConnectorCommon.UI.RegistrationType.Singleton:
-                        builder.RegisterType(list.Implementation).As(list.Service)
+                        builder.RegisterType(dependency.Implementation).As(dependency.Service)
                             .InstancePerLifetimeScope();
                         break;
                     case Trimble.Quadri.ConnectorCommon.UI.RegistrationType.Transient:
-                        builder.RegisterType(list.Implementation).As(list.Service)
+                        builder.RegisterType(dependency.Implementation).As(dependency.Service)
                             .InstancePerDependency();
                         break;
                     // The instance is built here, once, while the container is being configured,
                     // so the implementation needs a public parameterless constructor and gets no
                     // injected dependencies.
                     case Trimble.Quadri.ConnectorCommon.UI.RegistrationType.Instance:
-                        builder.RegisterInstance(System.Activator.CreateInstance(list.Implementation))
-                            .As(list.Service).SingleInstance();
+                        builder.RegisterInstance(System.Activator.CreateInstance(dependency.Implementation))
+                            .As(dependency.Service).SingleInstance();
                         break;
                 }
             }
