@@ -350,10 +350,10 @@ namespace OpenRoadsQuadri.OpenRoads
         private void GetLevelFromECProperty(IElementProxy element, string propertyValueString,
             List<KeyValuePair<string, string>> attributes)
         {
-            int int32;
-            if (!int.TryParse(propertyValueString, out int32)) return;
+            int levelIdNumber;
+            if (!int.TryParse(propertyValueString, out levelIdNumber)) return;
 
-            var levelId = new LevelIdProxy((LevelId)int32);
+            var levelId = new LevelIdProxy((LevelId)levelIdNumber);
             var levelHandle = GetLevelHandle(levelId, element.DgnModel, element.DgnModelRef.GetDgnFile());
             if (!levelHandle.HasValue) return;
 
