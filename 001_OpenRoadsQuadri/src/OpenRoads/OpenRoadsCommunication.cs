@@ -248,8 +248,8 @@ namespace OpenRoadsQuadri.OpenRoads
                         // still exported as features.
                         if (_quadriVersion.IsQuadri2020OrPrevious())
                         {
-                            var dgnAlignment = _alignment.ConvertAlignment(_settings.ExportActiveProfileOnly, sourceAlignment, entityAttributes, entityInformation);
-                            if (!dgnAlignment.Any())
+                            var exportAlignments = _alignment.ConvertAlignment(_settings.ExportActiveProfileOnly, sourceAlignment, entityAttributes, entityInformation);
+                            if (!exportAlignments.Any())
                             {
                                 _logger.Log("Alignment elements not found. Converting linear attributes...");
                                 var alignmentFeatures = _alignment.ConvertLinearEntitiesToFeatures(_settings, sourceAlignment, entityAttributes, entityInformation);
@@ -270,12 +270,12 @@ namespace OpenRoadsQuadri.OpenRoads
                             }
                             else
                             {
-                                if (dgnAlignment.Count > 1)
+                                if (exportAlignments.Count > 1)
                                 {
-                                    OpenRoadsUtilities.SetExternalIdSeq(dgnAlignment);
+                                    OpenRoadsUtilities.SetExternalIdSeq(exportAlignments);
                                 }
 
-                                dgnAlignments.AddRange(dgnAlignment);
+                                dgnAlignments.AddRange(exportAlignments);
                             }
                         }
                         else
@@ -428,7 +428,7 @@ namespace OpenRoadsQuadri.OpenRoads
             foreach (var linearEntity in geomModel.LinearEntities3d)
             {
                 token.ThrowIfCancellationRequested();
-                var corridorInfo = _openRoadsCorridor.GetCorridorInfo(linearEntity, out var designStage, out var corridorName);
+                var hasCorridorInfo = _openRoadsCorridor.GetCorridorInfo(linearEntity, out var designStage, out var corridorName);
                 // The outer catch logs and moves on to the next entity. The inner catch marks the
                 // entity failed and rethrows into it. Errors in the alignment clean-up are caught
                 // here too.
@@ -463,7 +463,7 @@ namespace OpenRoadsQuadri.OpenRoads
                     // Null corridor information means the linear feature is not part of a
                     // corridor.
                     CorridorInformation corridorInformation = null;
-                    if (corridorInfo)
+                    if (hasCorridorInfo)
                     {
                         corridorInformation = new CorridorInformation
                         {
