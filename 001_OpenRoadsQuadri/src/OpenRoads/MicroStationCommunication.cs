@@ -281,7 +281,7 @@ internal class MicroStationCommunication : IMicroStationCommunication
                 continue;
             }
 
-            var options = new List<ExportFeature>();
+            var childFeatures = new List<ExportFeature>();
             var baseAttributes = GetBaseAttributes(child);
             foreach (var geometry in _geometryConversionProcessor.Geometries)
             {
@@ -291,7 +291,7 @@ internal class MicroStationCommunication : IMicroStationCommunication
                     Attributes = new List<KeyValuePair<string, string>>(baseAttributes)
                 };
 
-                options.Add(new ExportFeature
+                childFeatures.Add(new ExportFeature
                 {
                     Feature = feature,
                     ExternalId = element.GetExternalId()
@@ -300,12 +300,12 @@ internal class MicroStationCommunication : IMicroStationCommunication
 
             // Only a set of two or more features shares one id and needs a sequence to tell them
             // apart; a single feature keeps the plain id.
-            if (options.Count > 1)
+            if (childFeatures.Count > 1)
             {
-                options.SetExternalIdSeq();
+                childFeatures.SetExternalIdSeq();
             }
 
-            exportFeatures.AddRange(options);
+            exportFeatures.AddRange(childFeatures);
         }
 
 
@@ -324,17 +324,17 @@ internal class MicroStationCommunication : IMicroStationCommunication
 
             return;
         }
-        var feat = exportedData.FeaturesInfo[element.GetExternalId()];
+        var entityInformation = exportedData.FeaturesInfo[element.GetExternalId()];
         // Failed only when every child was unsupported. If some children converted but yielded no
         // geometry, the cell counts as Processed with nothing exported.
         if (children.Count() == unsupportedChilds)
         {
             _logger.Log("Unsupported geometry found, skipping " + element.Description, LogEntryType.Warning);
-            feat.Status = EntityProcessedStatus.Failed;
+            entityInformation.Status = EntityProcessedStatus.Failed;
             return;
         }
 
-        feat.Status = EntityProcessedStatus.Processed;
+        entityInformation.Status = EntityProcessedStatus.Processed;
     }
 
     /// <summary>
@@ -361,7 +361,7 @@ internal class MicroStationCommunication : IMicroStationCommunication
 
         var features = exportedData.Features.GetOrCreate(exportFeatureCategory);
 
-        var options = new List<ExportFeature>();
+        var elementFeatures = new List<ExportFeature>();
         var baseAttributes = GetBaseAttributes(element);
         foreach (var geometry in _geometryConversionProcessor.Geometries)
         {
@@ -380,7 +380,7 @@ internal class MicroStationCommunication : IMicroStationCommunication
                 feature.Attributes.AddRange(volume);
             }
 
-            options.Add(new ExportFeature
+            elementFeatures.Add(new ExportFeature
             {
                 Feature = feature,
                 ExternalId = element.GetExternalId()
@@ -388,12 +388,12 @@ internal class MicroStationCommunication : IMicroStationCommunication
         }
 
         // Gives the features their own sequenced ids when more than one share the element's id.
-        if (options.Count > 1)
+        if (elementFeatures.Count > 1)
         {
-            options.SetExternalIdSeq();
+            elementFeatures.SetExternalIdSeq();
         }
 
-        features.AddRange(options);
+        features.AddRange(elementFeatures);
     }
 
     private void GatherBrepCell(ExportedData exportedData, IBrepCellHeaderElementProxy brepCell)
