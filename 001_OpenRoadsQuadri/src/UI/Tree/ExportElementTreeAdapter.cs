@@ -88,9 +88,9 @@ namespace OpenRoadsQuadri.UI.Tree
             // leaves report check changes.
             foreach (var pair in nonFeaturizedElementsSortedDictionary)
             {
-                var nonFeaturizedElement = new ORCTreeViewItemCheckBox(pair.Key, pair.Key);
-                AddNonFeaturizedElementsToRootNode(nonFeaturizedElement, pair.Value.ElementToExport);
-                nonFeaturizedElementsRootNode.AddChild(nonFeaturizedElement);
+                var levelNode = new ORCTreeViewItemCheckBox(pair.Key, pair.Key);
+                AddNonFeaturizedElementsToRootNode(levelNode, pair.Value.ElementToExport);
+                nonFeaturizedElementsRootNode.AddChild(levelNode);
             }
 
             RootNodes.Add(nonFeaturizedElementsRootNode);
@@ -122,11 +122,11 @@ namespace OpenRoadsQuadri.UI.Tree
         {
             var alignmentRoot = new ORCTreeViewItemCheckBox(alignment.Name, alignment.Name);
             alignmentRoot.OnCheckedItemsUpdated += RootNode_OnCheckedItemsUpdated;
-            foreach (var attribute in alignment.AlignmentToExport)
+            foreach (var exportedElement in alignment.AlignmentToExport)
             {
                 // The third argument is the selection handler's answer for this key, so the
                 // initial state follows the current export selection.
-                var leafNode = new ORCTreeViewItemCheckBox(attribute.Key, attribute.Value.Name,_selectionHandler.IsElementToExportSelected(attribute.Key));
+                var leafNode = new ORCTreeViewItemCheckBox(exportedElement.Key, exportedElement.Value.Name,_selectionHandler.IsElementToExportSelected(exportedElement.Key));
                 leafNode.OnCheckedItemsUpdated += LeafNode_OnCheckedItemsUpdated;
                 alignmentRoot.AddChild(leafNode);
             }
