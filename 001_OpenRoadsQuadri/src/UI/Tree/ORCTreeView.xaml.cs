@@ -136,7 +136,7 @@ namespace OpenRoadsQuadri.UI.Tree
 
         private void TreeView1_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            var treeViewItemIds = new List<ORCTreeViewItem>();
+            var selectedOrcTreeViewItems = new List<ORCTreeViewItem>();
             var currentTreeItemClicked = treeView1.SelectedItem as TreeViewItem;
 
             if (currentTreeItemClicked == null)
@@ -208,11 +208,11 @@ namespace OpenRoadsQuadri.UI.Tree
             foreach (var treeViewItem in _selectedItems.Keys)
             {
                 var orcTreeViewItem = (ORCTreeViewItem)treeViewItem.Tag;
-                treeViewItemIds.Add(orcTreeViewItem);
+                selectedOrcTreeViewItems.Add(orcTreeViewItem);
             }
 
             // Raised after every handled click, even when the selection is unchanged.
-            OnSelectedItemUpdated(this, _selectedItems, treeViewItemIds);
+            OnSelectedItemUpdated(this, _selectedItems, selectedOrcTreeViewItems);
         }
 
         public event SelectedItemUpdatedEventHandler OnSelectedItemsUpdated;
