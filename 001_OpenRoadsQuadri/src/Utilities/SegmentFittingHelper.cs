@@ -222,8 +222,7 @@ namespace OpenRoadsQuadri.Utilities
 
         public static void ArcMiddlePoint(double x1, double y1, double x2, double y2, double radius, out double x, out double y)
         {
-            var val = false;
-            ArcMiddlePoint(x1, y1, x2, y2, radius, val, out x, out y);
+            ArcMiddlePoint(x1, y1, x2, y2, radius, false, out x, out y);
         }
 
         /// <summary>
