@@ -18,12 +18,12 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
 
         public IDgnFileProxy GetDgnFile()
         {
-            var @returnValue = BackingDgnModelRef.GetDgnFile();
-            if (@returnValue == null)
+            var returnValue = BackingDgnModelRef.GetDgnFile();
+            if (returnValue == null)
             {
                 return null;
             }
-            return new DgnFileProxy(@returnValue);
+            return new DgnFileProxy(returnValue);
         }
 
         public IModelInfoProxy GetModelInfo()
