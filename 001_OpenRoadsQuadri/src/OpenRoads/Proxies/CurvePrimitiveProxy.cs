@@ -39,9 +39,9 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
             // order.
             var returnValue = BackingCurvePrimitive.TryGetLineString(listOfPoint3Ds);
 
-            foreach (var DPoint3d in listOfPoint3Ds)
+            foreach (var point3d in listOfPoint3Ds)
             {
-                points.Add(new DPoint3dProxy(DPoint3d));
+                points.Add(new DPoint3dProxy(point3d));
             }
 
             return returnValue;
