@@ -19,12 +19,12 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
         /// </summary>
         public ISolidPrimitiveProxy GetSolidPrimitive()
         {
-            var gi = BackingSurfaceOrSolid.GetSolidPrimitive();
-            if(gi == null)
+            var solidPrimitive = BackingSurfaceOrSolid.GetSolidPrimitive();
+            if(solidPrimitive == null)
             {
                 return null;
             }
-            return new SolidPrimitiveProxy(gi);
+            return new SolidPrimitiveProxy(solidPrimitive);
         }
     }
 }
