@@ -29,9 +29,9 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
             {
                 var result = new List<TextPartIdProxy>();
 
-                foreach (var element in this.BackingTextPartIdCollection)
+                foreach (var textPartId in this.BackingTextPartIdCollection)
                 {
-                    result.Add(new TextPartIdProxy(element));
+                    result.Add(new TextPartIdProxy(textPartId));
                 }
 
                 return result;

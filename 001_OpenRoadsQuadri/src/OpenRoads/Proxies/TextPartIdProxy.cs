@@ -10,9 +10,9 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
     {
         public TextPartId BackingTextPartId { get; }
 
-        public TextPartIdProxy(TextPartId textPartIds)
+        public TextPartIdProxy(TextPartId textPartId)
         {
-            this.BackingTextPartId = textPartIds;
+            this.BackingTextPartId = textPartId;
         }
     }
 }
