@@ -23,7 +23,7 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
         /// <summary>
         /// Builds a fresh proxy list on every read, in the curve's pole order.
         /// </summary>
-        public IList<IDPoint3dProxy> Poles => this.BackingMSBSplineElement.Poles.Select(curve => new DPoint3dProxy(curve)).ToList().Cast<IDPoint3dProxy>().ToList();
+        public IList<IDPoint3dProxy> Poles => this.BackingMSBSplineElement.Poles.Select(pole => new DPoint3dProxy(pole)).ToList().Cast<IDPoint3dProxy>().ToList();
         public IList<double> Weights => this.BackingMSBSplineElement.Weights;
     }
 }
