@@ -41,16 +41,14 @@ namespace OpenRoadsQuadri.OpenRoads.Proxies
         /// </summary>
         public static IDMatrix4dProxy CreateRotationMatrix(IDVector3dProxy axis, double angleRadian)
         {
-            var angle = angleRadian;
-
             // The return value is ignored, so a zero-length axis still goes on with whatever
             // vector the platform gives back.
             axis.TryNormalize(out var unitVector);
             var ux = unitVector.X;
             var uy = unitVector.Y;
             var uz = unitVector.Z;
-            var cos = System.Math.Cos(angle);
-            var sin = System.Math.Sin(angle);
+            var cos = System.Math.Cos(angleRadian);
+            var sin = System.Math.Sin(angleRadian);
             // Example: for a quarter turn about Z, cos is 0 and sin is 1, so [0,0]=0, [0,1]=-1,
             // [1,0]=1 and (1,0,0) maps to (0,1,0).
             var complementaryCos = 1 - cos;
