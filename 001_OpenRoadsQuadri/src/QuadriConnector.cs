@@ -807,18 +807,18 @@ namespace OpenRoadsQuadri
 
         /// <summary>
         /// Both factors are stored as reciprocals. For example, 1000 UOR per meter gives 0.001 for
-        /// uorToMaster. The log labels the value uorToMaster as UOR_TO_METER.
+        /// uorToMeter. The log labels the value uorToMeter as UOR_TO_METER.
         /// </summary>
         private void SetupConversionsForCurrentProject()
         {
-            double uorToMaster = 1 / _openRoadsCommunication.ActiveModelInfo.UorPerMeter;
-            double masterToUor = 1 / _openRoadsCommunication.MasterUnitsToMeter;
+            double uorToMeter = 1 / _openRoadsCommunication.ActiveModelInfo.UorPerMeter;
+            double meterToMaster = 1 / _openRoadsCommunication.MasterUnitsToMeter;
             double masterToMeter = _openRoadsCommunication.MasterUnitsToMeter;
 
-            string logInfo = string.Format("MASTER_TO_METER {0} UOR_TO_METER {1}", masterToMeter, uorToMaster);
+            string logInfo = string.Format("MASTER_TO_METER {0} UOR_TO_METER {1}", masterToMeter, uorToMeter);
             _logger.Log(logInfo, LogEntryType.None, null);
 
-            _conversion.SetValues(uorToMaster, masterToUor, masterToMeter);
+            _conversion.SetValues(uorToMeter, meterToMaster, masterToMeter);
         }
 
         private void Unload()
