@@ -300,12 +300,12 @@ namespace OpenRoadsQuadri
         {
             // Task-connector errors log their message together with the code but show the user
             // only the localized text.
-            var taskConnectorData = e as TaskConnectorException;
-            if (taskConnectorData != null)
+            var taskConnectorException = e as TaskConnectorException;
+            if (taskConnectorException != null)
             {
-                var displayMessage = String.Format("{0} ({1})", e.Message, taskConnectorData.Code);
+                var displayMessage = String.Format("{0} ({1})", e.Message, taskConnectorException.Code);
                 _logger.Log(displayMessage, LogEntryType.Error, e);
-                _messageBox.Show(FormatTaskCollectorException(taskConnectorData));
+                _messageBox.Show(FormatTaskCollectorException(taskConnectorException));
                 return;
             }
 
