@@ -74,10 +74,10 @@ namespace TBCQuadri
 		/// </summary>
 		public ISnapIn ImportAlignment(IProject proj, Guid alignmentTaskGuid, Alignment al, uint layerserial, Color color, string tbctype, List<QuadriObjectUtilities.ReferentData> stationEq, ILogger logger)
 		{
-			double num = 0.0;
+			double referenceStation = 0.0;
 			if (al.HorizontalAlignmentElementList.Count > 0)
 			{
-				num = al.HorizontalAlignmentElementList[0].FromStation;
+				referenceStation = al.HorizontalAlignmentElementList[0].FromStation;
 			}
 			else
 			{
@@ -88,14 +88,14 @@ namespace TBCQuadri
 			PolySeg polysegFromVerticalAlignmentElementList = _polySegConverter.GetPolysegFromVerticalAlignmentElementList(ver);
 			PolySeg polySeg = new PolySeg();
 			bool elementIsParabolic = false;
-			bool flag = false;
+			bool useVerticalPolySeg = false;
 			// A vertical polyseg of positive length takes priority; otherwise the vertical is
 			// built from PI positions and radii.
 			if (polysegFromVerticalAlignmentElementList.Length() > 0.0)
 			{
 				polySeg = polysegFromVerticalAlignmentElementList;
 				elementIsParabolic = PolysegHelpers.ContainsParabola(polysegFromVerticalAlignmentElementList);
-				flag = true;
+				useVerticalPolySeg = true;
 			}
 			_polySegConverter.GetVerticalAlignmentPIElementList(verPI, out var positions, out var radius);
 			// The Linestring path rebuilds the vertical from the PI elements and ignores the
@@ -118,9 +118,9 @@ namespace TBCQuadri
 				}
 				return linestring;
 			}
-			// flag selects whether the profile comes from the vertical polyseg or from the PI
-			// positions and radii.
-			ProfileView profileView = (flag ? _tbcAlignmentProvider.CreateAlignment(proj, polysegFromHorizontalAlignmentElementList, polySeg) : _tbcAlignmentProvider.CreateAlignment(proj, polysegFromHorizontalAlignmentElementList, positions, radius, elementIsParabolic));
+			// useVerticalPolySeg selects whether the profile comes from the vertical polyseg or
+			// from the PI positions and radii.
+			ProfileView profileView = (useVerticalPolySeg ? _tbcAlignmentProvider.CreateAlignment(proj, polysegFromHorizontalAlignmentElementList, polySeg) : _tbcAlignmentProvider.CreateAlignment(proj, polysegFromHorizontalAlignmentElementList, positions, radius, elementIsParabolic));
 			((AlignmentBase)profileView.HorizontalAlignment).Name = al.Name;
 			VerticalAlignment verticalAlignment = profileView.FindVertical();
 			if (verticalAlignment != null)
@@ -132,66 +132,66 @@ namespace TBCQuadri
 				profileView.Layer = layerserial;
 			}
 			profileView.Color = color;
-			profileView.HorizontalAlignment.ReferenceStation = num;
+			profileView.HorizontalAlignment.ReferenceStation = referenceStation;
 			if (stationEq.Count > 0)
 			{
-				bool flag2 = false;
+				bool hasMismatch = false;
 				// Equations are processed in order of StartExtent; the caller's list is sorted in
 				// place.
 				stationEq.Sort((QuadriObjectUtilities.ReferentData a, QuadriObjectUtilities.ReferentData b) => a.StartExtent.CompareTo(b.StartExtent));
 				polysegFromHorizontalAlignmentElementList.ComputeStationing();
-				double num2 = polysegFromHorizontalAlignmentElementList.Length();
-				double num3 = 0.0;
-				double num4 = num;
-				bool flag3 = true;
-				StationEquationTable stationEquationTable = new StationEquationTable(num);
+				double horizontalLength = polysegFromHorizontalAlignmentElementList.Length();
+				double previousExtent = 0.0;
+				double previousStation = referenceStation;
+				bool increasing = true;
+				StationEquationTable stationEquationTable = new StationEquationTable(referenceStation);
 				foreach (QuadriObjectUtilities.ReferentData item in stationEq)
 				{
 					double startExtent = item.StartExtent;
 					_ = item.StartStation;
 					// Extents outside 0 to the horizontal length are skipped, as are those not
 					// past the previous accepted extent.
-					if (startExtent < 0.0 || startExtent > num2)
+					if (startExtent < 0.0 || startExtent > horizontalLength)
 					{
 						continue;
 					}
-					double num5 = startExtent - num3;
-					if (num5 <= 0.0)
+					double extentDelta = startExtent - previousExtent;
+					if (extentDelta <= 0.0)
 					{
 						continue;
 					}
 					// Extent delta is scaled by the full length, so extents act as fractions:
 					// length 500, delta 0.2 gives 100, and from station 1000 the expected back
 					// station is 1100 (900 if decreasing).
-					double num6 = num2 * num5;
-					double num7 = num4 + num6;
-					if (!flag3)
+					double stationDelta = horizontalLength * extentDelta;
+					double expectedStationBack = previousStation + stationDelta;
+					if (!increasing)
 					{
-						num7 = num4 - num6;
+						expectedStationBack = previousStation - stationDelta;
 					}
 					// A back station more than 0.0001 away from the expected value is logged but
 					// still processed.
-					if (Math.Abs(num7 - item.StationBack) > 0.0001)
+					if (Math.Abs(expectedStationBack - item.StationBack) > 0.0001)
 					{
-						flag2 = true;
+						hasMismatch = true;
 						logger.LogWarning("Station equation parameters do not match. Referent Guid: " + item.FeatureGuid + " Data: " + item.ToString());
 					}
 					// An equation is appended only when it changes the station or the direction; a
 					// no-op equation leaves the running state untouched.
-					if (!(Math.Abs(item.StationAhead - num7) < 0.0001) || flag3 != item.Increasing)
+					if (!(Math.Abs(item.StationAhead - expectedStationBack) < 0.0001) || increasing != item.Increasing)
 					{
 						stationEquationTable.AppendStationEquation(item.StationBack, item.StationAhead);
-						num3 = startExtent;
-						num4 = item.StationAhead;
-						flag3 = item.Increasing;
+						previousExtent = startExtent;
+						previousStation = item.StationAhead;
+						increasing = item.Increasing;
 					}
 				}
 				// On any mismatch the whole sorted list is logged to help trace it.
-				if (flag2)
+				if (hasMismatch)
 				{
-					foreach (QuadriObjectUtilities.ReferentData item2 in stationEq)
+					foreach (QuadriObjectUtilities.ReferentData item in stationEq)
 					{
-						logger.LogWarning("--- Station Equation Data: " + item2.ToString());
+						logger.LogWarning("--- Station Equation Data: " + item.ToString());
 					}
 				}
 				profileView.HorizontalAlignment.StationTable = stationEquationTable;
