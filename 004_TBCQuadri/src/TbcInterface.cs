@@ -148,7 +148,6 @@ namespace TBCQuadri
 				foreach (QuadriObjectUtilities.ReferentData item in stationEq)
 				{
 					double startExtent = item.StartExtent;
-					_ = item.StartStation;
 					// Extents outside 0 to the horizontal length are skipped, as are those not
 					// past the previous accepted extent.
 					if (startExtent < 0.0 || startExtent > horizontalLength)
