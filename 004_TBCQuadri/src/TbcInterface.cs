@@ -60,12 +60,12 @@ namespace TBCQuadri
 				logger.LogError(ex, "GeometryHelper.Tesselate failed for Quadri NDAPI_ExtrusionSolid " + name);
 				return null;
 			}
-			NDAPI_TinSurface item = new NDAPI_TinSurface
+			NDAPI_TinSurface tinSurface = new NDAPI_TinSurface
 			{
 				Vertexes = triangleSet.Vertices,
 				Indexes = triangleSet.Indexes
 			};
-			return _tbcSurfaceProvider.ImportNDAPI_TinSurfacesAsShell(project, new List<NDAPI_TinSurface> { item }, name, color, classification, layerserial, taskname);
+			return _tbcSurfaceProvider.ImportNDAPI_TinSurfacesAsShell(project, new List<NDAPI_TinSurface> { tinSurface }, name, color, classification, layerserial, taskname);
 		}
 
 		/// <summary>
@@ -200,11 +200,11 @@ namespace TBCQuadri
 
 		public ISnapIn ImportNDAPI_Arc3P(IProject proj, NDAPI_Arc3P arcNP, string name, uint layerserial, Color color)
 		{
-			Point3D pt = new Point3D(arcNP.StartPoint.X, arcNP.StartPoint.Y, arcNP.StartPoint.Z);
-			Point3D pt2 = new Point3D(arcNP.MiddlePoint.X, arcNP.MiddlePoint.Y, arcNP.MiddlePoint.Z);
-			Point3D pt3 = new Point3D(arcNP.EndPoint.X, arcNP.EndPoint.Y, arcNP.EndPoint.Z);
+			Point3D startPoint = new Point3D(arcNP.StartPoint.X, arcNP.StartPoint.Y, arcNP.StartPoint.Z);
+			Point3D middlePoint = new Point3D(arcNP.MiddlePoint.X, arcNP.MiddlePoint.Y, arcNP.MiddlePoint.Z);
+			Point3D endPoint = new Point3D(arcNP.EndPoint.X, arcNP.EndPoint.Y, arcNP.EndPoint.Z);
 			// An undefined centre means the three points are collinear, and no arc is created.
-			Trimble.Vce.Geometry.Arc.GetThreePointArcProperties(ref pt, ref pt2, ref pt3, out var centerPt, out _, out var right, out _, out _);
+			Trimble.Vce.Geometry.Arc.GetThreePointArcProperties(ref startPoint, ref middlePoint, ref endPoint, out var centerPt, out _, out var right, out _, out _);
 			if (centerPt.IsUndefined)
 			{
 				return null;
@@ -212,7 +212,7 @@ namespace TBCQuadri
 			Point3D arcCenterPoint = centerPt;
 			// The arc's side follows the turning direction the three points give.
 			Side side = ((!right) ? Side.Left : Side.Right);
-			Trimble.Vce.Geometry.PolySeg.Segment.Arc arc = new Trimble.Vce.Geometry.PolySeg.Segment.Arc(pt, arcCenterPoint, pt3, side);
+			Trimble.Vce.Geometry.PolySeg.Segment.Arc arc = new Trimble.Vce.Geometry.PolySeg.Segment.Arc(startPoint, arcCenterPoint, endPoint, side);
 			// name, layer and color are not applied to the arc.
 			return CreateCadArc(proj, arc);
 		}
@@ -237,17 +237,17 @@ namespace TBCQuadri
 		{
 			Point3D cp = new Point3D(circle.Center.X, circle.Center.Y, circle.Center.Z);
 			double radius = circle.Radius;
-			Trimble.Vce.ForeignCad.Circle circle2 = CreateCadCircle(proj, cp, radius);
-			if (circle2 != null)
+			Trimble.Vce.ForeignCad.Circle cadCircle = CreateCadCircle(proj, cp, radius);
+			if (cadCircle != null)
 			{
-				circle2.Name = name;
-				circle2.Color = color;
+				cadCircle.Name = name;
+				cadCircle.Color = color;
 				if (layerserial != 0)
 				{
-					circle2.Layer = layerserial;
+					cadCircle.Layer = layerserial;
 				}
 			}
-			return circle2;
+			return cadCircle;
 		}
 
 		/// <summary>
@@ -260,17 +260,17 @@ namespace TBCQuadri
 			{
 				return ImportNDAPI_Breakline(proj, (NDAPI_Polyline)line, name, layerserial, color);
 			}
-			if (line is NDAPI_DesignCurve line2)
+			if (line is NDAPI_DesignCurve designCurve)
 			{
-				return ImportNDAPI_DesignCurve(proj, line2, name, layerserial, color);
+				return ImportNDAPI_DesignCurve(proj, designCurve, name, layerserial, color);
 			}
-			if (line is NDAPI_Polyline line3)
+			if (line is NDAPI_Polyline polyline)
 			{
-				return ImportNDAPI_Polyline(proj, line3, name, layerserial, color);
+				return ImportNDAPI_Polyline(proj, polyline, name, layerserial, color);
 			}
-			if (line is NDAPI_LineString line4)
+			if (line is NDAPI_LineString lineString)
 			{
-				return ImportNDAPI_LineString(proj, line4, name, layerserial, color);
+				return ImportNDAPI_LineString(proj, lineString, name, layerserial, color);
 			}
 			if (line is NDAPI_Circle circle)
 			{
@@ -282,8 +282,8 @@ namespace TBCQuadri
 
 		public Linestring ImportNDAPI_DesignCurve(IProject proj, NDAPI_DesignCurve line, string name, uint layerserial, Color color)
 		{
-			_polySegConverter.NDAPI_DesignCurve2PolySeg(line, out var ps, out var ps2);
-			Linestring linestring = CreateLinestring(proj, ps, ps2);
+			_polySegConverter.NDAPI_DesignCurve2PolySeg(line, out var hps, out var vps);
+			Linestring linestring = CreateLinestring(proj, hps, vps);
 			if (linestring != null)
 			{
 				((AlignmentBase)linestring).Name = name;
@@ -315,24 +315,24 @@ namespace TBCQuadri
 
 		public Point ImportNDAPI_Point(IProject proj, NDAPI_Point point, string name, uint layerserial, Color color)
 		{
-			Point point2 = null;
+			Point tbcPoint = null;
 			// Creation runs inside one transaction so the point and its settings are committed
 			// together.
 			using (TransactMethodCall transactMethodCall = new TransactMethodCall(((IProjectInternals)proj).TransactionCollector))
 			{
-				point2 = Point.CreatePoint(proj, name);
-				if (point2 != null)
+				tbcPoint = Point.CreatePoint(proj, name);
+				if (tbcPoint != null)
 				{
-					point2.AddPosition(new Point3D(point.X, point.Y, point.Z));
-					point2.PointID = name;
+					tbcPoint.AddPosition(new Point3D(point.X, point.Y, point.Z));
+					tbcPoint.PointID = name;
 					if (layerserial != 0)
 					{
-						point2.Layer = layerserial;
+						tbcPoint.Layer = layerserial;
 					}
 				}
 				transactMethodCall.Commit();
 			}
-			return point2;
+			return tbcPoint;
 		}
 
 		public Linestring ImportNDAPI_Polyline(IProject proj, NDAPI_Polyline line, string name, uint layerserial, Color color)
@@ -362,12 +362,12 @@ namespace TBCQuadri
 		/// </summary>
 		internal static string SaveAsVce2(IProject proj, string name)
 		{
-			string environmentVariable = Path.GetTempPath();
-			if (environmentVariable == null)
+			string tempPath = Path.GetTempPath();
+			if (tempPath == null)
 			{
 				throw new InvalidOperationException("The environment variable 'TEMP' is undefined!");
 			}
-			string path = Path.Combine(environmentVariable, name);
+			string path = Path.Combine(tempPath, name);
 			if (File.Exists(path))
 			{
 				File.Delete(path);
@@ -382,12 +382,12 @@ namespace TBCQuadri
 
 		internal static Layer GetLayer(IProject proj, string name)
 		{
-			foreach (Layer item in (LayerCollection)proj.GetMemberContainer(MandatoryContainers.Layers))
+			foreach (Layer layer in (LayerCollection)proj.GetMemberContainer(MandatoryContainers.Layers))
 			{
 				// Names match case-insensitively; the first match wins.
-				if (string.Compare(item.Name, name, ignoreCase: true) == 0)
+				if (string.Compare(layer.Name, name, ignoreCase: true) == 0)
 				{
-					return item;
+					return layer;
 				}
 			}
 			return null;
@@ -414,10 +414,10 @@ namespace TBCQuadri
 		{
 			diameter = 0.0;
 			thickness = 0.0;
-			if (es.Shells.Count == 1 && es.Shells[0] is NDAPI_BoundedSurface nDAPI_BoundedSurface && nDAPI_BoundedSurface.OuterRing is NDAPI_Circle nDAPI_Circle && nDAPI_BoundedSurface.InnerRings.Count == 1 && nDAPI_BoundedSurface.InnerRings[0] is NDAPI_Circle nDAPI_Circle2 && nDAPI_Circle.Radius > nDAPI_Circle2.Radius)
+			if (es.Shells.Count == 1 && es.Shells[0] is NDAPI_BoundedSurface boundedSurface && boundedSurface.OuterRing is NDAPI_Circle outerCircle && boundedSurface.InnerRings.Count == 1 && boundedSurface.InnerRings[0] is NDAPI_Circle innerCircle && outerCircle.Radius > innerCircle.Radius)
 			{
-				thickness = nDAPI_Circle.Radius - nDAPI_Circle2.Radius;
-				diameter = 2.0 * nDAPI_Circle2.Radius;
+				thickness = outerCircle.Radius - innerCircle.Radius;
+				diameter = 2.0 * innerCircle.Radius;
 				return true;
 			}
 			return false;
