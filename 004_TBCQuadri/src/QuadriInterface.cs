@@ -540,9 +540,9 @@ namespace TBCQuadri
 			}
 
 			// snapin is pointentity
-			if (_snapInUtils.TryGetPointEntity(snap, out var point4))
+			if (_snapInUtils.TryGetPointEntity(snap, out var pointEntity))
 			{
-				return _quadriFeatureProvider.CreatePointFeatureWithDefaultAttributes(point4, session, generalDesignTaskGUID, proj, tbctype, featurename, layername, styleref, featurePhase, out quadriErrorCode, snap);
+				return _quadriFeatureProvider.CreatePointFeatureWithDefaultAttributes(pointEntity, session, generalDesignTaskGUID, proj, tbctype, featurename, layername, styleref, featurePhase, out quadriErrorCode, snap);
 			}
 
 			error = "The object type " + tbctype + " is not supported";
