@@ -422,13 +422,13 @@ namespace TBCQuadri
         private void ImportBoundedSolids(ImportCache importCache, IProject project, Dictionary<string, List<GeometryItem>> geometryTypes, List<ISnapIn> importedList, List<Feature> failedList,
             CancellationToken cancellationToken = default)
         {
-            if (geometryTypes.TryGetValue("NDAPI_BoundedSolid", out List<GeometryItem> polylineGeometryItems))
+            if (geometryTypes.TryGetValue("NDAPI_BoundedSolid", out List<GeometryItem> solidGeometryItems))
             {
-                _logger.LogInformation($"Geometry Item {"NDAPI_BoundedSolid"} has {polylineGeometryItems.Count} entities.");
+                _logger.LogInformation($"Geometry Item {"NDAPI_BoundedSolid"} has {solidGeometryItems.Count} entities.");
 
                 // Cancellation is checked before every item here, because each solid is imported
                 // separately.
-                foreach (GeometryItem geometryItem in polylineGeometryItems)
+                foreach (GeometryItem geometryItem in solidGeometryItems)
                 {
                     if (cancellationToken.IsCancellationRequested)
                     {
@@ -454,11 +454,11 @@ namespace TBCQuadri
         private void ImportBoundedSurfaces(ImportCache importCache, IProject project, Dictionary<string, List<GeometryItem>> geometryTypes, List<ISnapIn> importedList, List<Feature> failedList,
             CancellationToken cancellationToken = default)
         {
-            if (geometryTypes.TryGetValue("NDAPI_BoundedSurface", out List<GeometryItem> polylineGeometryItems))
+            if (geometryTypes.TryGetValue("NDAPI_BoundedSurface", out List<GeometryItem> surfaceGeometryItems))
             {
-                _logger.LogInformation($"Geometry Item {"NDAPI_BoundedSurface"} has {polylineGeometryItems.Count} entities.");
+                _logger.LogInformation($"Geometry Item {"NDAPI_BoundedSurface"} has {surfaceGeometryItems.Count} entities.");
 
-                foreach (GeometryItem geometryItem in polylineGeometryItems)
+                foreach (GeometryItem geometryItem in surfaceGeometryItems)
                 {
                     if (cancellationToken.IsCancellationRequested)
                     {
@@ -502,11 +502,11 @@ namespace TBCQuadri
         private void ImportDesignCurves(ImportCache importCache, IProject project, Dictionary<string, List<GeometryItem>> geometryTypes, List<ISnapIn> importedList, List<Feature> failedList,
             CancellationToken cancellationToken = default)
         {
-            if (geometryTypes.TryGetValue("NDAPI_DesignCurve", out List<GeometryItem> polylineGeometryItems))
+            if (geometryTypes.TryGetValue("NDAPI_DesignCurve", out List<GeometryItem> designCurveGeometryItems))
             {
-                _logger.LogInformation($"Geometry Item {"NDAPI_DesignCurve"} has {polylineGeometryItems.Count} entities.");
+                _logger.LogInformation($"Geometry Item {"NDAPI_DesignCurve"} has {designCurveGeometryItems.Count} entities.");
 
-                ImportAllDesignCurves(importCache, project, polylineGeometryItems, importedList, failedList, cancellationToken);
+                ImportAllDesignCurves(importCache, project, designCurveGeometryItems, importedList, failedList, cancellationToken);
 
                 geometryTypes.Remove("NDAPI_DesignCurve");
             }
@@ -528,12 +528,12 @@ namespace TBCQuadri
         private void ImportLineStrings(ImportCache importCache, IProject project, Dictionary<string, List<GeometryItem>> geometryTypes, List<ISnapIn> importedList, List<Feature> failedList,
             CancellationToken cancellationToken = default)
         {
-            if (geometryTypes.TryGetValue("NDAPI_LineString", out List<GeometryItem> polylineGeometryItems))
+            if (geometryTypes.TryGetValue("NDAPI_LineString", out List<GeometryItem> lineStringGeometryItems))
             {
-                _logger.LogInformation($"Geometry Item {"NDAPI_LineString"} has {polylineGeometryItems.Count} entities.");
+                _logger.LogInformation($"Geometry Item {"NDAPI_LineString"} has {lineStringGeometryItems.Count} entities.");
 
                 int counter = 0;
-                foreach (GeometryItem geometryItem in polylineGeometryItems)
+                foreach (GeometryItem geometryItem in lineStringGeometryItems)
                 {
                     if (counter % 10 == 0 && cancellationToken.IsCancellationRequested)
                     {
@@ -572,11 +572,11 @@ namespace TBCQuadri
                         return;
                     }
 
-                    ISnapIn lineSnapIn = _tbcCommunication.ImportNDAPI_Arc3P(project, (NDAPI_Arc3P)geometryItem.Geometry,
+                    ISnapIn arcSnapIn = _tbcCommunication.ImportNDAPI_Arc3P(project, (NDAPI_Arc3P)geometryItem.Geometry,
                                                                              geometryItem.Name, geometryItem.LayerSerial, geometryItem.Color);
-                    if (lineSnapIn != null)
+                    if (arcSnapIn != null)
                     {
-                        ImportSuccess(project, geometryItem, importedList, lineSnapIn, importCache.FeatureCodeCache);
+                        ImportSuccess(project, geometryItem, importedList, arcSnapIn, importCache.FeatureCodeCache);
                     }
                     else
                     {
@@ -591,22 +591,22 @@ namespace TBCQuadri
         private void ImportCircles(ImportCache importCache, IProject project, Dictionary<string, List<GeometryItem>> geometryTypes, List<ISnapIn> importedList, List<Feature> failedList,
             CancellationToken cancellationToken = default)
         {
-            if (geometryTypes.TryGetValue("NDAPI_Circle", out List<GeometryItem> polylineGeometryItems))
+            if (geometryTypes.TryGetValue("NDAPI_Circle", out List<GeometryItem> circleGeometryItems))
             {
-                _logger.LogInformation($"Geometry Item {"NDAPI_Circle"} has {polylineGeometryItems.Count} entities.");
+                _logger.LogInformation($"Geometry Item {"NDAPI_Circle"} has {circleGeometryItems.Count} entities.");
 
-                foreach (GeometryItem geometryItem in polylineGeometryItems)
+                foreach (GeometryItem geometryItem in circleGeometryItems)
                 {
                     if (cancellationToken.IsCancellationRequested)
                     {
                         return;
                     }
 
-                    ISnapIn lineSnapIn = _tbcCommunication.ImportNDAPI_Circle(project, (NDAPI_Circle)geometryItem.Geometry,
+                    ISnapIn circleSnapIn = _tbcCommunication.ImportNDAPI_Circle(project, (NDAPI_Circle)geometryItem.Geometry,
                                                                               geometryItem.Name, geometryItem.LayerSerial, geometryItem.Color);
-                    if (lineSnapIn != null)
+                    if (circleSnapIn != null)
                     {
-                        ImportSuccess(project, geometryItem, importedList, lineSnapIn, importCache.FeatureCodeCache);
+                        ImportSuccess(project, geometryItem, importedList, circleSnapIn, importCache.FeatureCodeCache);
                     }
                     else
                     {
@@ -621,22 +621,22 @@ namespace TBCQuadri
         private void ImportPoints(ImportCache importCache, IProject project, Dictionary<string, List<GeometryItem>> geometryTypes, List<ISnapIn> importedList, List<Feature> failedList,
             CancellationToken cancellationToken = default)
         {
-            if (geometryTypes.TryGetValue("NDAPI_Point", out List<GeometryItem> polylineGeometryItems))
+            if (geometryTypes.TryGetValue("NDAPI_Point", out List<GeometryItem> pointGeometryItems))
             {
-                _logger.LogInformation($"Geometry Item {"NDAPI_Point"} has {polylineGeometryItems.Count} entities.");
+                _logger.LogInformation($"Geometry Item {"NDAPI_Point"} has {pointGeometryItems.Count} entities.");
 
-                foreach (GeometryItem geometryItem in polylineGeometryItems)
+                foreach (GeometryItem geometryItem in pointGeometryItems)
                 {
                     if (cancellationToken.IsCancellationRequested)
                     {
                         return;
                     }
 
-                    ISnapIn lineSnapIn = _tbcCommunication.ImportNDAPI_Point(project, (NDAPI_Point)geometryItem.Geometry, geometryItem.Name, geometryItem.LayerSerial, geometryItem.Color);
+                    ISnapIn pointSnapIn = _tbcCommunication.ImportNDAPI_Point(project, (NDAPI_Point)geometryItem.Geometry, geometryItem.Name, geometryItem.LayerSerial, geometryItem.Color);
 
-                    if (lineSnapIn != null)
+                    if (pointSnapIn != null)
                     {
-                        ImportSuccess(project, geometryItem, importedList, lineSnapIn, importCache.FeatureCodeCache);
+                        ImportSuccess(project, geometryItem, importedList, pointSnapIn, importCache.FeatureCodeCache);
                     }
                     else
                     {
