@@ -657,7 +657,7 @@ namespace TBCQuadri
 
                 // Items whose geometry is not an NDAPI_ExtrusionSolid are skipped silently and
                 // appear in neither importedList nor failedList.
-                foreach (GeometryItem geometryItem in solidGeometryItems.Cast<GeometryItem>())
+                foreach (GeometryItem geometryItem in solidGeometryItems)
                 {
                     if (cancellationToken.IsCancellationRequested)
                     {
