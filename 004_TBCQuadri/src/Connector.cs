@@ -1181,7 +1181,7 @@ namespace TBCQuadri
                 {
                     // Names are read here on the calling thread, before EndSession moves to the
                     // pool.
-                    var snap = project.Concordance.Lookup((uint)serial);
+                    var snap = project.Concordance.Lookup(serial);
                     if (snap != null)
                     {
                         list.Add(snap);
