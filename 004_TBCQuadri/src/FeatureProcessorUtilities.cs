@@ -57,7 +57,7 @@ namespace TBCQuadri
 
 			// Second lookup by code and geometry type, so an existing definition under another
 			// name is reused instead of creating a duplicate code.
-			result = featureDefinitionBlock.FeatureDefinitions.Lookup((string)code, geometryType);
+			result = featureDefinitionBlock.FeatureDefinitions.Lookup(code, geometryType);
 
 			if (result != null)
 			{
