@@ -657,11 +657,11 @@ namespace TBCQuadri
 			// The second observation is filled from the host first so its existing data is kept,
 			// and only the nodes from the parsed code replace its feature nodes before the raw
 			// feature is updated.
-			var featureCodeObservation1 = new FeatureCodeObservation(project);
-			featureCodeObservation1.Populate(featureCodeHost);
+			var hostFeatureCodeObservation = new FeatureCodeObservation(project);
+			hostFeatureCodeObservation.Populate(featureCodeHost);
 
-			featureCodeObservation1.UpdateFeatureNodes(featureCodeObservation.FeatureNodeList);
-			featureCodeObservation1.UpdateRawFeature();
+			hostFeatureCodeObservation.UpdateFeatureNodes(featureCodeObservation.FeatureNodeList);
+			hostFeatureCodeObservation.UpdateRawFeature();
 		}
 
 		/// <summary>
