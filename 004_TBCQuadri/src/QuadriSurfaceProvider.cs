@@ -110,7 +110,7 @@ namespace TBCQuadri
                 tbcTinFeature = CreateTinSurfaceFeatureWithAttributes(project, surface, surfaceType, surfaceTypeFullName, specifiedfeaturename, surface.Classification.ToString(), colorStr, surface.ContourLineTolerance.ToString(),
                     layername, featurePhase, materialLayer, conversionResult.Materials[surfaceIndex - 1]);
 
-                tbcTinFeature.Geometry = (Cyvovo.Novapoint.Service.Geometry.Geometry)ndapiModel3D;
+                tbcTinFeature.Geometry = ndapiModel3D;
                 surfaceIndex++;
 
                 taskFeatures.Add(tbcTinFeature);
