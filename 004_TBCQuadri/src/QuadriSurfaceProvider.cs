@@ -185,8 +185,8 @@ namespace TBCQuadri
         private static void GetMaterialsForTIN(Model3D surface, out List<int> materialIndices)
         {
             materialIndices = new List<int>();
-            var num = surface.NumberOfTriangles;
-            for (int i = 0; i < num; i++)
+            var triangleCount = surface.NumberOfTriangles;
+            for (int i = 0; i < triangleCount; i++)
             {
                 int materialIndex = surface.GetTriangleMaterial(i);
                 if (!materialIndices.Contains(materialIndex) && materialIndex != 0)
