@@ -655,13 +655,13 @@ namespace TBCQuadri.Proxies
             switch (property.Type)
             {
                 case PropertyType.Text:
-                    return ((object)property.Value).ToString();
+                    return property.Value.ToString();
                 case PropertyType.Identifier:
-                    return ((object)property.Value).ToString();
+                    return property.Value.ToString();
                 case PropertyType.Real:
                     return ((double)property.Value).ToString("G", System.Globalization.CultureInfo.InvariantCulture);
                 case PropertyType.LogicalOrLogicalEnum:
-                    return ((object)property.Value).ToString();
+                    return property.Value.ToString();
                 case PropertyType.Boolean:
                     return ((double)property.Value).ToString("G", System.Globalization.CultureInfo.InvariantCulture);
                 case PropertyType.Length:
@@ -686,7 +686,7 @@ namespace TBCQuadri.Proxies
                     return timeValue.ToString("yyyy-MM-dd HH:mm:ss");
                 // Any other property type falls back to the value's own ToString.
                 default:
-                    return ((object)property.Value).ToString();
+                    return property.Value.ToString();
             }
         }
     }
