@@ -60,7 +60,7 @@ namespace TBCQuadri.Utilities
     /// <summary>
     /// Null attributes or a missing key both give an empty string.
     /// </summary>
-    public static string GetSourceFeatureGuid(Feature feature) => feature.Attributes?.Find((Predicate<KeyValuePair<string, string>>) (x => x.Key == "SOURCE_FEATURE_GUID")).Value ?? string.Empty;
+    public static string GetSourceFeatureGuid(Feature feature) => feature.Attributes?.Find(x => x.Key == "SOURCE_FEATURE_GUID").Value ?? string.Empty;
 
     public static List<string> GetReferentFeatureGUIDs(Feature feature)
     {
@@ -72,7 +72,7 @@ namespace TBCQuadri.Utilities
       return stringList;
     }
 
-    public static string GetReferentFeatureGUID(Feature feature) => feature.Attributes?.Find((Predicate<KeyValuePair<string, string>>) (x => x.Key == "featureGUID")).Value ?? string.Empty;
+    public static string GetReferentFeatureGUID(Feature feature) => feature.Attributes?.Find(x => x.Key == "featureGUID").Value ?? string.Empty;
 
     /// <summary>
     /// A missing or unparsable value gives NaN rather than 0, so IsValid can tell an absent value
@@ -81,28 +81,28 @@ namespace TBCQuadri.Utilities
     /// </summary>
     public static double GetReferentStartExtent(Feature feature)
     {
-      string s = feature.Attributes?.Find((Predicate<KeyValuePair<string, string>>) (x => x.Key == "start extent")).Value;
+      string s = feature.Attributes?.Find(x => x.Key == "start extent").Value;
       double result;
       return double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out result) ? result : double.NaN;
     }
 
     public static double GetReferentStartStation(Feature feature)
     {
-      string s = feature.Attributes?.Find((Predicate<KeyValuePair<string, string>>) (x => x.Key == "start station")).Value;
+      string s = feature.Attributes?.Find(x => x.Key == "start station").Value;
       double result;
       return double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out result) ? result : double.NaN;
     }
 
     public static double GetReferentStationAhead(Feature feature)
     {
-      string s = feature.Attributes?.Find((Predicate<KeyValuePair<string, string>>) (x => x.Key == "StationAhead")).Value;
+      string s = feature.Attributes?.Find(x => x.Key == "StationAhead").Value;
       double result;
       return double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out result) ? result : double.NaN;
     }
 
     public static double GetReferentStationBack(Feature feature)
     {
-      string s = feature.Attributes?.Find((Predicate<KeyValuePair<string, string>>) (x => x.Key == "StationBack")).Value;
+      string s = feature.Attributes?.Find(x => x.Key == "StationBack").Value;
       double result;
       return double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out result) ? result : double.NaN;
     }
@@ -113,7 +113,7 @@ namespace TBCQuadri.Utilities
     /// </summary>
     public static bool GetReferentIncreasing(Feature feature)
     {
-      switch (feature.Attributes?.Find((Predicate<KeyValuePair<string, string>>) (x => x.Key == "Increasing")).Value)
+      switch (feature.Attributes?.Find(x => x.Key == "Increasing").Value)
       {
         case "False":
         case "FALSE":
