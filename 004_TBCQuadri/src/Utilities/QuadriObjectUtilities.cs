@@ -64,12 +64,12 @@ namespace TBCQuadri.Utilities
 
     public static List<string> GetReferentFeatureGUIDs(Feature feature)
     {
-      var stringList = new List<string>();
+      var featureGuids = new List<string>();
       // Returns every value under "featureGUID", in attribute order. The result is empty when
       // attributes are null.
-      foreach (KeyValuePair<string, string> keyValuePair in feature.Attributes?.FindAll((x => x.Key == "featureGUID")) ?? new List<KeyValuePair<string, string>>())
-        stringList.Add(keyValuePair.Value);
-      return stringList;
+      foreach (KeyValuePair<string, string> attribute in feature.Attributes?.FindAll((x => x.Key == "featureGUID")) ?? new List<KeyValuePair<string, string>>())
+        featureGuids.Add(attribute.Value);
+      return featureGuids;
     }
 
     public static string GetReferentFeatureGUID(Feature feature) => feature.Attributes?.Find(x => x.Key == "featureGUID").Value ?? string.Empty;
