@@ -37,16 +37,16 @@ namespace TBCQuadri.Logging
     {
       Dictionary<string, object?> dictionary = new Dictionary<string, object?>()
       {
-        ["date"] = (object) $"{(object) DateTime.UtcNow:o}",
-        ["level"] = (object) e.Level.DisplayName,
-        ["machineName"] = (object) JsonLayout.s_machineName,
-        ["sessionId"] = (object) JsonLayout.ProcessSessionId,
-        ["processId"] = (object) JsonLayout.s_processId,
-        ["message"] = (object) e.RenderedMessage
+        ["date"] = $"{DateTime.UtcNow:o}",
+        ["level"] = e.Level.DisplayName,
+        ["machineName"] = JsonLayout.s_machineName,
+        ["sessionId"] = JsonLayout.ProcessSessionId,
+        ["processId"] = JsonLayout.s_processId,
+        ["message"] = e.RenderedMessage
       };
       if (e.ExceptionObject != null)
-        dictionary.Add("exception", (object) JsonLayout.FormatException(e.ExceptionObject));
-      writer.Write(JsonConvert.SerializeObject((object) dictionary) + Environment.NewLine);
+        dictionary.Add("exception", JsonLayout.FormatException(e.ExceptionObject));
+      writer.Write(JsonConvert.SerializeObject(dictionary) + Environment.NewLine);
     }
 
     /// <summary>
