@@ -244,9 +244,9 @@ namespace TBCQuadri
       }
       catch (Exception e)
       {
-        if (snap is Trimble.Vce.Interfaces.SnapIn.IName item)
+        if (snap is Trimble.Vce.Interfaces.SnapIn.IName namedSnap)
         {
-          logger.LogWarning("Exception while finding or creating feature code definition " + featureData.Code + " for " + item.Name, e);
+          logger.LogWarning("Exception while finding or creating feature code definition " + featureData.Code + " for " + namedSnap.Name, e);
         }
         else
         {
@@ -316,9 +316,9 @@ namespace TBCQuadri
       var cacheItem = new FeatureCodeCacheItem(featureData.Code, featureData.GeometryType, featureData.AttributeTypeDictionary, featureData.Layer);
       // The cache key combines code, geometry type, attribute types and layer. The same code with
       // a different layer or attribute set creates a separate definition.
-      if (featureCodeCache.TryGetValue(cacheItem, out var res))
+      if (featureCodeCache.TryGetValue(cacheItem, out var existingItem))
       {
-        return new FeatureProcessor(project, res.FeatureCode, featureData.GeometryType);
+        return new FeatureProcessor(project, existingItem.FeatureCode, featureData.GeometryType);
       }
 
       // The item is added before the definition is created. If creation throws, later calls still
