@@ -449,9 +449,9 @@ namespace TBCQuadri
                 segment = psh.Next(segment);
             }
         }
-        private void FillVerticalSegments(Alignment al, IPolySegProxy psh, Version mainAppVersion)
+        private void FillVerticalSegments(Alignment al, IPolySegProxy psv, Version mainAppVersion)
         {
-            FillVerticalSegments(al.VerticalAlignmentElementList, psh, mainAppVersion);
+            FillVerticalSegments(al.VerticalAlignmentElementList, psv, mainAppVersion);
         }
         private void FillVerticalSegments(List<VerticalAlignmentElement> verticalAlignmentElements, IPolySegProxy psv, Version mainAppVersion)
         {
