@@ -58,16 +58,16 @@ namespace TBCQuadri
         vIndexNr = vertexes.Count;
       }
 
-      var by = new pVector3(0, 0, 0);
+      var origin = new pVector3(0, 0, 0);
       var x = new pVector3(1, 0, 0);
       var z = new pVector3(0, 0, 1);
 
       // Identity placement: origin at zero, X along the x axis and Z up, so the vertexes keep
       // their given coordinates.
-      var transf = new pAffineTransform3(by, x, z);
+      var transf = new pAffineTransform3(origin, x, z);
       var er = new EntityRecord(0, name, string.Empty, Guid.NewGuid(), transf, BimHierarchyType.BuildingElement);
-      var tbc = _taskBimEntityProvider.GetTaskBIMEntity(proj, taskname);
-      var entity = tbc.AddEntity(er).Add<IFCMesh>();
+      var taskBimEntity = _taskBimEntityProvider.GetTaskBIMEntity(proj, taskname);
+      var entity = taskBimEntity.AddEntity(er).Add<IFCMesh>();
 
       if (!string.IsNullOrEmpty(name))
       {
