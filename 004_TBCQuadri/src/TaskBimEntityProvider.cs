@@ -28,13 +28,13 @@ namespace TBCQuadri
 				pVector3 p = new pVector3(1.0, 0.0, 0.0);
 				pVector3 refDir = new pVector3(0.0, 0.0, 1.0);
 				pAffineTransform3 aff = new pAffineTransform3(origin, p, refDir);
-				List<EntityRecord> list = new List<EntityRecord>();
+				List<EntityRecord> entityRecords = new List<EntityRecord>();
 				// A new Guid is generated each time the cache is rebuilt, so a cleared and rebuilt
 				// entity never shares identity with the earlier one.
-				EntityRecord item = new EntityRecord(0, taskname, string.Empty, Guid.NewGuid(), aff, default(BimHierarchyType));
-				list.Add(item);
-				IBIMEntityHierarchicalFactory iBIMEntityHierarchicalFactory = new BIMEntityHierarchicalFactory(list.ToList());
-				_taskBIMEntity = iBIMEntityHierarchicalFactory.GetBIMEntity(project, 0);
+				EntityRecord entityRecord = new EntityRecord(0, taskname, string.Empty, Guid.NewGuid(), aff, default(BimHierarchyType));
+				entityRecords.Add(entityRecord);
+				IBIMEntityHierarchicalFactory factory = new BIMEntityHierarchicalFactory(entityRecords.ToList());
+				_taskBIMEntity = factory.GetBIMEntity(project, 0);
 			}
 			return _taskBIMEntity;
 		}
