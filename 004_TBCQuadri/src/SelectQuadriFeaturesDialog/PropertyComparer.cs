@@ -24,8 +24,8 @@ namespace TBCQuadri.SelectQuadriFeaturesDialog
             PropertyDescriptor = pd;
             SortDirection = dir;
 
-            var listType = typeof(Comparer<>).MakeGenericType(pd.PropertyType);
-            _comparer = (IComparer)listType.InvokeMember(
+            var comparerType = typeof(Comparer<>).MakeGenericType(pd.PropertyType);
+            _comparer = (IComparer)comparerType.InvokeMember(
                 "Default",
                 BindingFlags.Static | BindingFlags.GetProperty | BindingFlags.Public,
                 null,
