@@ -25,23 +25,23 @@ namespace TBCQuadri
 
     public override bool Equals(object obj)
     {
-      var featureCodeSummary = obj as FeatureCodeCacheItem;
-      if (featureCodeSummary == null)
+      var other = obj as FeatureCodeCacheItem;
+      if (other == null)
       {
         return false;
       }
 
-      if (GeometryType != featureCodeSummary.GeometryType)
+      if (GeometryType != other.GeometryType)
       {
         return false;
       }
 
-      if (Layer != featureCodeSummary.Layer)
+      if (Layer != other.Layer)
       {
         return false;
       }
 
-      var theirDict = featureCodeSummary.AttributeNameTypeDictionary;
+      var theirDict = other.AttributeNameTypeDictionary;
 
       // Equal counts plus every key found with the same type means the two maps are identical.
       if (AttributeNameTypeDictionary.Count != theirDict.Count)
