@@ -11,9 +11,9 @@ namespace TBCQuadri
   public class GeometryItem
   {
     public Feature Feature { get; set; }
-    public GeometryItem(Feature generalDesignTask, Geometry geometry, string name, uint layerSerial, string classification, string featureCode, Color color)
+    public GeometryItem(Feature feature, Geometry geometry, string name, uint layerSerial, string classification, string featureCode, Color color)
     {
-      Feature = generalDesignTask;
+      Feature = feature;
       Name = name;
       LayerSerial = layerSerial;
       Classification = classification;
