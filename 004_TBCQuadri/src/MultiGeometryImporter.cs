@@ -352,12 +352,12 @@ namespace TBCQuadri
         private void ImportMultiGeos(ImportCache importCache, IProject project, Dictionary<string, List<GeometryItem>> geometryTypes, List<ISnapIn> importedList, List<Feature> failedList,
             CancellationToken cancellationToken = default)
         {
-            if (geometryTypes.TryGetValue("NDAPI_MultiGeometry", out List<GeometryItem> surfaceGeometryItems))
+            if (geometryTypes.TryGetValue("NDAPI_MultiGeometry", out List<GeometryItem> multiGeometryItems))
             {
-                _logger.LogInformation($"Geometry Item {"NDAPI_MultiGeometry"} has {surfaceGeometryItems.Count} entities.");
+                _logger.LogInformation($"Geometry Item {"NDAPI_MultiGeometry"} has {multiGeometryItems.Count} entities.");
 
                 int counter = 0;
-                foreach (GeometryItem geometryItem in surfaceGeometryItems)
+                foreach (GeometryItem geometryItem in multiGeometryItems)
                 {
                     if (counter % 5 == 0 && cancellationToken.IsCancellationRequested)
                     {
