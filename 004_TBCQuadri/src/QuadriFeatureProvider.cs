@@ -129,7 +129,7 @@ namespace TBCQuadri;
             // empty.
             if (snap is IFeatureHost { IsHosting: true } ifh)
             {
-                var feature = (IFeature)ifh.Provide();
+                var feature = ifh.Provide();
 
                 var definition = feature.Definition;
 
@@ -190,7 +190,7 @@ namespace TBCQuadri;
                 IFeatureHost ifh = (IFeatureHost)snapIn;
                 if (ifh.IsHosting)
                 {
-                    IFeature bk = (IFeature)ifh.Provide();
+                    IFeature bk = ifh.Provide();
                     // Adds "Feature Definition Name" again after GetFeatureDefinitionAttributes,
                     // so a hosted feature with a definition name carries that key twice.
                     if(!string.IsNullOrEmpty(bk.Definition?.Name))
