@@ -91,13 +91,9 @@ internal class OpenRoadsSolid : IOpenRoadsSolid
         heightVector.NormalizeInPlace();
 
         IDEllipse3dProxy baseEllipse = _ellipse3dProvider.FromCenterRadiusNormal(coneCenterA, dgnConeDetail.RadiusA, heightVector);
-        IDEllipse3dProxy topEllipse = _ellipse3dProvider.FromCenterRadiusNormal(coneCenterB, dgnConeDetail.RadiusB, heightVector);
 
         ICurveVectorProxy baseCurve = _curveVectorProvider.CreateOuterDisk(baseEllipse);
-        ICurveVectorProxy topCurve = _curveVectorProvider.CreateOuterDisk(topEllipse);
 
-        baseCurve.GetStartPoint(out IDPoint3dProxy basePosition);
-        topCurve.GetStartPoint(out IDPoint3dProxy topPosition);
         // Centers are compared so the extrusion lands the base disk on the top disk's center
         // along the axis; with unequal radii the top disk's size is not reproduced.
         IDVector3dProxy extrusionVector = coneCenterB.Subtract(coneCenterA);
