@@ -1133,6 +1133,8 @@ namespace OpenRoadsQuadri.OpenRoads
 
             // QUADRI 2019: Using vertical data (profile), convert to PI Elements
             var elementsByProfileName = new List<KeyValuePair<string, List<VerticalAlignmentPIElement>>>();
+            // Vertical element stations include the start station; the profile itself starts at 0.
+            var stationAtPOB = alignment.Stationing != null ? alignment.Stationing.StartStation : 0.0;
             foreach (var (profileName, verticalAlignmentElements) in segmentsByProfileNameSplit)
             {
                 if (verticalAlignmentElements.Any())
@@ -1148,7 +1150,6 @@ namespace OpenRoadsQuadri.OpenRoads
 
                     // QUADRI 2019: Using vertical data (profile), convert to PI Elements
                     var profile = alignment.Profiles.First(p => p.Name == profileName);
-                    var stationAtPOB = alignment.Stationing != null ? alignment.Stationing.StartStation : 0.0;
 
                     // Convert all profile elements into VPI points for QUADRI
                     var VPIPoints = new List<VerticalAlignmentPIElement>();
