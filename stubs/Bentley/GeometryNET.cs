@@ -562,6 +562,7 @@ namespace Bentley.GeometryNET
 
         public static SolidPrimitive CreateDgnBox(DgnBoxDetail detail) => new SolidPrimitive(SolidPrimitiveType.DgnBox, detail);
         public static SolidPrimitive CreateDgnCone(DgnConeDetail detail) => new SolidPrimitive(SolidPrimitiveType.DgnCone, detail);
+        public static SolidPrimitive CreateDgnSphere(DgnSphereDetail detail) => new SolidPrimitive(SolidPrimitiveType.DgnSphere, detail);
 
         public SolidPrimitiveType PrimitiveType { get; }
 

@@ -196,15 +196,16 @@ internal class OpenRoadsSolid : IOpenRoadsSolid
     {
         IDgnSphereDetailProxy dgnSphereDetail = primitive.TryGetDgnSphereDetail();
         
-        // For a rigid-with-scale matrix the scale is the sphere radius in model units; a skewed or
-        // unevenly scaled ellipsoid throws.
+        // For a rigid-with-scale matrix the scale is the sphere radius in model units, and the
+        // placement's scale enlarges it; a skewed or unevenly scaled ellipsoid throws.
         bool isRigidWithScale = dgnSphereDetail.LocalToWorld.Matrix.IsRigidWithScale(out IDMatrix3dProxy _, out double scale);
+        bool isPlacementRigidWithScale = transform.Matrix.IsRigidWithScale(out IDMatrix3dProxy _, out double placementScale);
         
-        if (!isRigidWithScale)
+        if (!isRigidWithScale || !isPlacementRigidWithScale)
             throw new Exception("Sphere is not rigid with scale.");
 
         double scaleToLocal = _conversion.UorToMeter;
-        double radius = scale * scaleToLocal;
+        double radius = scale * placementScale * scaleToLocal;
         // Named a circumference but equals the diameter; dividing by 0.01 m gives the number of
         // latitude bands, e.g. a 0.5 m radius gives 100 bands and ceil(3.14159 / 0.01) = 315
         // longitude steps.
@@ -218,7 +219,8 @@ internal class OpenRoadsSolid : IOpenRoadsSolid
         uint parallelFacetCount = (uint)Math.Ceiling(meridionalCircumference / maxFacetSide);
         uint meridionalFacetCount = (uint)Math.Ceiling(parallelCircumference / maxFacetSide);
 
-        var sphereCenter = new NDAPI_Point(dgnSphereDetail.LocalToWorld.Translation.X * scaleToLocal, dgnSphereDetail.LocalToWorld.Translation.Y * scaleToLocal, dgnSphereDetail.LocalToWorld.Translation.Z * scaleToLocal);
+        IDPoint3dProxy center = transform.Multiply(dgnSphereDetail.LocalToWorld.Translation);
+        var sphereCenter = new NDAPI_Point(center.X * scaleToLocal, center.Y * scaleToLocal, center.Z * scaleToLocal);
         
         var minPoint = new NDAPI_Point(double.MaxValue, double.MaxValue, double.MaxValue);
         var maxPoint = new NDAPI_Point(double.MinValue, double.MinValue, double.MinValue);
