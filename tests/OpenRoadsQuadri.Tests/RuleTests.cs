@@ -110,6 +110,20 @@ namespace OpenRoadsQuadri.Tests
         }
 
         [Fact]
+        public void ASphereInASharedCellIsPlacedAndSizedByTheCell()
+        {
+            var sphere = new DgnSphereDetail(new DTransform3d(DMatrix3d.FromRows(new DVector3d(50, 0, 0), new DVector3d(0, 50, 0), new DVector3d(0, 0, 50))) { TranslationAsDVector3d = new DVector3d(100, 0, 0) }, -Math.PI / 2, Math.PI);
+            var element = new SolidElement(Model, null, SolidPrimitive.CreateDgnSphere(sphere));
+            var placement = new DTransform3d(DMatrix3d.FromRows(new DVector3d(2, 0, 0), new DVector3d(0, 2, 0), new DVector3d(0, 0, 2))) { TranslationAsDVector3d = new DVector3d(10000, 0, 0) };
+
+            var sent = (NDAPI_BoundedSolid)Converted(new SharedCellElement(Model, null, new Element[] { element }, placement)).Geometry;
+
+            // A sphere of 50 UOR at 100 UOR, placed at twice its size at 10 m: 0.1 m around 10.2 m.
+            var distances = ((NDAPI_TinSurface)sent.Boundaries.Single()).Vertexes.Select(v => Math.Round(Math.Sqrt((v.X - 10.2) * (v.X - 10.2) + v.Y * v.Y + v.Z * v.Z), 9));
+            Assert.Equal(new[] { 0.1 }, distances.Distinct());
+        }
+
+        [Fact]
         public void EachTextOfATextNodeIsAFeatureOfItsOwn()
         {
             ModelServer.ServerDesk.SetVersions(new Version(23, 0, 35000, 0), new Version(23, 0, 35000, 0));
@@ -168,6 +182,19 @@ namespace OpenRoadsQuadri.Tests
 
             Assert.Equal(new[] { 1000.0, 1050.0, 1100.0 }, sent.VerticalSegments.Select(p => Math.Round(p.Station, 9)));
             Assert.Equal(new[] { 0.0, 200.0, 0.0 }, sent.VerticalSegments.Select(p => p.Radius));
+        }
+
+        [Fact]
+        public void AnOlderServerTakesTheProfileOfALinearGeometryAsIntersectionPoints()
+        {
+            // A 2020 server takes no extended design curve.
+            ModelServer.ServerDesk.SetVersions(new Version(20, 0, 0, 0), new Version(20, 0, 0, 0));
+            Container.Resolve<Conversion>().SetValues(0.001, 1, 1);
+
+            var sent = (NDAPI_DesignCurve)Container.Resolve<OpenRoadsAlignment>().ConvertLinearGeometryToFeatures(new OpenRoadsQuadri.Quadri.QuadriConnectorSettings(),
+                new BentleyAlignmentProxy(Centerline), new Dictionary<string, string>(), new AlignmentExportEntityInformation()).Single().Feature.Geometry;
+
+            Assert.Equal(new[] { 10.0, 12.0 }, sent.VerticalSegments.Select(p => Math.Round(p.Height, 9)));
         }
 
         [Theory]

@@ -1072,9 +1072,9 @@ namespace OpenRoadsQuadri.OpenRoads
 
         private IEnumerable<KeyValuePair<string, QuadriVerticalAlignmentInfo>> GetVerticalAlignmentInfo(IAlignmentProxy alignment, bool activeProfileOnly)
         {
-            // Older and extended-curve targets get full vertical elements. All other targets get
-            // intersection points split at gaps in the profile.
-            if (_version.IsQuadri2020OrPrevious() || _version.SupportsExtendedDesignCurve())
+            // Extended-curve targets get full vertical elements. All other targets, whose design
+            // curve takes only intersection points, get them split at gaps in the profile.
+            if (_version.SupportsExtendedDesignCurve())
             {
                 return ConvertAlignmentProfilesToVerticalElements(alignment, activeProfileOnly)
                     .ToDictionary(e => e.Key, e => new QuadriVerticalAlignmentInfo(e.Value));
