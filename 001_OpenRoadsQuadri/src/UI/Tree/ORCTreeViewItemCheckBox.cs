@@ -205,12 +205,12 @@ namespace OpenRoadsQuadri.UI.Tree
                         state = null;
                         break;//the child will update its parent(us) to nul
                     }
-                    else if (i == Children.Count - 1)
+                    else if (i == Children.Count - 1 && state == null)
                     {//last one wins, or no child radio btn is checked
 
-                        // This only counts when a radio child is last, so an unchecked radio child
-                        // earlier in the list leaves the state as set by the check boxes before
-                        // it.
+                        // This only counts when a radio child is last and no check box child set
+                        // the state, so unchecked radio children leave the state as set by the
+                        // check boxes.
                         state = false;
                     }
                 }
